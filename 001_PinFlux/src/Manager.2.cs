@@ -15,7 +15,7 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Text.RegularExpressions;
 
-using Pinterest;
+using static PinFlux.Pinterest;
 using System.Linq;
 using System.Windows.Forms;
 

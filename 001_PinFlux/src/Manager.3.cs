@@ -14,7 +14,6 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text.RegularExpressions;
 using System.Web;
-using Extensions;
 using RestSharp;
 namespace PinFlux
 {

@@ -10,7 +10,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
-using Pinterest;
+using static PinFlux.Pinterest;
 
 namespace PinFlux
 {

@@ -8,16 +8,13 @@
  * return every column that mapper names, or the name lookup throws IndexOutOfRangeException.
  */
 using Newtonsoft.Json.Linq;
-using Pinterest;
-using PinFlux.Properties;
-using Scraper;
+using static PinFlux.Pinterest;
 using System;
 using System.ComponentModel;
 using System.Data.SQLite;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Windows.Forms;
-using TeknikEntities;
 
 namespace PinFlux
 {

@@ -17,14 +17,9 @@ using System.Windows.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RestSharp;
-using Extensions;
-using CsvHelper;
-using CsvHelper.Configuration;
 using HtmlAgilityPack;
-using TeknikLic;
 using HtmlDocument = HtmlAgilityPack.HtmlDocument;
 using System.Linq;
-using Microsoft.Playwright;
 
 namespace PinFlux
 {

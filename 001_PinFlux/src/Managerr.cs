@@ -11,7 +11,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
-using Pinterest;
+using static PinFlux.Pinterest;
 using System.Linq;
 using System.Windows.Forms;
 namespace PinFlux

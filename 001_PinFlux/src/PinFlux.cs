@@ -13,7 +13,6 @@ using System.Linq;
 using System.IO;
 using System.Diagnostics;
 using System.Windows.Forms;
-using TeknikLic;
 using PinFlux.Classes;
 using PinFlux.Forms;
 using System.Security.Cryptography;

@@ -7,7 +7,6 @@ using System;
 using System.Data.SQLite;
 using System.Collections.Generic;
 using System.Text;
-using PinFlux.GUI;
 using PinFlux.Classes;
 
 namespace PinFlux.Classes
