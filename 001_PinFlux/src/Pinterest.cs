@@ -2,8 +2,8 @@
  * The program's own model of Pinterest's boards, users and pins, and its client of the Pinterest
  * service. The nested classes are plain holders that Manager fills from the database and the
  * workers hand back to it. Requests go through RestSharp to the address in the PinterestApiUrl
- * setting. Calls made for an account send its access token as a bearer token; calls made with a
- * session send the site's cookies and the CSRF token header. The string results are what the
+ * setting. Calls made with a session send the site's cookies and the CSRF token header; calls made
+ * for an account send the same, and its access token as a bearer token when one is known. The string results are what the
  * workers test: a pin's address or other non-empty text on success, "NotFound" where the server
  * says the thing doesn't exist, else the server's error message ("" when no answer came).
  */
@@ -186,10 +186,17 @@ namespace PinFlux
             return pins;
         }
 
+        /// <summary>
+        /// Sends the account's access token, or the static one the workers set, as a bearer token
+        /// when one is known, and the account's session with it: the database keeps an account's
+        /// session, not its token.
+        /// </summary>
         private static RestRequest AccountRequest(string resource, Method method, UserInfo account)
         {
-            RestRequest request = new RestRequest(resource, method);
-            request.AddHeader("Authorization", "Bearer " + (account.AccessToken ?? AccessToken));
+            RestRequest request = SessionRequest(resource, method, account);
+            string token = account.AccessToken ?? AccessToken;
+            if (!string.IsNullOrEmpty(token))
+                request.AddHeader("Authorization", "Bearer " + token);
             return request;
         }
 
