@@ -1,1 +1,23 @@
--- placeholder
+/*
+ * The database's base tables at version 0, applied by Program.CreateDatabase when the version
+ * table is missing. Manager.UpgradeDB then adds the columns and tables of versions 1 to 9.
+ * The version table starts empty, which GetDatabaseVersion reads as version 0.
+ */
+CREATE TABLE version (version INTEGER);
+CREATE TABLE account (id INTEGER PRIMARY KEY AUTOINCREMENT, firstname TEXT, lastname TEXT, uname TEXT, userid TEXT, accounturl TEXT, bparam TEXT, csrftoken TEXT, session TEXT, password TEXT, username TEXT, profileimage TEXT);
+CREATE TABLE board (id INTEGER PRIMARY KEY AUTOINCREMENT, boardname TEXT, boardid TEXT, boardurl TEXT, accountid INTEGER, autoqueue INTEGER, automaticallypin INTEGER, errorname TEXT, selectedboard INTEGER, nextSearchOn TEXT, fbpgacctok TEXT, twsceenname TEXT);
+CREATE TABLE pins (id INTEGER PRIMARY KEY AUTOINCREMENT, boardname TEXT, boardid INTEGER, imageurl TEXT, description TEXT, accountid INTEGER, title TEXT, pinid TEXT, link TEXT, thumbnail TEXT, keyword TEXT, collectedOn TEXT, posted INTEGER, postedOn TEXT, IsQueued INTEGER, QueuedOn TEXT, IsError INTEGER, ErrorName TEXT, IsHide INTEGER, type INTEGER, redirectlink TEXT, autoqueue INTEGER, schedulefor TEXT);
+CREATE TABLE harddriveImage (id INTEGER PRIMARY KEY AUTOINCREMENT, boardname TEXT, boardid INTEGER, imageurl TEXT, description TEXT, accountid INTEGER, redirectlink TEXT, collectedOn TEXT, Posted INTEGER, postedOn TEXT, IsQueued INTEGER, QueuedOn TEXT, IsError INTEGER, ErrorName TEXT, IsHide INTEGER, type INTEGER, autoqueue INTEGER);
+CREATE TABLE autopost (id INTEGER PRIMARY KEY AUTOINCREMENT, boardid INTEGER, accountid INTEGER, type INTEGER, minimumgap INTEGER, maximumgap INTEGER, lastUpdated TEXT, nextUpdatedOn TEXT, automatically INTEGER, autoqueue INTEGER, boarddescription TEXT, link TEXT, certaintime INTEGER);
+CREATE TABLE keyword (id INTEGER PRIMARY KEY AUTOINCREMENT, boardid INTEGER, keywords TEXT, accountid INTEGER, keywordtype INTEGER);
+CREATE TABLE followkeyword (id INTEGER PRIMARY KEY AUTOINCREMENT, keywords TEXT, accountid INTEGER, boardid INTEGER, type INTEGER);
+CREATE TABLE likekeyword (id INTEGER PRIMARY KEY AUTOINCREMENT, keywords TEXT, accountid INTEGER, boardid INTEGER);
+CREATE TABLE followboards (id INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT, boardid TEXT, boardname TEXT, accountid INTEGER, imagethumbnail TEXT, tableboardid INTEGER, Posted INTEGER, postedOn TEXT, queuedOn TEXT, isError INTEGER, IsHide INTEGER, IsQueued INTEGER, CollectedOn TEXT, autoqueue INTEGER, ErrorName TEXT, creatorname TEXT, createrusername TEXT, pincount INTEGER, privacy TEXT, type INTEGER);
+CREATE TABLE unfollowboards (id INTEGER PRIMARY KEY AUTOINCREMENT, boardid TEXT, accountid INTEGER, imagethumbnail TEXT, description TEXT, tableboardid INTEGER, Posted INTEGER, postedOn TEXT, isError INTEGER, ErrorName TEXT, IsHide INTEGER, CollectedOn TEXT, name TEXT, url TEXT, createddate TEXT, privacy TEXT, pincount INTEGER, collaboratorscount INTEGER, followerscount INTEGER, createrfirstname TEXT, createrlastname TEXT, createrid TEXT, creatorurl TEXT, type INTEGER, autounfollow INTEGER);
+CREATE TABLE followusers (id INTEGER PRIMARY KEY AUTOINCREMENT, firstname TEXT, lastname TEXT, fullname TEXT, username TEXT, userid TEXT, gender TEXT, imagemediumurl TEXT, imagexlargeurl TEXT, imagesmallurl TEXT, type INTEGER, imagelargeurl TEXT, boardid INTEGER, accountid INTEGER, Posted INTEGER, postedOn TEXT, queuedOn TEXT, isError INTEGER, ErrorName TEXT, IsHide INTEGER, IsQueued INTEGER, CollectedOn TEXT, autoqueue INTEGER, isUnfollowed INTEGER, pinscount INTEGER, followerscount INTEGER, boardcount INTEGER, url TEXT, followeddate TEXT, isfollowed INTEGER);
+CREATE TABLE unfollowusers (id INTEGER PRIMARY KEY AUTOINCREMENT, firstname TEXT, lastname TEXT, username TEXT, url TEXT, userid TEXT, boardid INTEGER, accountid INTEGER, imagesmallurl TEXT, Posted INTEGER, postedOn TEXT, isError INTEGER, ErrorName TEXT, IsHide INTEGER, CollectedOn TEXT, bio TEXT, accounttype TEXT, createdate TEXT, pinscount INTEGER, followingcount INTEGER, followerscount INTEGER, boardscount INTEGER, likescount INTEGER, type INTEGER);
+CREATE TABLE followers (id INTEGER PRIMARY KEY AUTOINCREMENT, accountid INTEGER, userid TEXT);
+CREATE TABLE repinurl (id INTEGER PRIMARY KEY AUTOINCREMENT, boardid INTEGER, url TEXT, accountid INTEGER, selectpincount INTEGER, type INTEGER);
+CREATE TABLE appdetails (id INTEGER PRIMARY KEY AUTOINCREMENT, appid TEXT, appsecreat TEXT, CreateDate TEXT, IsActive INTEGER);
+CREATE TABLE proxy (id INTEGER PRIMARY KEY AUTOINCREMENT, accountid INTEGER, ip TEXT, useproxy INTEGER);
+CREATE TABLE Unfollowsettings (id INTEGER PRIMARY KEY AUTOINCREMENT, boardid INTEGER, accountid INTEGER, lastUpdated TEXT, nextUpdatedOn TEXT, automatically INTEGER, boarddescription TEXT, certaintime INTEGER);
