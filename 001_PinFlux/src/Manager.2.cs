@@ -326,7 +326,7 @@ namespace PinFlux
             {
                 object result = DBManager.ExecuteScalar(query, new Dictionary<string, object>
                 {
-                    {"boardid",boardID}
+                    {"boardID",boardID}
                 });
                 return Convert.ToInt32(result) > 0;
             }
@@ -387,7 +387,7 @@ namespace PinFlux
             string query = "SELECT COUNT(id) FROM harddriveImage WHERE boardid=@boardID AND accountid=@AccountID AND type=@type AND imageurl=@url";
             object result = DBManager.ExecuteScalar(query, new Dictionary<string, object>
 			{
-				{"boardid", BoardID},
+				{"boardID", BoardID},
 				{"AccountID", AccountID},
 				{"type" , manageType },
                 {"url",url}
@@ -406,7 +406,7 @@ namespace PinFlux
             string query = "SELECT id FROM harddriveImage WHERE boardid=@boardID AND accountid=@AccountID AND type=@type AND imageurl=@url";
             object result = DBManager.ExecuteScalar(query, new Dictionary<string, object>
 			{
-				{"boardid", BoardID},
+				{"boardID", BoardID},
 				{"AccountID", AccountID},
 				{"type" , manageType },
 				{"url", url}
@@ -499,7 +499,7 @@ namespace PinFlux
             string query = "SELECT COUNT(ID) FROM harddriveImage WHERE IsError=0 AND boardid=@BoardID AND posted=0 AND IsQueued=0 AND autoqueue=0 AND IsHide=0 AND type=@type";
             object result = DBManager.ExecuteScalar(query, new Dictionary<string, object>
 			{
-				{"boardid", BoardID},
+				{"BoardID", BoardID},
                 {"type",manageType }
 			});
             return Convert.ToInt32(result);
@@ -832,7 +832,7 @@ namespace PinFlux
             string query = "SELECT COUNT(id) FROM pins WHERE boardid=@boardID AND pinid=@pinid AND accountid=@AccountID AND type=@type";
             object result = DBManager.ExecuteScalar(query, new Dictionary<string, object>
 			{
-				{"boardid", BoardID},
+				{"boardID", BoardID},
 				{"AccountID", AccountID},
                 {"pinid",PinID},
 				{"type" , manageType }

@@ -628,7 +628,7 @@ namespace PinFlux
             Pinterest.UserInfo userinfo = new Pinterest.UserInfo();
             return Convert.ToInt32(DBManager.ExecuteScalar(query, new Dictionary<string, object>()
             {
-                {"boardid",boardID },{ "accountid",accountID},{ "type",manageType}
+                {"boardID",boardID },{ "accountID",accountID},{ "type",manageType}
             }));
         }
         /// <summary>

@@ -139,7 +139,7 @@ namespace PinFlux
             using (SQLiteConnection connection = DBManager.GetConnection())
             {
                 SQLiteCommand command = new SQLiteCommand(cmdText, connection);
-                command.Parameters.AddWithValue("boardid", BoardId);
+                command.Parameters.AddWithValue("BoardId", BoardId);
                 command.Parameters.AddWithValue("tasktype", taskType);
                 using (SQLiteDataReader reader = command.ExecuteReader())
                 {
@@ -166,7 +166,7 @@ namespace PinFlux
             using (SQLiteConnection connection = DBManager.GetConnection())
             {
                 SQLiteCommand command = new SQLiteCommand(cmdText, connection);
-                command.Parameters.AddWithValue("boardid", BoardId);
+                command.Parameters.AddWithValue("BoardId", BoardId);
                 command.Parameters.AddWithValue("tasktype", taskType);
                 using (SQLiteDataReader reader = command.ExecuteReader())
                 {
@@ -193,7 +193,7 @@ namespace PinFlux
             using (SQLiteConnection connection = DBManager.GetConnection())
             {
                 SQLiteCommand command = new SQLiteCommand(cmdText, connection);
-                command.Parameters.AddWithValue("boardid", BoardId);
+                command.Parameters.AddWithValue("BoardId", BoardId);
                 using (SQLiteDataReader reader = command.ExecuteReader())
                 {
                     if (reader.HasRows)
@@ -729,7 +729,7 @@ namespace PinFlux
                 int num = Convert.ToInt32(DBManager.ExecuteScalar(sql, new Dictionary<string, dynamic>
         {
             {
-                "boardid",
+                "boardID",
                 boardID
             }
         }));

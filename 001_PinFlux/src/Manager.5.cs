@@ -341,7 +341,7 @@ namespace PinFlux
             {
                 if (Convert.ToInt32(DBManager.ExecuteScalar(cmdText, new Dictionary<string, object>
                 {
-                    {"boardid", boardID},
+                    {"boardID", boardID},
                     {"accountid", accountid.ToString()}
                 })) > 0)
                     return true;
@@ -745,7 +745,7 @@ namespace PinFlux
                 {
                     {"userName", user.UserName},
                     {"firstName", user.FirstName},
-                    {"lastname", user.LastName},
+                    {"lastName", user.LastName},
                     {"url", user.UserUrl},
                     {"userID", user.UserID},
                     {"boardID", user.BoardID},

@@ -347,7 +347,7 @@ namespace PinFlux
             {
                 SQLiteCommand command = new SQLiteCommand(query, connection);
 
-                command.Parameters.AddWithValue("boardid", BoardId);
+                command.Parameters.AddWithValue("BoardId", BoardId);
                 command.Parameters.AddWithValue("accountid", accountid);
 
                 using (SQLiteDataReader reader = command.ExecuteReader())
@@ -786,6 +786,7 @@ namespace PinFlux
                     {"accountid",accid},
                     {"ip",proxydetails.IP},
                     {"useProxy",proxydetails.UseProxy},
+                    {"useproxy",proxydetails.UseProxy},
                 });
                 if (val > 0)
                 {

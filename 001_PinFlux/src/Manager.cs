@@ -44,7 +44,7 @@ namespace PinFlux
                 // also count as existing.
                 return Convert.ToInt32(DBManager.ExecuteScalar(_strQuery, new Dictionary<string, object>
                 {
-                    {"userid",userID}
+                    {"userId",userID}
                 })) > 0;
             }
             catch (Exception)
@@ -608,7 +608,7 @@ namespace PinFlux
             {
                 return Convert.ToInt32(DBManager.ExecuteScalar(_strQuery, new Dictionary<string, object>
                 {
-                    {"boardid",boardID },{ "accountid",accountid}
+                    {"boardID",boardID },{ "accountid",accountid}
                 })) > 0;
             }
             catch (Exception)
@@ -660,7 +660,7 @@ namespace PinFlux
             {
                 return Convert.ToInt32(DBManager.ExecuteScalar(_strQuery, new Dictionary<string, object>
                 {
-                    {"boardid",boardID }, {"selectedboard", true }
+                    {"boardID",boardID }, {"selectedboard", true }
                 })) > 0;
             }
             catch (Exception)
@@ -677,7 +677,7 @@ namespace PinFlux
         {
             return Convert.ToInt32(DBManager.ExecuteScalar("SELECT COUNT(id) FROM board WHERE boardid=@boardID", new Dictionary<string, object>
             {
-                {"boardid",BoardID }
+                {"boardID",BoardID }
             })) > 0;
         }
         /// <summary>

@@ -497,7 +497,7 @@ namespace PinFlux
             using (SQLiteConnection connection = DBManager.GetConnection())
             {
                 SQLiteCommand sqLiteCommand = new SQLiteCommand(query, connection);
-                sqLiteCommand.Parameters.AddWithValue("boardid", BoardId);
+                sqLiteCommand.Parameters.AddWithValue("BoardId", BoardId);
                 using (SQLiteDataReader dataReader = sqLiteCommand.ExecuteReader())
                 {
                     if (dataReader.HasRows)
@@ -682,9 +682,9 @@ namespace PinFlux
             return Convert.ToDateTime(DBManager.ExecuteScalar(query, new Dictionary<string, object>
             {
 
-                {"boardid", boardID},
-                {"accountid",accountID },
-                {"userid",  userId }
+                {"boardID", boardID},
+                {"accountID",accountID },
+                {"userId",  userId }
 
             }));
         }
@@ -699,9 +699,9 @@ namespace PinFlux
             return Convert.ToInt32(Convert.ToInt32(DBManager.ExecuteScalar(query, new Dictionary<string, object>
             {
 
-                {"boardid", boardID},
-                {"accountid",accountID },
-                {"userid",  userId }
+                {"boardID", boardID},
+                {"accountID",accountID },
+                {"userId",  userId }
 
             })));
         }
@@ -752,7 +752,7 @@ namespace PinFlux
         {
             return Convert.ToInt32(DBManager.ExecuteScalar("SELECT COUNT(id) FROM followusers WHERE isError=0 AND accountid=@accountID AND posted=0 AND IsQueued=0 AND autoqueue=0 AND IsHide=0", new Dictionary<string, object>
             {
-                {"accountid", accountID }
+                {"accountID", accountID }
             }));
         }
         /// <summary>

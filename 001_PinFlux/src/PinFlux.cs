@@ -289,7 +289,7 @@ namespace PinFlux
                 Maxjlength = data.Length;
             }
 
-            object des = JsonConvert.DeserializeObject(data);
+            object des = new System.Web.Script.Serialization.JavaScriptSerializer { MaxJsonLength = Maxjlength }.DeserializeObject(data);
             // A top-level JSON true or false returns an empty dictionary instead of being cast.
             if (des.GetType() != typeof(Boolean))
             {

@@ -103,7 +103,7 @@ namespace PinFlux
                     article.Thumbnail = pin.Thumbnail;
                     article.Title = pin.Title;
                     article.Type = Manager.TaskType.Pin;
-                    article.AutoQueue = board.IsQueued;
+                    article.AutoQueue = board.AutoQueue;
                     article.Keyword = keyword;
                     // The lock makes the existence check and the save one step for threads in this
                     // process, so two searches on the same board cannot both insert the same pin.
