@@ -14,7 +14,7 @@ namespace PinFlux.Tests
             Manager.SaveUser(new Pinterest.UserInfo { UserID = userId, UserName = userId, SessionId = "s-" + userId, CsrfToken = "c-" + userId, _Bparam = "", IsAutoPost = true });
             int accountId = Manager.GetAccounts().Find(a => a.UserID == userId).ID;
             Manager.SaveBoard(new Pinterest.Board { BoardId = boardId, BoardName = boardId, BoardUrl = "/" + userId + "/" + boardId + "/", AccountID = accountId }, true, false);
-            return Manager.GetBoards(accountId).Find(b => b.BoardId == boardId);
+            return Manager.GetBoards(accountId, true).Find(b => b.BoardId == boardId);
         }
 
         [Fact]
