@@ -1,6 +1,10 @@
 using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
 using PinFlux;
 using Xunit;
+using static PinFlux.Pinterest;
 
 namespace PinFlux.Tests
 {
@@ -45,6 +49,133 @@ namespace PinFlux.Tests
 
             DateTime next = Manager.UpdateDateNextUpdateOn(board.ID).NextUpdateOn;
             Assert.InRange(next, before.AddMinutes(30), DateTime.Now.AddMinutes(60));
+        }
+    }
+
+    /// <summary>
+    /// Passes of the scheduler with queued items and the Pinterest stand-in running: each due
+    /// schedule's item goes to its worker, which does it on the stand-in and saves its row.
+    /// </summary>
+    public class SupervisorJobTests : StandInDatabase
+    {
+        private void Schedule(params Manager.TaskType[] types)
+        {
+            foreach (Manager.TaskType type in types)
+                Manager.SaveForAutoPost(BoardId, AccountId, 5, 10, true, false, "", "", "", 0, type);
+        }
+
+        /// <summary>
+        /// Runs one pass, then gives the thread-pool workers up to 20 s to reach done.
+        /// </summary>
+        private static void PassUntil(Func<bool> done)
+        {
+            new Supervisor().Pass();
+            for (int i = 0; i < 200 && !done(); i++)
+                Thread.Sleep(100);
+        }
+
+        [Fact]
+        public void PassPostsThePinRepinLikeAndImageOfDueSchedules()
+        {
+            Schedule(Manager.TaskType.Pin, Manager.TaskType.RePin, Manager.TaskType.Like, Manager.TaskType.HardDriveImages);
+            Manager.SavePins(new SearchPinsInfo { BoardID = BoardId, AccountID = AccountId, PinId = "q1", BoardName = "alice/soups", Title = "Leek soup", Description = "Creamy", ImageUrl = "https://example.com/leek.jpg", IsQueued = true }, true, Manager.TaskType.Pin, true);
+            Manager.SavePins(new SearchPinsInfo { BoardID = BoardId, AccountID = AccountId, PinId = "7004", IsQueued = true }, true, Manager.TaskType.RePin, true);
+            Manager.SavePins(new SearchPinsInfo { BoardID = BoardId, AccountID = AccountId, PinId = "7006", IsQueued = true }, true, Manager.TaskType.Like, true);
+            string file = Path.Combine(AppData, "leek.png");
+            File.WriteAllBytes(file, new byte[] { 137, 80, 78, 71 });
+            Manager.SaveImages(new SearchPinsInfo { BoardID = BoardId, AccountID = AccountId, BoardName = "alice/soups", ImageUrl = file, Title = "Leek", IsQueued = true }, true, Manager.TaskType.HardDriveImages, true);
+
+            PassUntil(() => Row("COUNT(*) FROM pins WHERE posted=1 AND IsError=0") == "3" && Row("COUNT(*) FROM harddriveImage WHERE posted=1 AND IsError=0") == "1");
+
+            Assert.Equal(new[] { "Leek", "Leek soup", "Lisbon in three days" }, Stub.Pins.Skip(6).Select(p => p.Title).OrderBy(t => t));
+            Assert.Contains(("501", "7006"), Stub.Likes);
+            Assert.Equal("2", Row("COUNT(*) FROM pins WHERE redirectlink LIKE 'https://www.pinterest.com/pin/%'"));
+        }
+
+        [Fact]
+        public void SecondPinOfTheDayStaysQueuedUnderTheFreeUseLimit()
+        {
+            Schedule(Manager.TaskType.Pin);
+            foreach (string id in new[] { "a", "b" })
+                Manager.SavePins(new SearchPinsInfo { BoardID = BoardId, AccountID = AccountId, PinId = id, BoardName = "alice/soups", Title = id, Description = "", ImageUrl = "https://example.com/" + id + ".jpg", IsQueued = true }, true, Manager.TaskType.Pin, true);
+
+            PassUntil(() => Row("COUNT(*) FROM pins WHERE posted=1") == "1");
+            Manager.ChangeBoardNextUpdateDate(BoardId, DateTime.Now.AddMinutes(-1), Manager.TaskType.Pin);
+            new Supervisor().Pass();
+            Thread.Sleep(2000);
+
+            Assert.Equal("a|0", Row("group_concat(pinid) FROM pins WHERE posted=1") + "|" + Row("COUNT(*) FROM pins WHERE posted=1 AND pinid='b'"));
+            Assert.Equal(7, Stub.Pins.Count);
+        }
+
+        [Fact]
+        public void PassFollowsTheQueuedBoardAndUserOfDueSchedules()
+        {
+            Schedule(Manager.TaskType.BoardFollow, Manager.TaskType.UserFollow);
+            Manager.SaveFollowBoardSetting(new Board { BoardId = "9201", BoardName = "carol/knitting", AccountID = AccountId, TableBoardID = BoardId, IsQueued = true }, false);
+            Manager.SaveFollowUserSetting(new UserInfo { UserID = "503", UserName = "carol", AccountID = AccountId, BoardID = BoardId, IsQueued = true }, false);
+
+            PassUntil(() => Row("COUNT(*) FROM followboards WHERE Posted=1") == "1" && Row("COUNT(*) FROM unfollowusers") == "1");
+
+            Assert.Contains(("501", "9201"), Stub.BoardFollows);
+            Assert.Contains(("501", "503"), Stub.UserFollows);
+            Assert.Equal("1|0|1|0", Row("f.Posted, f.isError, u.Posted, u.isError FROM followboards f, followusers u"));
+        }
+
+        [Fact]
+        public void PassUnfollowsTheFollowedBoardAndUserOfDueSchedules()
+        {
+            Schedule(Manager.TaskType.BoardUnFollow, Manager.TaskType.UserUnFollow);
+            Manager.SaveFollowBoardSetting(new Board { BoardId = "9101", BoardName = "bob/travel", AccountID = AccountId, TableBoardID = BoardId, Posted = true, IsHide = true, PostedOn = DateTime.Now.AddDays(-1) }, false);
+            Manager.SaveUnFollowBoards(new Board { BoardId = "9101", AccountID = AccountId, TableBoardID = BoardId }, false);
+            UserInfo bob = new UserInfo { UserID = "502", UserName = "bob", AccountID = AccountId, BoardID = BoardId, Posted = true, IsHide = true, PostedOn = DateTime.Now.AddDays(-1) };
+            Manager.SaveFollowUserSetting(bob, false);
+            bob.Posted = bob.IsHide = false;
+            Manager.SaveUnFollowUsers(bob, false);
+
+            PassUntil(() => Row("COUNT(*) FROM unfollowboards WHERE Posted=1") == "1" && Row("COUNT(*) FROM unfollowusers WHERE Posted=1") == "1");
+
+            Assert.DoesNotContain(("501", "9101"), Stub.BoardFollows);
+            Assert.DoesNotContain(("501", "502"), Stub.UserFollows);
+            Assert.Equal("1|1", Row("b.IsHide, u.IsHide FROM unfollowboards b, unfollowusers u"));
+        }
+
+        [Fact]
+        public void PassPostsAScheduledPinOnlyOnceItsTimeHasCome()
+        {
+            Schedule(Manager.TaskType.Pin);
+            Manager.SavePins(new SearchPinsInfo { BoardID = BoardId, AccountID = AccountId, PinId = "now", BoardName = "alice/soups", Title = "Due", Description = "", ImageUrl = "https://example.com/a.jpg", Schedule = DateTime.Now.AddSeconds(-1) }, true, Manager.TaskType.Pin, true);
+            Manager.SavePins(new SearchPinsInfo { BoardID = BoardId, AccountID = AccountId, PinId = "later", BoardName = "alice/soups", Title = "Later", Description = "", ImageUrl = "https://example.com/b.jpg", Schedule = DateTime.Now.AddMinutes(30) }, true, Manager.TaskType.Pin, true);
+
+            PassUntil(() => Row("COUNT(*) FROM pins WHERE posted=1") == "1");
+
+            Assert.Equal("now", Row("pinid FROM pins WHERE posted=1"));
+            Assert.Equal("Due", Stub.Pins.Last().Title);
+        }
+
+        /// <summary>
+        /// Two selected boards due for search get only the pins of their own keywords, and their
+        /// next search moves on.
+        /// </summary>
+        [Fact]
+        public void PassSearchesEachDueBoardForItsOwnKeywords()
+        {
+            Manager.SaveBoard(new Board { BoardId = "9002", BoardName = "Garden", BoardUrl = "/alice/garden/", AccountID = AccountId, SelectedBoard = true, AutoQueue = true }, true, false);
+            Board garden = Manager.GetBoardofAccount(AccountId).Find(b => b.BoardId == "9002");
+            Board soups = Manager.GetBoard(BoardId);
+            soups.SelectedBoard = soups.AutoQueue = true;
+            soups.NextSearchOn = DateTime.Now.AddMinutes(-1);
+            Manager.SaveBoard(soups, true, true);
+            Schedule(Manager.TaskType.Pin);
+            Manager.SaveKeywords(new System.Collections.Generic.List<string> { "soup" }, BoardId, AccountId, Manager.TaskType.Pin);
+            Manager.SaveKeywords(new System.Collections.Generic.List<string> { "garden" }, garden.ID, AccountId, Manager.TaskType.Pin);
+            Thread.Sleep(1000);
+
+            new Supervisor().Pass();
+
+            Assert.Equal("7001,7002|1", Row("group_concat(pinid), MIN(autoqueue) FROM pins WHERE boardid=" + BoardId));
+            Assert.Equal("7003", Row("group_concat(pinid) FROM pins WHERE boardid=" + garden.ID));
+            Assert.InRange(Manager.GetBoard(BoardId).NextSearchOn, DateTime.Now.AddMinutes(4), DateTime.Now.AddMinutes(10));
         }
     }
 }
