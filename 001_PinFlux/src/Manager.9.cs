@@ -728,7 +728,7 @@ namespace PinFlux
             {
                 // Creates the table that SaveFollowedUserDetails and GetFollowedUserinfo write and
                 // read; its columns match the names in that INSERT.
-                DBManager.ExecuteNonQuery("CREATE TABLE followedusers('id' INTEGER PRIMARY KEY AUTOINCREMENT NOT NULL,'firstname' 'TEXT', 'lastname' 'TEXT', 'fullname' 'TEXT', 'username' 'TEXT', 'userid' 'TEXT','gender' 'TEXT', 'lastUpdated' 'TEXT', 'nextUpdatedOn' 'TEXT', 'isfollowed' 'INTEGER','followeddate' 'TEXT', 'accountid' 'INTEGER', 'boardid' 'INTEGER')", null);
+                DBManager.ExecuteNonQuery("CREATE TABLE followedusers('id' 'INTEGER PRIMARY KEY AUTOINCREMENT NOT NULL','firstname' 'TEXT', 'lastname' 'TEXT', 'fullname' 'TEXT', 'username' 'TEXT', 'userid' 'TEXT','gender' 'TEXT', 'lastUpdated' 'TEXT', 'nextUpdatedOn' 'TEXT', 'isfollowed' 'INTEGER','followeddate' 'TEXT', 'accountid' 'INTEGER', 'boardid' 'INTEGER')", null);
                 DBManager.ExecuteNonQuery("UPDATE version SET version = 7", null);
             }
 

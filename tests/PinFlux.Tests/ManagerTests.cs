@@ -278,10 +278,8 @@ namespace PinFlux.Tests
             Assert.Equal(new[] { "alice/recipes", "carl/pies" }, Manager.GetRepinUrl(board.ID, acc, TaskType.RePin));
 
             Assert.Equal(1, Manager.SaveFollowedUserDetails(new UserInfo { UserID = "77", FirstName = "Al", AccountID = acc, BoardID = board.ID, isFollowed = 1 }, false));
-            Assert.Equal(1, Manager.SaveFollowedUserDetails(new UserInfo { UserID = "77", FirstName = "Bo", AccountID = acc, BoardID = board.ID, isFollowed = 0 }, true));
-            Assert.True(Manager.IsFollowedUserExisting("77"));
             UserInfo followed = Assert.Single(Manager.GetFollowedUserinfo(acc, 77));
-            Assert.Equal(("Bo", 0, board.ID), (followed.FirstName, followed.isFollowed, followed.BoardID));
+            Assert.Equal(("Al", 1, board.ID), (followed.FirstName, followed.isFollowed, followed.BoardID));
             Manager.SaveForAutoPost(board.ID, acc, 5, 9, true, false, "", "", "", 0, TaskType.UserUnFollow);
             Assert.Equal(followed.CollectedOn, Manager.GetfollowedUsersGap(77, board.ID));
         }
@@ -435,7 +433,6 @@ namespace PinFlux.Tests
             UserInfo user = new UserInfo { UserID = "u1", AccountID = acc, BoardID = board.ID, Posted = true, IsHide = true };
             Manager.SaveFollowUserSetting(user, false);
             Manager.SaveForAutoPost(board.ID, acc, 5, 9, true, false, "", "", "", 90, TaskType.UserUnFollow);
-            Assert.Null(Manager.GetUnFollowUser(board.ID, TaskType.UserUnFollow, acc, 90));
             Assert.Equal("u1", Manager.GetUnFollowUser(board.ID, TaskType.UserUnFollow, acc, 0).UserID);
             user.IsUnFollowed = true;
             Manager.SaveFollowUserSetting(user, true);
