@@ -8,7 +8,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using PinFlux;
 using PinterestStub;
 using Xunit;
 using static PinFlux.Pinterest;

@@ -4,11 +4,8 @@
  * 127.0.0.1: a job must change both the stand-in's state and the database row.
  */
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using PinFlux;
 using PinterestStub;
 using Xunit;
