@@ -1,10 +1,11 @@
 /*
  * Runs the automatic tasks. Start sets a background timer going that makes one pass at once and
  * then one a minute for as long as the program runs. A pass hands the next queued item of each
- * due posting schedule to its WorkerPoster entry point on the thread pool and moves the schedule
- * on, posts the pins whose scheduled time has come, and searches the keywords of each selected
- * board that is due for a search. WorkerSearcher reads the keywords and the search flag from the
- * static members, so boards are searched one at a time on the timer's thread.
+ * due posting schedule to its WorkerPoster entry point and moves the schedule on, posts the pins
+ * whose scheduled time has come, and searches the keywords of each selected board that is due for
+ * a search. Every worker call runs on the timer's thread, one after another, so no two of them
+ * hold the database at once; WorkerSearcher also reads the keywords and the search flag from the
+ * static members, so boards are searched one at a time too.
  */
 using System;
 using System.Collections.Generic;
@@ -89,7 +90,7 @@ namespace PinFlux
                 }
                 if (item != null && worker != null)
                 {
-                    ThreadPool.QueueUserWorkItem(worker, item);
+                    worker(item);
                 }
                 DateTime now = DateTime.Now;
                 Manager.ChangeBoardLastUpdateDate(schedule.ID, now, schedule.Type);
@@ -103,7 +104,7 @@ namespace PinFlux
             {
                 if (pin.Schedule <= DateTime.Now)
                 {
-                    ThreadPool.QueueUserWorkItem(WorkerPoster.PostPin, pin);
+                    WorkerPoster.PostPin(pin);
                 }
             }
         }

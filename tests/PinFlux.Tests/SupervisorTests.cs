@@ -65,31 +65,41 @@ namespace PinFlux.Tests
         }
 
         /// <summary>
-        /// Runs one pass, then gives the thread-pool workers up to 20 s to reach done.
+        /// All eight posting schedules due in one pass, with one item each: every item is done on
+        /// the stand-in and its row saved by the time Pass returns.
         /// </summary>
-        private static void PassUntil(Func<bool> done)
-        {
-            new Supervisor().Pass();
-            for (int i = 0; i < 200 && !done(); i++)
-                Thread.Sleep(100);
-        }
-
         [Fact]
-        public void PassPostsThePinRepinLikeAndImageOfDueSchedules()
+        public void PassCarriesOutTheItemOfEveryDueScheduleBeforeItReturns()
         {
-            Schedule(Manager.TaskType.Pin, Manager.TaskType.RePin, Manager.TaskType.Like, Manager.TaskType.HardDriveImages);
+            Schedule(Manager.TaskType.Pin, Manager.TaskType.RePin, Manager.TaskType.Like, Manager.TaskType.HardDriveImages,
+                Manager.TaskType.BoardFollow, Manager.TaskType.UserFollow, Manager.TaskType.BoardUnFollow, Manager.TaskType.UserUnFollow);
             Manager.SavePins(new SearchPinsInfo { BoardID = BoardId, AccountID = AccountId, PinId = "q1", BoardName = "alice/soups", Title = "Leek soup", Description = "Creamy", ImageUrl = "https://example.com/leek.jpg", IsQueued = true }, true, Manager.TaskType.Pin, true);
             Manager.SavePins(new SearchPinsInfo { BoardID = BoardId, AccountID = AccountId, PinId = "7004", IsQueued = true }, true, Manager.TaskType.RePin, true);
             Manager.SavePins(new SearchPinsInfo { BoardID = BoardId, AccountID = AccountId, PinId = "7006", IsQueued = true }, true, Manager.TaskType.Like, true);
             string file = Path.Combine(AppData, "leek.png");
             File.WriteAllBytes(file, new byte[] { 137, 80, 78, 71 });
             Manager.SaveImages(new SearchPinsInfo { BoardID = BoardId, AccountID = AccountId, BoardName = "alice/soups", ImageUrl = file, Title = "Leek", IsQueued = true }, true, Manager.TaskType.HardDriveImages, true);
+            Manager.SaveFollowBoardSetting(new Board { BoardId = "9201", BoardName = "carol/knitting", AccountID = AccountId, TableBoardID = BoardId, IsQueued = true }, false);
+            Manager.SaveFollowUserSetting(new UserInfo { UserID = "503", UserName = "carol", AccountID = AccountId, BoardID = BoardId, IsQueued = true }, false);
+            Manager.SaveFollowBoardSetting(new Board { BoardId = "9101", BoardName = "bob/travel", AccountID = AccountId, TableBoardID = BoardId, Posted = true, IsHide = true, PostedOn = DateTime.Now.AddDays(-1) }, false);
+            Manager.SaveUnFollowBoards(new Board { BoardId = "9101", AccountID = AccountId, TableBoardID = BoardId }, false);
+            UserInfo bob = new UserInfo { UserID = "502", UserName = "bob", AccountID = AccountId, BoardID = BoardId, Posted = true, IsHide = true, PostedOn = DateTime.Now.AddDays(-1) };
+            Manager.SaveFollowUserSetting(bob, false);
+            bob.Posted = bob.IsHide = false;
+            Manager.SaveUnFollowUsers(bob, false);
 
-            PassUntil(() => Row("COUNT(*) FROM pins WHERE posted=1 AND IsError=0") == "3" && Row("COUNT(*) FROM harddriveImage WHERE posted=1 AND IsError=0") == "1");
+            new Supervisor().Pass();
 
             Assert.Equal(new[] { "Leek", "Leek soup", "Lisbon in three days" }, Stub.Pins.Skip(6).Select(p => p.Title).OrderBy(t => t));
             Assert.Contains(("501", "7006"), Stub.Likes);
+            Assert.Equal("3|1", Row("COUNT(*), (SELECT COUNT(*) FROM harddriveImage WHERE posted=1 AND IsError=0) FROM pins WHERE posted=1 AND IsError=0"));
             Assert.Equal("2", Row("COUNT(*) FROM pins WHERE redirectlink LIKE 'https://www.pinterest.com/pin/%'"));
+            Assert.Contains(("501", "9201"), Stub.BoardFollows);
+            Assert.Contains(("501", "503"), Stub.UserFollows);
+            Assert.Equal("1|0|1|0", Row("f.Posted, f.isError, u.Posted, u.isError FROM followboards f, followusers u WHERE f.boardid='9201' AND u.userid='503'"));
+            Assert.DoesNotContain(("501", "9101"), Stub.BoardFollows);
+            Assert.DoesNotContain(("501", "502"), Stub.UserFollows);
+            Assert.Equal("1|1|1|1", Row("b.Posted, b.IsHide, u.Posted, u.IsHide FROM unfollowboards b, unfollowusers u WHERE b.boardid='9101' AND u.userid='502'"));
         }
 
         [Fact]
@@ -99,45 +109,12 @@ namespace PinFlux.Tests
             foreach (string id in new[] { "a", "b" })
                 Manager.SavePins(new SearchPinsInfo { BoardID = BoardId, AccountID = AccountId, PinId = id, BoardName = "alice/soups", Title = id, Description = "", ImageUrl = "https://example.com/" + id + ".jpg", IsQueued = true }, true, Manager.TaskType.Pin, true);
 
-            PassUntil(() => Row("COUNT(*) FROM pins WHERE posted=1") == "1");
+            new Supervisor().Pass();
             Manager.ChangeBoardNextUpdateDate(BoardId, DateTime.Now.AddMinutes(-1), Manager.TaskType.Pin);
             new Supervisor().Pass();
-            Thread.Sleep(2000);
 
             Assert.Equal("a|0", Row("group_concat(pinid) FROM pins WHERE posted=1") + "|" + Row("COUNT(*) FROM pins WHERE posted=1 AND pinid='b'"));
             Assert.Equal(7, Stub.Pins.Count);
-        }
-
-        [Fact]
-        public void PassFollowsTheQueuedBoardAndUserOfDueSchedules()
-        {
-            Schedule(Manager.TaskType.BoardFollow, Manager.TaskType.UserFollow);
-            Manager.SaveFollowBoardSetting(new Board { BoardId = "9201", BoardName = "carol/knitting", AccountID = AccountId, TableBoardID = BoardId, IsQueued = true }, false);
-            Manager.SaveFollowUserSetting(new UserInfo { UserID = "503", UserName = "carol", AccountID = AccountId, BoardID = BoardId, IsQueued = true }, false);
-
-            PassUntil(() => Row("COUNT(*) FROM followboards WHERE Posted=1") == "1" && Row("COUNT(*) FROM unfollowusers") == "1");
-
-            Assert.Contains(("501", "9201"), Stub.BoardFollows);
-            Assert.Contains(("501", "503"), Stub.UserFollows);
-            Assert.Equal("1|0|1|0", Row("f.Posted, f.isError, u.Posted, u.isError FROM followboards f, followusers u"));
-        }
-
-        [Fact]
-        public void PassUnfollowsTheFollowedBoardAndUserOfDueSchedules()
-        {
-            Schedule(Manager.TaskType.BoardUnFollow, Manager.TaskType.UserUnFollow);
-            Manager.SaveFollowBoardSetting(new Board { BoardId = "9101", BoardName = "bob/travel", AccountID = AccountId, TableBoardID = BoardId, Posted = true, IsHide = true, PostedOn = DateTime.Now.AddDays(-1) }, false);
-            Manager.SaveUnFollowBoards(new Board { BoardId = "9101", AccountID = AccountId, TableBoardID = BoardId }, false);
-            UserInfo bob = new UserInfo { UserID = "502", UserName = "bob", AccountID = AccountId, BoardID = BoardId, Posted = true, IsHide = true, PostedOn = DateTime.Now.AddDays(-1) };
-            Manager.SaveFollowUserSetting(bob, false);
-            bob.Posted = bob.IsHide = false;
-            Manager.SaveUnFollowUsers(bob, false);
-
-            PassUntil(() => Row("COUNT(*) FROM unfollowboards WHERE Posted=1") == "1" && Row("COUNT(*) FROM unfollowusers WHERE Posted=1") == "1");
-
-            Assert.DoesNotContain(("501", "9101"), Stub.BoardFollows);
-            Assert.DoesNotContain(("501", "502"), Stub.UserFollows);
-            Assert.Equal("1|1", Row("b.IsHide, u.IsHide FROM unfollowboards b, unfollowusers u"));
         }
 
         [Fact]
@@ -147,7 +124,7 @@ namespace PinFlux.Tests
             Manager.SavePins(new SearchPinsInfo { BoardID = BoardId, AccountID = AccountId, PinId = "now", BoardName = "alice/soups", Title = "Due", Description = "", ImageUrl = "https://example.com/a.jpg", Schedule = DateTime.Now.AddSeconds(-1) }, true, Manager.TaskType.Pin, true);
             Manager.SavePins(new SearchPinsInfo { BoardID = BoardId, AccountID = AccountId, PinId = "later", BoardName = "alice/soups", Title = "Later", Description = "", ImageUrl = "https://example.com/b.jpg", Schedule = DateTime.Now.AddMinutes(30) }, true, Manager.TaskType.Pin, true);
 
-            PassUntil(() => Row("COUNT(*) FROM pins WHERE posted=1") == "1");
+            new Supervisor().Pass();
 
             Assert.Equal("now", Row("pinid FROM pins WHERE posted=1"));
             Assert.Equal("Due", Stub.Pins.Last().Title);
