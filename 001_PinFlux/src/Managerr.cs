@@ -41,11 +41,12 @@ namespace PinFlux
                 {
                     // The picker's MM/dd/yyyy text is re-emitted as yyyy-MM-dd so that BETWEEN
                     // compares it in the same year-first order that the stored postedOn values
-                    // use.
+                    // use; the end is the day after the last, since every stored time of the last
+                    // day sorts after its bare date.
                     DateTime fdate = DateTime.ParseExact(startDate, "MM/dd/yyyy", null);
                     DateTime todate = DateTime.ParseExact(endDate, "MM/dd/yyyy", null);
                     sdate = fdate.ToString("yyyy-MM-dd");
-                    edate = todate.ToString("yyyy-MM-dd");
+                    edate = todate.AddDays(1).ToString("yyyy-MM-dd");
                     query = "SELECT postedOn, Posted, COUNT(posted) as datebypost FROM followboards WHERE IsError=0 AND postedOn BETWEEN @startDate AND @endDate AND accountid =@accountID AND Posted = 1  GROUP BY DATE(postedOn);";
 
                 }
@@ -61,7 +62,7 @@ namespace PinFlux
                     DateTime fdate = DateTime.ParseExact(startDate, "MM/dd/yyyy", null);
                     DateTime todate = DateTime.ParseExact(endDate, "MM/dd/yyyy", null);
                     sdate = fdate.ToString("yyyy-MM-dd");
-                    edate = todate.ToString("yyyy-MM-dd");
+                    edate = todate.AddDays(1).ToString("yyyy-MM-dd");
                     query = "SELECT postedOn, Posted, COUNT(posted) as datebypost FROM followusers WHERE isError=0 AND postedOn BETWEEN @startDate AND @endDate AND accountid =@accountID AND Posted = 1  GROUP BY DATE(postedOn);";
 
                 }

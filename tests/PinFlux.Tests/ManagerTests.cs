@@ -497,7 +497,11 @@ namespace PinFlux.Tests
             Assert.Equal(new[] { (day.Date, 2), (day.Date.AddDays(1), 1), (day.Date.AddDays(9), 1) }, all.Select(c => (c.Date.Date, c.Following)));
             List<ChartData> range = Manager.GetBoardChart(acc, "03/10/2026", "03/12/2026", TaskType.BoardFollow);
             Assert.Equal(new[] { 2, 1 }, range.Select(c => c.Following));
+            Assert.Equal(new[] { 2, 1 }, Manager.GetBoardChart(acc, "03/10/2026", "03/11/2026", TaskType.BoardFollow).Select(c => c.Following));
             Assert.Empty(Manager.GetBoardChart(acc, "0", "0", TaskType.UserFollow));
+            Manager.SaveFollowUserSetting(new UserInfo { UserID = "u9", AccountID = acc, BoardID = board.ID, Posted = true }, false);
+            string today = DateTime.Today.ToString("MM/dd/yyyy");
+            Assert.Equal(new[] { 1 }, Manager.GetBoardChart(acc, today, today, TaskType.UserFollow).Select(c => c.Following));
         }
 
         [Fact]
