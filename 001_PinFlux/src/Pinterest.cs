@@ -3,9 +3,10 @@
  * service. The nested classes are plain holders that Manager fills from the database and the
  * workers hand back to it. Requests go through RestSharp to the address in the PinterestApiUrl
  * setting. Calls made with a session send the site's cookies and the CSRF token header; calls made
- * for an account send the same, and its access token as a bearer token when one is known. The string results are what the
- * workers test: a pin's address or other non-empty text on success, "NotFound" where the server
- * says the thing doesn't exist, else the server's error message ("" when no answer came).
+ * for an account send the same, and its access token as a bearer token when one is known. The
+ * string results are what the workers test: a pin's address or other non-empty text on success,
+ * "NotFound" where the server says the thing doesn't exist, else the server's error message (""
+ * when no answer came).
  */
 using System;
 using System.Collections.Generic;
