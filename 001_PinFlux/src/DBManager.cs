@@ -21,10 +21,10 @@ namespace PinFlux
             string sURL = Globals.GetAppDataPath() + @"\pinflux2.db";
             // The journal, cache, page size and sync settings are written into the connection
             // string, so they apply to every connection built here.
-            string ConnectionString = "Data Source = " + sURL + "; " + "Version = 3;" + "PRAGMA journal_mode=WAL; " +
-                                                            "PRAGMA cache_size=20000; " +
-                                                            "PRAGMA page_size=32768; " +
-                                                            "PRAGMA synchronous = OFF;";
+            string ConnectionString = "Data Source = " + sURL + "; " + "Version = 3;" + "Journal Mode=WAL; " +
+                                                            "Cache Size=20000; " +
+                                                            "Page Size=32768; " +
+                                                            "Synchronous=Off;";
 
             return ConnectionString;
         }
@@ -51,7 +51,7 @@ namespace PinFlux
             SQLiteCommand cmd = GetCommand(sql, cnn);
             foreach (KeyValuePair<string, object> p in param)
             {
-                if (p.GetType() == typeof(DateTime))
+                if (p.Value is DateTime)
                 {
                     cmd.Parameters.Add(p.Key, DbType.Date);
                     cmd.Parameters[p.Key].Value = p.Value;
@@ -89,7 +89,7 @@ namespace PinFlux
                     foreach (KeyValuePair<string, object> p in param)
                     {
 
-                        if (p.GetType() == typeof(DateTime))
+                        if (p.Value is DateTime)
                         {
                             cmd.Parameters.Add(p.Key, DbType.Date);
                             cmd.Parameters[p.Key].Value = p.Value;
@@ -194,7 +194,7 @@ namespace PinFlux
             {
                 foreach (KeyValuePair<string, object> p in param)
                 {
-                    if (p.GetType() == typeof(DateTime))
+                    if (p.Value is DateTime)
                     {
                         cmd.Parameters.Add(p.Key, DbType.Date);
                         cmd.Parameters[p.Key].Value = p.Value;
@@ -221,7 +221,7 @@ namespace PinFlux
             {
                 foreach (KeyValuePair<string, object> p in param)
                 {
-                    if (p.GetType() == typeof(DateTime))
+                    if (p.Value is DateTime)
                     {
                         cmd.Parameters.Add(p.Key, DbType.Date);
                         cmd.Parameters[p.Key].Value = p.Value;
@@ -272,7 +272,7 @@ namespace PinFlux
                 {
                     foreach (KeyValuePair<string, object> p in param)
                     {
-                        if (p.GetType() == typeof(DateTime))
+                        if (p.Value is DateTime)
                         {
                             cmd.Parameters.Add(p.Key, DbType.Date);
                             cmd.Parameters[p.Key].Value = p.Value;
@@ -304,7 +304,7 @@ namespace PinFlux
             {
                 foreach (KeyValuePair<string, object> p in param)
                 {
-                    if (p.GetType() == typeof(DateTime))
+                    if (p.Value is DateTime)
                     {
                         cmd.Parameters.Add(p.Key, DbType.Date);
                         cmd.Parameters[p.Key].Value = p.Value;

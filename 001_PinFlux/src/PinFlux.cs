@@ -107,9 +107,9 @@ namespace PinFlux
         }
 
         /// <summary>
-        /// Each line is host:port, optionally followed by (user|pass), and one line is chosen at
-        /// random on every call. For example "proxyhost:8080(user|secret)" gives host proxyhost,
-        /// port 8080 and credentials user/secret.
+        /// Each line is host:port, optionally followed by (user|pass), and one non-blank line is
+        /// chosen at random on every call. For example "proxyhost:8080(user|secret)" gives host
+        /// proxyhost, port 8080 and credentials user/secret.
         /// </summary>
         public static System.Net.WebProxy GetProxy(string proxy)
         {
@@ -122,7 +122,7 @@ namespace PinFlux
             {
                 lstProxy.Add(s);
             }
-            if (lstProxy.Count > 0)
+            while (lstProxy.Count > 0)
             {
                 int rnd = new Random().Next(lstProxy.Count);
                 string p = lstProxy[rnd].Trim();
@@ -137,12 +137,13 @@ namespace PinFlux
                     if (p.Contains("(") && p.EndsWith(")"))
                     {
                         // Keeps the text between the first ( and the trailing ), splits it on |,
-                        // and then cuts the host part back to before the (.
+                        // and then cuts the host part back to before the (. A user with no
+                        // password gets an empty one.
                         string s = p.Substring(p.IndexOf("(") + 1);
                         s = s.Substring(0, s.Length - 1);
-                        var cred = s.Split(new char[]{ '|' }, StringSplitOptions.RemoveEmptyEntries);
+                        var cred = s.Split(new char[]{ '|' }, StringSplitOptions.None);
                         strUser = cred[0];
-                        strPass = cred[1];
+                        strPass = cred.Length > 1 ? cred[1] : "";
                         p = p.Substring(0, p.IndexOf("("));
                     }
 
@@ -165,7 +166,7 @@ namespace PinFlux
                     return prox;
                 }
             }
-            // Reached when the chosen line is blank after trimming; the result has no address.
+            // Reached when every line is blank after trimming; the result has no address.
             return new System.Net.WebProxy();
             
         }

@@ -1,7 +1,8 @@
 /*
- * Starts the external AppUpdater.exe after writing a one-line handoff file with the update URL,
- * the installed version and this process's id. URL and VERSION come from the appcast and version
- * elements of versioninfo.xml in the base directory, and the file is reread on every access.
+ * Starts the external AppUpdater.exe from the AppPath folder after writing a one-line handoff file
+ * with the update URL, the installed version and this process's id. URL and VERSION come from the
+ * appcast and version elements of versioninfo.xml in the base directory, and the file is reread on
+ * every access.
  */
 using System;
 using System.Diagnostics;
@@ -53,7 +54,7 @@ namespace PinFlux
         public void CheckUpdate()
         {
             ProcessStartInfo startInfo = new ProcessStartInfo();
-            startInfo.FileName = "AppUpdater.exe";
+            startInfo.FileName = Path.Combine(AppPath, "AppUpdater.exe");
 
             // The handoff file is written before the updater starts, so it always finds current
             // values.

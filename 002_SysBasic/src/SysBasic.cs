@@ -20,19 +20,19 @@ namespace SysBasic
                 // The default scope is the local machine's root\cimv2 namespace.
                 ManagementScope oMs = new ManagementScope();
                 ObjectQuery oQuery = new ObjectQuery("SELECT DeviceID,Model,Signature,Name FROM Win32_DiskDrive");
-                ManagementObjectSearcher oSearcher = new ManagementObjectSearcher(oMs, oQuery);
-                ManagementObjectCollection oReturnCollection = oSearcher.Get();
-
-                foreach (ManagementObject oReturn in oReturnCollection)
+                using (ManagementObjectSearcher oSearcher = new ManagementObjectSearcher(oMs, oQuery))
+                using (ManagementObjectCollection oReturnCollection = oSearcher.Get())
                 {
-                    data.Model = oReturn["Model"].ToString();
-                    data.Name = oReturn["Name"].ToString();
-                    // A null Signature becomes "" rather than throwing.
-                    data.Signature = oReturn["Signature"] != null ? oReturn["Signature"].ToString() : "";
-                    // Only the first disk WMI returns is read.
-                    break;
+                    foreach (ManagementObject oReturn in oReturnCollection)
+                    {
+                        data.Model = oReturn["Model"].ToString();
+                        data.Name = oReturn["Name"].ToString();
+                        // A null Signature becomes "" rather than throwing.
+                        data.Signature = oReturn["Signature"] != null ? oReturn["Signature"].ToString() : "";
+                        // Only the first disk WMI returns is read.
+                        break;
+                    }
                 }
-                oReturnCollection.Dispose();
                 return data;
             }
             catch
@@ -56,16 +56,18 @@ namespace SysBasic
                 
                 ManagementScope oMs = new ManagementScope();
                 ObjectQuery oQuery = new ObjectQuery("SELECT SerialNumber FROM Win32_BIOS");
-                ManagementObjectSearcher oSearcher = new ManagementObjectSearcher(oMs, oQuery);
-                ManagementObjectCollection oReturnCollection = oSearcher.Get();
-                BIOSData data;
-                data = new BIOSData();
-                foreach (ManagementObject oReturn in oReturnCollection)
+                using (ManagementObjectSearcher oSearcher = new ManagementObjectSearcher(oMs, oQuery))
+                using (ManagementObjectCollection oReturnCollection = oSearcher.Get())
                 {
-                    data.SerialNumber = oReturn["SerialNumber"].ToString();
-                    break;
+                    BIOSData data;
+                    data = new BIOSData();
+                    foreach (ManagementObject oReturn in oReturnCollection)
+                    {
+                        data.SerialNumber = oReturn["SerialNumber"].ToString();
+                        break;
+                    }
+                    return data;
                 }
-                return data;
             }
             catch
             {
@@ -82,21 +84,23 @@ namespace SysBasic
 
                 ManagementScope oMs = new ManagementScope();
                 ObjectQuery oQuery = new ObjectQuery("SELECT MacAddress FROM Win32_NetworkAdapter");
-                ManagementObjectSearcher oSearcher = new ManagementObjectSearcher(oMs, oQuery);
-                ManagementObjectCollection oReturnCollection = oSearcher.Get();
-                NetworkAdapterData data;
-                data = new NetworkAdapterData();
-                foreach (ManagementObject oReturn in oReturnCollection)
+                using (ManagementObjectSearcher oSearcher = new ManagementObjectSearcher(oMs, oQuery))
+                using (ManagementObjectCollection oReturnCollection = oSearcher.Get())
                 {
-                    // Adapters with no MAC address are skipped; the first one that has one is
-                    // kept.
-                    if (oReturn["MacAddress"] != null)
+                    NetworkAdapterData data;
+                    data = new NetworkAdapterData();
+                    foreach (ManagementObject oReturn in oReturnCollection)
                     {
-                        data.MACAddress = oReturn["MacAddress"].ToString();
-                        break;
+                        // Adapters with no MAC address are skipped; the first one that has one is
+                        // kept.
+                        if (oReturn["MacAddress"] != null)
+                        {
+                            data.MACAddress = oReturn["MacAddress"].ToString();
+                            break;
+                        }
                     }
+                    return data;
                 }
-                return data;
             }
             catch
             {

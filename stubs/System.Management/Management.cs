@@ -52,7 +52,7 @@ namespace System.Management
     /// <summary>
     /// Runs one query against the machine's /sys data.
     /// </summary>
-    internal class ManagementObjectSearcher
+    internal class ManagementObjectSearcher : IDisposable
     {
         private readonly ObjectQuery query;
 
@@ -152,6 +152,13 @@ namespace System.Management
             {
                 return null;
             }
+        }
+
+        /// <summary>
+        /// Nothing to release: the stand-in holds no WMI handles.
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 

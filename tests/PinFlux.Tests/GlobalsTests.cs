@@ -26,6 +26,8 @@ namespace PinFlux.Tests
             WebProxy picked = Globals.GetProxy("a.example:1\r\nb.example:2");
             Assert.Contains(picked.Address.Authority, new[] { "a.example:1", "b.example:2" });
             Assert.Null(picked.Credentials);
+
+            Assert.Equal("c.example", Globals.GetProxy(new string('\n', 20) + "c.example:3").Address.Host);
         }
 
         [Fact]

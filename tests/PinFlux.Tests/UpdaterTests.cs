@@ -25,13 +25,13 @@ namespace PinFlux.Tests
         }
 
         /// <summary>
-        /// Calls CheckUpdate with the program's folder as the working directory, as the program
-        /// starts it, so the relative AppUpdater.exe is found.
+        /// Calls CheckUpdate for the program's folder from another working directory, as a
+        /// shortcut may start the program.
         /// </summary>
         private static void CheckUpdate()
         {
             string cwd = Environment.CurrentDirectory;
-            Environment.CurrentDirectory = AppDir;
+            Environment.CurrentDirectory = Path.GetTempPath();
             try { new Updater(AppDir).CheckUpdate(); }
             finally { Environment.CurrentDirectory = cwd; }
         }
