@@ -205,14 +205,15 @@ namespace PinFlux
         }
 
         /// <summary>
-        /// INSERT is chosen when IsAppExists finds no exact appid/secret pair, otherwise UPDATE
-        /// keyed by appid alone. Returns the affected row count, for example 1 for a fresh insert.
+        /// INSERT is chosen when no row holds this appid, otherwise UPDATE keyed by appid, so a
+        /// changed secret replaces the stored one. Returns the affected row count, for example 1
+        /// for a fresh insert.
         /// </summary>
         public static int SaveAppDetails(Pinterest.AppDetail appDetail, bool lockit)
         {
             string query;
 
-            if (!IsAppExists(appDetail.AppID, appDetail.AppSecreat))
+            if (GetApiUseCount(appDetail.AppID) == 0)
             {
                 query = "INSERT INTO appdetails(appid,appsecreat,CreateDate,IsActive) VALUES(@appid,@appsecreat,@CreateDate,@IsActive);";
             }
@@ -444,8 +445,8 @@ namespace PinFlux
                 {"boardid",boardid},
 
             });
-            // A NULL followeddate falls back to the current time.
-            if (x != DBNull.Value)
+            // No matching row or a NULL followeddate falls back to the current time.
+            if (x != null && x != DBNull.Value)
             {
                 return Convert.ToDateTime(x);
             }
@@ -667,8 +668,8 @@ namespace PinFlux
             public static void Upg1To2()
             {
                 DBManager.ExecuteNonQuery("ALTER TABLE board ADD COLUMN isDeleted Boolean", null);
-                // Backfills isDeleted on every existing board.
-                DBManager.ExecuteNonQuery("UPDATE board SET isDeleted =1", null);
+                // Existing boards start as not deleted.
+                DBManager.ExecuteNonQuery("UPDATE board SET isDeleted =0", null);
                 DBManager.ExecuteNonQuery("UPDATE version SET version=2", null);
             }
 
@@ -702,8 +703,8 @@ namespace PinFlux
             /// </summary>
             public static void Upg4To5()
             {
-                // DateTime.Now.ToString() gives culture-formatted text, the same form the search
-                // queries bind as @datenow.
+                // DateTime.Now.ToString() gives culture-formatted text, the same form that
+                // GetBoard parses back for the search queries.
                 string date = DateTime.Now.ToString();
                 DBManager.ExecuteNonQuery("UPDATE board SET nextSearchOn = @date", new Dictionary<string, object>() { { "date", date } });
                 DBManager.ExecuteNonQuery("UPDATE version SET version = 5", null);
@@ -728,7 +729,7 @@ namespace PinFlux
             {
                 // Creates the table that SaveFollowedUserDetails and GetFollowedUserinfo write and
                 // read; its columns match the names in that INSERT.
-                DBManager.ExecuteNonQuery("CREATE TABLE followedusers('id' 'INTEGER PRIMARY KEY AUTOINCREMENT NOT NULL','firstname' 'TEXT', 'lastname' 'TEXT', 'fullname' 'TEXT', 'username' 'TEXT', 'userid' 'TEXT','gender' 'TEXT', 'lastUpdated' 'TEXT', 'nextUpdatedOn' 'TEXT', 'isfollowed' 'INTEGER','followeddate' 'TEXT', 'accountid' 'INTEGER', 'boardid' 'INTEGER')", null);
+                DBManager.ExecuteNonQuery("CREATE TABLE followedusers('id' INTEGER PRIMARY KEY AUTOINCREMENT NOT NULL,'firstname' 'TEXT', 'lastname' 'TEXT', 'fullname' 'TEXT', 'username' 'TEXT', 'userid' 'TEXT','gender' 'TEXT', 'lastUpdated' 'TEXT', 'nextUpdatedOn' 'TEXT', 'isfollowed' 'INTEGER','followeddate' 'TEXT', 'accountid' 'INTEGER', 'boardid' 'INTEGER')", null);
                 DBManager.ExecuteNonQuery("UPDATE version SET version = 7", null);
             }
 
@@ -860,26 +861,29 @@ namespace PinFlux
         #region Pinterest Search
 
         /// <summary>
-        /// Picks one selected board whose nextSearchOn is earlier than now, using LIMIT 0,1 (offset
-        /// 0, one row). Now is bound as DateTime.Now.ToString() text, the format Upg4To5 writes.
-        /// With no due board, a new Board with default fields is returned, never null.
+        /// Picks the first selected board whose nextSearchOn is earlier than now. The column holds
+        /// culture-formatted text, the format Upg4To5 writes, so it is compared as the DateTime
+        /// that GetBoard parses, not as text. With no due board, a new Board with default fields
+        /// is returned, never null.
         /// </summary>
         public static Pinterest.Board GetBoardToSearchPinterest()
         {
-            string query = "SELECT * FROM board WHERE nextSearchOn < @datenow AND selectedboard = 1 LIMIT 0,1";
+            string query = "SELECT * FROM board WHERE nextSearchOn IS NOT NULL AND selectedboard = 1";
             Pinterest.Board board = new Pinterest.Board();
             using (SQLiteConnection connection = DBManager.GetConnection())
             {
-                using (SQLiteDataReader reader = DBManager.GetReader(query, connection, new Dictionary<string, object>()
-                {
-                    { "datenow", DateTime.Now.ToString() },
-                }))
+                using (SQLiteDataReader reader = DBManager.GetReader(query, connection, new Dictionary<string, object>()))
                 {
                     if (reader.HasRows)
                     {
                         while (reader.Read())
                         {
-                            board = GetBoard(reader);
+                            Pinterest.Board dueBoard = GetBoard(reader);
+                            if (dueBoard.NextSearchOn < DateTime.Now)
+                            {
+                                board = dueBoard;
+                                break;
+                            }
                         }
                     }
                 }
@@ -888,26 +892,23 @@ namespace PinFlux
         }
 
         /// <summary>
-        /// Uses the same filter without the limit and returns every due board mapped by GetBoard,
-        /// or an empty list.
+        /// Uses the same filter and returns every due board mapped by GetBoard, or an empty list.
         /// </summary>
         public static List<Pinterest.Board> GetBoardsToSearchPinterest()
         {
-            string query = "SELECT * FROM board WHERE nextSearchOn < @datenow AND selectedboard = 1";
+            string query = "SELECT * FROM board WHERE nextSearchOn IS NOT NULL AND selectedboard = 1";
             List<Pinterest.Board> lstBoards = new List<Pinterest.Board>();
             using (SQLiteConnection connection = DBManager.GetConnection())
             {
-                using (SQLiteDataReader reader = DBManager.GetReader(query, connection, new Dictionary<string, object>()
-                {
-                    { "datenow", DateTime.Now.ToString() },
-                }))
+                using (SQLiteDataReader reader = DBManager.GetReader(query, connection, new Dictionary<string, object>()))
                 {
                     if (reader.HasRows)
                     {
                         while (reader.Read())
                         {
                             Pinterest.Board newBoard = GetBoard(reader);
-                            lstBoards.Add(newBoard);
+                            if (newBoard.NextSearchOn < DateTime.Now)
+                                lstBoards.Add(newBoard);
                         }
                     }
                 }

@@ -548,9 +548,10 @@ namespace PinFlux
         }
         /// <summary>
         /// Picks the next user to unfollow for an account: a followed row (posted = 1) that is
-        /// hidden, error-free and not yet unfollowed, where a NULL isUnfollowed counts as not yet.
-        /// Only boards with autopost settings of the given type are considered, and the earliest
-        /// postedOn comes first. It returns null when nothing matches.
+        /// hidden, error-free and not yet unfollowed, where a NULL isUnfollowed counts as not yet,
+        /// and whose postedOn is at least certaintime minutes ago. Only boards with autopost settings
+        /// of the given type are considered, and the earliest postedOn comes first. It returns null
+        /// when nothing matches.
         /// </summary>
         public static UserInfo GetUnFollowUser(int boardID, TaskType tasktype, int accountID,int certaintime)
         {
@@ -558,7 +559,7 @@ namespace PinFlux
             var date = tm.ToString();
             double value = (double)-certaintime;
             DateTime result = tm.AddMinutes(value);
-            string query = "SELECT * FROM followusers INNER JOIN autopost ON followusers.boardid=autopost.boardid WHERE  autopost.accountid=@accountID AND  followusers.posted = 1 AND followusers.IsError = 0 AND followusers.IsHide = 1 AND (followusers.isUnfollowed is NULL OR followusers.isUnfollowed = 0) AND autopost.type=@taskType ORDER BY followusers.postedOn LIMIT 1";
+            string query = "SELECT * FROM followusers INNER JOIN autopost ON followusers.boardid=autopost.boardid WHERE followusers.postedOn<=@currentTime AND autopost.accountid=@accountID AND  followusers.posted = 1 AND followusers.IsError = 0 AND followusers.IsHide = 1 AND (followusers.isUnfollowed is NULL OR followusers.isUnfollowed = 0) AND autopost.type=@taskType ORDER BY followusers.postedOn LIMIT 1";
             using (SQLiteConnection conn = DBManager.GetConnection())
             {
                 SQLiteCommand cmd = new SQLiteCommand(query, conn);

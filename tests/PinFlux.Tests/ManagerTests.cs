@@ -277,6 +277,7 @@ namespace PinFlux.Tests
             Manager.DeleteBoard("bob/cakes", board.ID, acc);
             Assert.Equal(new[] { "alice/recipes", "carl/pies" }, Manager.GetRepinUrl(board.ID, acc, TaskType.RePin));
 
+            Assert.Equal(1, Manager.SaveFollowedUserDetails(new UserInfo { UserID = "77", FirstName = "Ann", AccountID = acc, BoardID = board.ID, isFollowed = 0 }, false));
             Assert.Equal(1, Manager.SaveFollowedUserDetails(new UserInfo { UserID = "77", FirstName = "Al", AccountID = acc, BoardID = board.ID, isFollowed = 1 }, false));
             UserInfo followed = Assert.Single(Manager.GetFollowedUserinfo(acc, 77));
             Assert.Equal(("Al", 1, board.ID), (followed.FirstName, followed.isFollowed, followed.BoardID));
@@ -433,6 +434,7 @@ namespace PinFlux.Tests
             UserInfo user = new UserInfo { UserID = "u1", AccountID = acc, BoardID = board.ID, Posted = true, IsHide = true };
             Manager.SaveFollowUserSetting(user, false);
             Manager.SaveForAutoPost(board.ID, acc, 5, 9, true, false, "", "", "", 90, TaskType.UserUnFollow);
+            Assert.Null(Manager.GetUnFollowUser(board.ID, TaskType.UserUnFollow, acc, 30));
             Assert.Equal("u1", Manager.GetUnFollowUser(board.ID, TaskType.UserUnFollow, acc, 0).UserID);
             user.IsUnFollowed = true;
             Manager.SaveFollowUserSetting(user, true);
@@ -511,8 +513,10 @@ namespace PinFlux.Tests
             Assert.Equal(1, Manager.SaveAppDetails(new AppDetail { AppID = "a1", AppSecreat = "s1", CreateDate = created, IsActive = true }, false));
             Manager.SaveAppDetails(new AppDetail { AppID = "a2", AppSecreat = "s2", CreateDate = created, IsActive = false }, false);
             Assert.Equal(1, Manager.SaveAppDetails(new AppDetail { AppID = "a2", AppSecreat = "s2", CreateDate = created.AddDays(-1), IsActive = true }, false));
+            Assert.Equal(1, Manager.SaveAppDetails(new AppDetail { AppID = "a2", AppSecreat = "s3", CreateDate = created.AddDays(-1), IsActive = true }, false));
             Assert.Equal(2, Count("appdetails"));
             Dictionary<string, AppDetail> active = Manager.GetAllAPI();
+            Assert.Equal("s3", active["a2"].AppSecreat);
             Assert.Equal(new[] { "a2", "a1" }, active.Keys);
             Assert.Equal(("s1", created, true), (active["a1"].AppSecreat, active["a1"].CreateDate, active["a1"].IsActive));
             Assert.Equal("a1", Manager.GetAppDetails().AppID);

@@ -28,10 +28,10 @@ namespace PinFlux.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(AppData, "v3"));
             DBManager.ExecuteNonQuery(File.ReadAllText(Path.Combine(Globals.GetAppPath(), "schema.sql")), null);
             Manager.DBUpgrader.Upg0To1();
-            Manager.DBUpgrader.Upg1To2();
-            Manager.DBUpgrader.Upg2To3();
             DBManager.ExecuteNonQuery("INSERT INTO account (userid, firstname) VALUES (@userid, @firstname)", new Dictionary<string, object> { { "userid", "u1" }, { "firstname", "Ann" } });
             DBManager.ExecuteNonQuery("INSERT INTO board (boardid, accountid, boardname) VALUES (@boardid, 1, @boardname)", new Dictionary<string, object> { { "boardid", "b1" }, { "boardname", "recipes" } });
+            Manager.DBUpgrader.Upg1To2();
+            Manager.DBUpgrader.Upg2To3();
             Assert.Equal(3d, Manager.GetDatabaseVersion());
 
             Program.CreateDatabase();
@@ -42,6 +42,7 @@ namespace PinFlux.Tests
             Assert.True(account.IsAutoPost);
             Pinterest.Board board = Manager.GetBoard(1);
             Assert.Equal("recipes", board.BoardName);
+            Assert.False(board.isDeleted);
             Assert.NotEqual(default(DateTime), board.NextSearchOn);
         }
 

@@ -153,6 +153,10 @@ namespace PinFlux.Tests
             Assert.Equal("7001,7002|1", Row("group_concat(pinid), MIN(autoqueue) FROM pins WHERE boardid=" + BoardId));
             Assert.Equal("7003", Row("group_concat(pinid) FROM pins WHERE boardid=" + garden.ID));
             Assert.InRange(Manager.GetBoard(BoardId).NextSearchOn, DateTime.Now.AddMinutes(4), DateTime.Now.AddMinutes(10));
+
+            Manager.ChangeBoardNextUpdateTime(BoardId, new DateTime(DateTime.Now.Year + 1, 1, 1));
+            Manager.ChangeBoardNextUpdateTime(garden.ID, new DateTime(DateTime.Now.Year - 1, 12, 31));
+            Assert.Equal(new[] { "9002" }, Manager.GetBoardsToSearchPinterest().Select(b => b.BoardId));
         }
     }
 }
