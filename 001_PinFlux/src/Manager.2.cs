@@ -440,18 +440,18 @@ namespace PinFlux
             else
             {
                 
-                    query = "UPDATE harddriveImage SET imageurl=@imageurl, boardname=@boardname,description=@description,redirectlink=@redirectlink, collectedOn=@collectedOn, postedOn=@postedOn, QueuedOn=@QueuedOn, Posted=@posted, IsQueued=@IsQueued, IsError=@IsError," +
+                    query = "UPDATE harddriveImage SET imageurl=@imageurl, boardname=@boardname,description=@description,redirectlink=@redirectlink, postedOn=@postedOn, Posted=@posted, IsQueued=@IsQueued, IsError=@IsError," +
                  "ErrorName=@ErrorName, IsHide=@IsHide,type=@type,boardid=@boardID,accountid=@accountID,autoqueue=@autoqueue,title=@title WHERE ID=@imageid";
                 
             }
             try
             {
                  
-                // collectedOn, postedOn and QueuedOn are all set to the current time on every
-                // save, including updates. Re-saving a queued image therefore moves it to the
-                // newest QueuedOn, which changes its place in the QueuedOn orderings of GetImages
-                // and GetPostImage. A null description, link or error name is stored as a single
-                // space.
+                // A new image gets the current time as its collectedOn, postedOn and QueuedOn. An
+                // update keeps the row's collectedOn and QueuedOn, so its place in the QueuedOn
+                // orderings of GetImages and GetPostImage stays, and stores the image's own
+                // PostedOn, which the posting job sets when it posts. A null description, link or
+                // error name is stored as a single space.
                 var result = DBManager.ExecuteNonQuery(query, new Dictionary<string, object>(){
                 { "boardname" , Image.BoardName   },
                 { "imageurl"  , Image.ImageUrl    },
@@ -461,7 +461,7 @@ namespace PinFlux
                 { "redirectlink" ,Image.Link != null ? Image.Link : " "   },
                 { "collectedOn"  , DateTime.Now   },
                 { "posted"       , Image.Posted   },
-                { "postedOn"     , DateTime.Now },
+                { "postedOn"     , Image.ID == 0 ? DateTime.Now : Image.PostedOn },
                 { "IsQueued"   , Image.IsQueued  },
                 { "QueuedOn"   , DateTime.Now   },
                 { "IsError"    , Image.IsError   },
@@ -656,8 +656,8 @@ namespace PinFlux
             int curSize = 20;
 
             // The sort column is concatenated into ORDER BY, so anything other than a plain
-            // identifier, such as "postedOn desc", is replaced with an empty string. An empty
-            // string makes the code below fall back to the default ordering.
+            // identifier, such as "postedOn desc", is replaced with an empty string. A null or
+            // empty string makes the code below fall back to the default ordering.
             if (accordingToPaging != null && !Regex.IsMatch(accordingToPaging, @"^[A-Za-z_][A-Za-z0-9_]*$"))
             {
                 accordingToPaging = "";
@@ -683,7 +683,7 @@ namespace PinFlux
 
             if (spostingpin == 1)
             {
-                if (sortBy == true && accordingToPaging != "")
+                if (sortBy == true && !string.IsNullOrEmpty(accordingToPaging))
                 {
                     // In the posting branch, a caller-chosen sort drops the QueuedOn<=@startid
                     // bound, so all queued or autoqueued rows of the board are paged in that
@@ -702,7 +702,7 @@ namespace PinFlux
             }
             else if (spostingpin == 0)
             {
-                if (sortBy == true && accordingToPaging != "")
+                if (sortBy == true && !string.IsNullOrEmpty(accordingToPaging))
                 {
                     // Unposted mode requires Posted=0, IsQueued=0 and autoqueue=0, and keeps the
                     // id<=@startid bound whether or not a custom sort column is given.
@@ -900,8 +900,10 @@ namespace PinFlux
             else
             {
                 // The WHERE clause uses the same four key values that the SET list writes, so an
-                // update never moves a pin to another board, account or type. The three timestamps
-                // are reset to the current time.
+                // update never moves a pin to another board, account or type. It keeps the row's
+                // collectedOn and QueuedOn. A pin read back from the database (ID not 0) stores its
+                // own PostedOn, which the posting job sets when it posts; any other pin gets the
+                // current time.
                 query = "UPDATE pins SET boardname=@boardName"
                     + ", imageurl=@imageUrl"
                     + ", description=@description"
@@ -909,9 +911,7 @@ namespace PinFlux
                     + ", pinid=@pinid"
                     + ", link=@link"
                     + ",thumbnail=@thumbnail"
-                    + ", collectedOn=@collectedOn"
                     + ", postedOn=@postedOn"
-                    + ", QueuedOn=@QueuedOn"
                     + ",keyword=@keyword"
                     + ", posted=@posted"
                     + ", IsQueued=@IsQueued"
@@ -940,7 +940,7 @@ namespace PinFlux
                 { "keyword"     , pin.Keyword   },
                 { "collectedOn"  , DateTime.Now   },
                 { "posted"       , pin.Posted   },
-                { "postedOn"    , DateTime.Now },
+                { "postedOn"    , pin.ID == 0 ? DateTime.Now : pin.PostedOn },
                 { "IsQueued"   , pin.IsQueued  },
                 { "QueuedOn"   , DateTime.Now   },
                 { "IsError"    , pin.IsError   },

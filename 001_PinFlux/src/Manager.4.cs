@@ -421,8 +421,8 @@ namespace PinFlux
             DateTime maxDate = default(DateTime);
             // SQLite LIMIT offset,count skips num2 rows and takes num3. With a page size of 20,
             // page 1 gives LIMIT 0,20 and page 3 gives LIMIT 40,20.
-            int num2 = (page - 1) * PAGE_SIZE;
-            int num3 = PAGE_SIZE;
+            int num2 = (page - 1) * pagesize;
+            int num3 = pagesize;
             // num records which list is wanted and is also spliced into the SQL as the IsQueued
             // value: 1 for the queue, 0 for the pool.
             if (ISpostingpin)
@@ -657,10 +657,11 @@ namespace PinFlux
 
         /// <summary>
         /// Finds the oldest posted, hidden, non-error follow board that is not isAutoPosted and was
-        /// posted at least certaintime minutes ago. Only boards whose autopost row has the given
-        /// type and account qualify; the account is checked on autopost, not on followboards. For
-        /// example, at 14:00 with certaintime 90 the cutoff is 12:30, so a board posted at 12:15
-        /// qualifies and one posted at 13:00 does not. Returns null when none is old enough.
+        /// posted at least certaintime minutes ago. Only follow boards of the local board boardID
+        /// whose autopost row has the given type and account qualify; the account is checked on
+        /// autopost, not on followboards. For example, at 14:00 with certaintime 90 the cutoff is
+        /// 12:30, so a board posted at 12:15 qualifies and one posted at 13:00 does not. Returns
+        /// null when none is old enough.
         /// </summary>
         public static Pinterest.Board GetUnFollowBoard(int boardID, Manager.TaskType tasktype, int accountID, int certaintime)
         {
@@ -670,11 +671,12 @@ namespace PinFlux
             double value = -certaintime;
             DateTime dateTime = now.AddMinutes(value);
             string cmdText = "";
-            cmdText = "SELECT * FROM followboards INNER JOIN autopost ON followboards.tableboardid=autopost.boardid  WHERE followboards.postedOn<=@currentTime AND autopost.accountid=@accountID AND followboards.posted = 1 AND followboards.IsError = 0 AND followboards.IsHide = 1 AND followboards.isAutoPosted = 0 AND autopost.type=@taskType ORDER BY followboards.postedOn LIMIT 1";
+            cmdText = "SELECT * FROM followboards INNER JOIN autopost ON followboards.tableboardid=autopost.boardid  WHERE followboards.postedOn<=@currentTime AND followboards.tableboardid=@boardID AND autopost.accountid=@accountID AND followboards.posted = 1 AND followboards.IsError = 0 AND followboards.IsHide = 1 AND followboards.isAutoPosted = 0 AND autopost.type=@taskType ORDER BY followboards.postedOn LIMIT 1";
             using (SQLiteConnection connection = DBManager.GetConnection())
             {
                 SQLiteCommand sQLiteCommand = new SQLiteCommand(cmdText, connection);
                 sQLiteCommand.Parameters.AddWithValue("accountID", accountID);
+                sQLiteCommand.Parameters.AddWithValue("boardID", boardID);
                 sQLiteCommand.Parameters.AddWithValue("currentTime", dateTime);
                 sQLiteCommand.Parameters.AddWithValue("taskType", tasktype);
                 using (SQLiteDataReader reader = sQLiteCommand.ExecuteReader())

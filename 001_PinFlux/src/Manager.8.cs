@@ -298,11 +298,11 @@ namespace PinFlux
         /// <returns></returns>
         public static int GetErrorCount()
         {
-            // Counts failed rows from pins, followusers and followboards that still join to an
-            // existing account and board. Because there is no GROUP BY, the query returns a single
-            // row with Count(pid) as its first column, and the other columns have no effect on the
-            // count.
-            string SelectQuery = "SELECT Count(pid) as countpinid, board.boardname as bopname,account.firstname as fname,account.lastname as lname,ppin, pid, collecteddate, posteddate,ppost,acid,boid,bname,link,typ,err,errname,redirectid FROM(SELECT 'pin' as ppin, id as pid,pinid as redirectid, postedOn as posteddate, collectedOn as collecteddate,posted as ppost,accountid as acid,boardid as boid,boardname as bname,redirectlink as link,type as typ,IsError as err,ErrorName as errname from pins UNION  all SELECT 'Follow  User' as ppin, id as pid,userid as redirectid, postedOn as posteddate, collectedOn as collecteddate,posted as ppost,accountid as acid,boardid as boid,username as bname,url as link,type as typ,isError as err,ErrorName as errname from followusers UNION all SELECT 'Follow Board' as ppin, id as pid,boardid as redirectid, postedOn as posteddate, collectedOn as collecteddate,posted as ppost,accountid as acid,tableboardid as boid,boardname as bname,imagethumbnail as link,type as typ,IsError as err,ErrorName as errname from followboards) INNER JOIN account ON account.id=acid INNER JOIN board ON board.id=boid WHERE err=1";
+            // Counts failed rows from pins, followusers, followboards and harddriveImage that
+            // still join to an existing account and board, the rows GetErrorReport lists. Because
+            // there is no GROUP BY, the query returns a single row with Count(pid) as its first
+            // column, and the other columns have no effect on the count.
+            string SelectQuery = "SELECT Count(pid) as countpinid, board.boardname as bopname,account.firstname as fname,account.lastname as lname,ppin, pid, collecteddate, posteddate,ppost,acid,boid,bname,link,typ,err,errname,redirectid FROM(SELECT 'pin' as ppin, id as pid,pinid as redirectid, postedOn as posteddate, collectedOn as collecteddate,posted as ppost,accountid as acid,boardid as boid,boardname as bname,redirectlink as link,type as typ,IsError as err,ErrorName as errname from pins UNION  all SELECT 'Follow  User' as ppin, id as pid,userid as redirectid, postedOn as posteddate, collectedOn as collecteddate,posted as ppost,accountid as acid,boardid as boid,username as bname,url as link,type as typ,isError as err,ErrorName as errname from followusers UNION all SELECT 'Follow Board' as ppin, id as pid,boardid as redirectid, postedOn as posteddate, collectedOn as collecteddate,posted as ppost,accountid as acid,tableboardid as boid,boardname as bname,imagethumbnail as link,type as typ,IsError as err,ErrorName as errname from followboards UNION all SELECT 'Harddrive Image' as ppin, id as pid, null as redirectid, postedOn as posteddate, CollectedOn as collecteddate, Posted as ppost, accountid as acid, boardid as boid, boardname as bname, imageurl as link, type as typ, IsError as err, ErrorName as errname FROM harddriveImage) INNER JOIN account ON account.id=acid INNER JOIN board ON board.id=boid WHERE err=1";
             Dictionary<string, object> wherePara = new Dictionary<string, object>();
             // The empty dictionary supplies no parameters, because the SQL contains none.
             return Convert.ToInt32(DBManager.ExecuteScalar(SelectQuery, wherePara));
@@ -438,11 +438,12 @@ namespace PinFlux
         /// </summary>
         public static void ClearAllReport()
         {
-            // Runs four DELETE statements as one batch and removes only successful posted rows.
-            // Rows in unfollowusers and unfollowboards are not deleted here, even though GetReport
-            // lists them.
+            // Runs six DELETE statements as one batch and removes only successful posted rows,
+            // from every table that GetReport lists.
             DBManager.ExecuteNonQuery("DELETE FROM followboards WHERE Posted=1 AND IsError=0;" +
             "DELETE FROM followusers WHERE Posted=1 AND isError=0;" +
+            "DELETE FROM unfollowboards WHERE Posted=1 AND isError=0;" +
+            "DELETE FROM unfollowusers WHERE Posted=1 AND isError=0;" +
             "DELETE FROM pins WHERE Posted=1 AND IsError=0;" +
             "DELETE FROM harddriveImage WHERE Posted=1 AND IsError=0;", new Dictionary<string, object>());
         }
@@ -452,12 +453,12 @@ namespace PinFlux
         /// </summary>
         public static void ClearAllErrorReport()
         {
-            // Removes failed rows only when Posted=1. A failed row with Posted=0 is kept, although
-            // ErrorReportNotFound counts it and GetErrorReport can list it.
-            DBManager.ExecuteNonQuery("DELETE FROM followboards WHERE Posted=1 AND IsError=1;" +
-            "DELETE FROM followusers WHERE Posted=1 AND isError=1;" +
-            "DELETE FROM pins WHERE Posted=1 AND IsError=1;" +
-            "DELETE FROM harddriveImage WHERE Posted=1 AND IsError=1;", new Dictionary<string, object>());
+            // Removes every failed row, whatever its posted flag, as ErrorReportNotFound counts
+            // and GetErrorReport lists them all.
+            DBManager.ExecuteNonQuery("DELETE FROM followboards WHERE IsError=1;" +
+            "DELETE FROM followusers WHERE isError=1;" +
+            "DELETE FROM pins WHERE IsError=1;" +
+            "DELETE FROM harddriveImage WHERE IsError=1;", new Dictionary<string, object>());
         }
 
         /// <summary>

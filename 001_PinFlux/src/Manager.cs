@@ -707,9 +707,9 @@ namespace PinFlux
                 idParams.Add("@" + name);
                 parameters.Add(name, value);
             }
-            object result = DBManager.ExecuteScalar("Delete from board WHERE boardid IN (" + string.Join(",", idParams) + ") AND accountid=@accid", parameters);
-            if (result != DBNull.Value)
-                return Convert.ToInt32(result);
+            int result = DBManager.ExecuteNonQuery("Delete from board WHERE boardid IN (" + string.Join(",", idParams) + ") AND accountid=@accid", parameters);
+            if (result > 0)
+                return result;
             return 0;
         }
         /// <summary>

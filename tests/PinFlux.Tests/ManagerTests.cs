@@ -86,7 +86,7 @@ namespace PinFlux.Tests
             Assert.Equal("recipes", Manager.GetBoard(board.ID).BoardName);
 
             Assert.Equal(1, Manager.DeleteBoard(board.ID, acc));
-            Manager.DeleteBoard("'b2'", acc);
+            Assert.Equal(1, Manager.DeleteBoard("'b2'", acc));
             Assert.Empty(Manager.GetManageBoards(acc));
         }
 
@@ -108,8 +108,14 @@ namespace PinFlux.Tests
             SearchPinsInfo next = Manager.GetUnpostedPin(board.ID, true, TaskType.Pin);
             Assert.Equal(("p2", "http://img.example/p2"), (next.PinId, Manager.GetPinFromID(next.ID, TaskType.Pin).ImageUrl));
 
+            next.Title = "renamed";
+            Manager.SavePins(next, true, TaskType.Pin, false);
+            Assert.Equal(("p2", next.CollectedOn), Manager.GetUnpostedPin(board.ID, true, TaskType.Pin) is SearchPinsInfo kept ? (kept.PinId, kept.CollectedOn) : default);
+
             next.Posted = true;
+            next.PostedOn = new DateTime(2026, 3, 10, 9, 0, 0);
             Assert.Equal(1, Manager.SavePins(next, true, TaskType.Pin, false));
+            Assert.Equal(next.PostedOn, Convert.ToDateTime(DBManager.ExecuteScalar("SELECT postedOn FROM pins WHERE id=" + next.ID)));
             Assert.Equal("p3", Manager.GetUnpostedPin(board.ID, true, TaskType.Pin).PinId);
             Assert.Equal(1, Manager.GetPinCountInQueued(board.ID, TaskType.Pin));
         }
@@ -137,7 +143,10 @@ namespace PinFlux.Tests
 
             SearchPinsInfo image = Manager.GetImageFromID(queued, hdd);
             image.Posted = true;
+            image.PostedOn = new DateTime(2026, 3, 10, 9, 0, 0);
+            object queuedOn = DBManager.ExecuteScalar("SELECT QueuedOn FROM harddriveImage WHERE id=" + queued);
             Assert.Equal(1, Manager.SaveImages(image, true, hdd, true));
+            Assert.Equal((image.CollectedOn, queuedOn, image.PostedOn), (Manager.GetImageFromID(queued, hdd).CollectedOn, DBManager.ExecuteScalar("SELECT QueuedOn FROM harddriveImage WHERE id=" + queued), Convert.ToDateTime(DBManager.ExecuteScalar("SELECT postedOn FROM harddriveImage WHERE id=" + queued))));
             Assert.Equal(0, Manager.GetImageCountInQueued(board.ID, hdd));
             Assert.Null(Manager.GetPostImage(board.ID, true, hdd));
         }
@@ -305,7 +314,7 @@ namespace PinFlux.Tests
             Manager.ClearAllReport();
             Assert.Equal((0, 2), (Manager.ReportNotFound(), Manager.ErrorReportNotFound()));
             Manager.ClearAllErrorReport();
-            Assert.Equal(1, Manager.ErrorReportNotFound());
+            Assert.Equal(0, Manager.ErrorReportNotFound());
         }
 
         [Fact]
