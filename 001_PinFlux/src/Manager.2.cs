@@ -650,10 +650,10 @@ namespace PinFlux
             int maxImageID = 0;
             DateTime maxDate = default(DateTime); ;
 
-            // The page size is always 20, so the offset is (page - 1) * 20. For example, page 3
+            // The offset is (page - 1) * pagesize. For example, with a pagesize of 20, page 3
             // gives offset 40 and returns rows 41 to 60. Page 1 gives offset 0.
-            int offset = ((page - 1) * 20);
-            int curSize = 20;
+            int offset = ((page - 1) * pagesize);
+            int curSize = pagesize;
 
             // The sort column is concatenated into ORDER BY, so anything other than a plain
             // identifier, such as "postedOn desc", is replaced with an empty string. A null or

@@ -308,10 +308,10 @@ namespace PinFlux
             int isQueued = 0;
             int startid = 0;
             DateTime MaxQueuesOnDate = new DateTime();
-            // The page offset comes from PAGE_SIZE, not from the pagesize argument. If PAGE_SIZE
-            // were 20, page 3 would give "LIMIT 40,20": skip 40 rows, take 20.
-            int index = (page - 1) * PAGE_SIZE;
-            int count = PAGE_SIZE;
+            // The page offset comes from the pagesize argument. With a pagesize of 20, page 3
+            // gives "LIMIT 40,20": skip 40 rows, take 20.
+            int index = (page - 1) * pagesize;
+            int count = pagesize;
             if (ISpostingpin)
             {
                 isQueued = 1;
@@ -406,8 +406,8 @@ namespace PinFlux
             int isQueued = 0;
             int startid = 0;
             DateTime MaxQueuesOnDate = new DateTime();
-            int index = (page - 1) * PAGE_SIZE;
-            int count = PAGE_SIZE;
+            int index = (page - 1) * pagesize;
+            int count = pagesize;
             if (ISpostingpin)
             {
                 isQueued = 1;

@@ -199,13 +199,13 @@ namespace PinFlux
         /// </summary>
         public static List<Pinterest.SearchPinsInfo> GetReport(int page, int pagesize)
         {
-            // Pages the merged activity list newest first and returns at most Manager.PAGE_SIZE
-            // rows per call.
+            // Pages the merged activity list newest first and returns at most pagesize rows per
+            // call.
             DateTime tempdateTime = new DateTime();
-            // The offset is (page - 1) times PAGE_SIZE. For example, if PAGE_SIZE were 20, page 3
+            // The offset is (page - 1) times pagesize. For example, with a pagesize of 20, page 3
             // gives LIMIT 40,20, which is rows 41 to 60; page 1 gives offset 0.
-            int pagingStart = (page - 1) * Manager.PAGE_SIZE;
-            int pagingLength = Manager.PAGE_SIZE;
+            int pagingStart = (page - 1) * pagesize;
+            int pagingLength = pagesize;
             // Only actions posted at or before the moment of the call are listed, which bounds the
             // page to the present.
             tempdateTime = DateTime.Now;
@@ -255,8 +255,8 @@ namespace PinFlux
         {
             // Pages failed actions newest first, using the same offset arithmetic as GetReport.
             DateTime tempdateTime = new DateTime();
-            int pagingStart = (page - 1) * Manager.PAGE_SIZE;
-            int pagingLength = Manager.PAGE_SIZE;
+            int pagingStart = (page - 1) * pagesize;
+            int pagingLength = pagesize;
             // The upper date bound comes from GetErrorPostPinMaxDate instead of the current time,
             // so the error list is limited to rows posted at or before that date.
             tempdateTime = GetErrorPostPinMaxDate();

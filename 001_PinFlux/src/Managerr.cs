@@ -549,9 +549,9 @@ namespace PinFlux
         /// <summary>
         /// Picks the next user to unfollow for an account: a followed row (posted = 1) that is
         /// hidden, error-free and not yet unfollowed, where a NULL isUnfollowed counts as not yet,
-        /// and whose postedOn is at least certaintime minutes ago. Only boards with autopost settings
-        /// of the given type are considered, and the earliest postedOn comes first. It returns null
-        /// when nothing matches.
+        /// and whose postedOn is at least certaintime minutes ago. Only follow users of the local
+        /// board boardID with autopost settings of the given type are considered, and the earliest
+        /// postedOn comes first. It returns null when nothing matches.
         /// </summary>
         public static UserInfo GetUnFollowUser(int boardID, TaskType tasktype, int accountID,int certaintime)
         {
@@ -559,12 +559,13 @@ namespace PinFlux
             var date = tm.ToString();
             double value = (double)-certaintime;
             DateTime result = tm.AddMinutes(value);
-            string query = "SELECT * FROM followusers INNER JOIN autopost ON followusers.boardid=autopost.boardid WHERE followusers.postedOn<=@currentTime AND autopost.accountid=@accountID AND  followusers.posted = 1 AND followusers.IsError = 0 AND followusers.IsHide = 1 AND (followusers.isUnfollowed is NULL OR followusers.isUnfollowed = 0) AND autopost.type=@taskType ORDER BY followusers.postedOn LIMIT 1";
+            string query = "SELECT * FROM followusers INNER JOIN autopost ON followusers.boardid=autopost.boardid WHERE followusers.postedOn<=@currentTime AND followusers.boardid=@boardID AND autopost.accountid=@accountID AND  followusers.posted = 1 AND followusers.IsError = 0 AND followusers.IsHide = 1 AND (followusers.isUnfollowed is NULL OR followusers.isUnfollowed = 0) AND autopost.type=@taskType ORDER BY followusers.postedOn LIMIT 1";
             using (SQLiteConnection conn = DBManager.GetConnection())
             {
                 SQLiteCommand cmd = new SQLiteCommand(query, conn);
                 
                 cmd.Parameters.AddWithValue("accountID", accountID);
+                cmd.Parameters.AddWithValue("boardID", boardID);
                 cmd.Parameters.AddWithValue("taskType", tasktype);
                 cmd.Parameters.AddWithValue("currentTime",result);
                 
@@ -592,10 +593,10 @@ namespace PinFlux
             int isquered = 0;
             int startid = 0;
             DateTime starttimeid = new DateTime();
-            // The offset and limit both come from the PAGE_SIZE constant, not from the pagesize
-            // argument. With a PAGE_SIZE of 20, page 3 skips 40 rows and returns up to 20.
-            int beginIndex = (page - 1) * PAGE_SIZE;
-            int pageSize = PAGE_SIZE;
+            // The offset and limit both come from the pagesize argument. With a pagesize of 20,
+            // page 3 skips 40 rows and returns up to 20.
+            int beginIndex = (page - 1) * pagesize;
+            int pageSize = pagesize;
             if (ISpostingpin)
             {
                 isquered = 1;
