@@ -25,10 +25,11 @@ namespace PinFlux
         public static int SaveFollowUserSetting(Pinterest.UserInfo user, bool lockit)
         {
             string cmdText;
-            // A new row is inserted only when IsFollowUserExisting reports no row for this userid
-            // and lockit is false. Setting lockit forces the UPDATE branch even for a user not yet
-            // stored, and an UPDATE that matches nothing affects 0 rows, so the method returns 0.
-            if (!IsFollowUserExisting(user.UserID) && !lockit)
+            // A new row is inserted only when IsUserExisting reports no row for this userid under
+            // this account and lockit is false. Setting lockit forces the UPDATE branch even for a
+            // user not yet stored, and an UPDATE that matches nothing affects 0 rows, so the
+            // method returns 0.
+            if (!IsUserExisting(user.BoardID, user.AccountID, user.UserID) && !lockit)
             {
                 cmdText = "INSERT INTO followusers(firstname,lastname,fullname,username,userid,gender,imagemediumurl,imagexlargeurl,imagesmallurl," +
                           "type,imagelargeurl,boardid,accountid,Posted,postedOn,queuedOn,isError,ErrorName,IsHide,IsQueued,CollectedOn,autoqueue,isUnfollowed,pinscount,followerscount,boardcount) VALUES(@firstname,@lastname,@fullname,@username,@userid,@gender,@imagemediumurl,@imagexlargeurl," +
@@ -36,10 +37,10 @@ namespace PinFlux
             }
             else
             {
-                // The UPDATE matches on userid alone, so it rewrites every followusers row with
-                // that userid, whatever its accountid.
+                // The UPDATE matches on userid and accountid, so the rows that other accounts
+                // keep for the same user stay as they are.
                 cmdText = "Update followusers SET firstname=@firstname,lastname=@lastname,fullname=@fullname,username=@username,userid=@userid,gender=@gender,imagemediumurl=@imagemediumurl,imagexlargeurl=@imagexlargeurl,imagesmallurl=@imagesmallurl,type=@type,imagelargeurl=@imagelargeurl,boardid=@boardid," +
-                          "accountid=@accountid,Posted=@Posted,postedOn=@postedOn,queuedOn=@queuedOn,isError=@isError,ErrorName=@ErrorName,IsHide=@IsHide,IsQueued=@IsQueued,CollectedOn=@CollectedOn,autoqueue=@autoqueue,isUnfollowed=@isUnfollowed,pinscount=@pinscount,followerscount=@followerscount,boardcount=@boardcount WHERE userid=@userid";
+                          "accountid=@accountid,Posted=@Posted,postedOn=@postedOn,queuedOn=@queuedOn,isError=@isError,ErrorName=@ErrorName,IsHide=@IsHide,IsQueued=@IsQueued,CollectedOn=@CollectedOn,autoqueue=@autoqueue,isUnfollowed=@isUnfollowed,pinscount=@pinscount,followerscount=@followerscount,boardcount=@boardcount WHERE userid=@userid AND accountid=@accountid";
             }
 
             try
@@ -150,11 +151,12 @@ namespace PinFlux
             int end_value = PAGE_SIZE;
             // In posting mode the date bound comes from GetUnFollowBoardMaxDate, and the id comes
             // from GetUnFollowBoardMaxID with ISpostingpin true, which reads followboards rather
-            // than unfollowboards.
+            // than unfollowboards. The unfollow tables have no queue columns, so posting mode
+            // orders by CollectedOn, newest first.
             if (ISpostingpin)
             {
                 startCount = 1;
-                qBoard = "ORDER BY QueuedOn DESC";
+                qBoard = "ORDER BY CollectedOn DESC";
                 maximumdate = GetUnFollowBoardMaxDate(accountID);
                 maximumid = GetUnFollowBoardMaxID(accountID, ISpostingpin);
             }
@@ -176,13 +178,18 @@ namespace PinFlux
                 // after that read has a higher id and stays out of this call's pages.
                 cmdText = "SELECT * FROM unfollowboards WHERE accountID=@accountID AND Posted=0 AND ishide=0 AND id<=@startid " + qBoard + " LIMIT " + starting_point + "," + end_value;
             }
+            else if (startCount == 1)
+            {
+                // The same rows as above, bounded by the CollectedOn date read just before.
+                cmdText = "SELECT * FROM unfollowboards WHERE accountID=@accountID AND Posted=0 AND ishide=0 AND CollectedOn<=@startid " + qBoard + " LIMIT " + starting_point + "," + end_value;
+            }
             var lboards = new List<Board>();
             using (var conn = DBManager.GetConnection())
+            using (var cmd = new SQLiteCommand(cmdText, conn))
             {
-                var cmd = new SQLiteCommand(cmdText, conn);
                 cmd.Parameters.AddWithValue("accountID", accountID);
-                // @startid is bound as a DateTime in posting mode and as the integer max id
-                // otherwise. The SQL that is built only compares it with the id column.
+                // @startid is bound as a DateTime in posting mode, where it is compared with
+                // CollectedOn, and as the integer max id otherwise.
                 if (ISpostingpin)
                     cmd.Parameters.AddWithValue("startid", Convert.ToDateTime(maximumdate));
                 else
@@ -215,10 +222,10 @@ namespace PinFlux
         /// <returns></returns>
         public static int SaveExistingUnFollowBoards(Pinterest.Board board, bool autoUnFollow)
         {
-            // Always updates, matched on boardid only. Unlike SaveUnFollowBoards, it writes
-            // CollectedOn and ErrorName from the board itself and also writes autounfollow, so it
-            // keeps whatever collection time the board already carries.
-            var cmdText = "Update unfollowboards SET boardid=@boardID,accountid=@accountID,imagethumbnail=@imagethumbnail,tableboardid=@tableBoardID,Posted=@Posted,postedOn=@postedOn,isError=@isError,ErrorName=@ErrorName,IsHide=@IsHide,CollectedOn=@CollectedOn,description=@description,name=@name,url=@url,createddate=@CreatedDate,privacy=@Privacy,pincount=@PinsCount,collaboratorscount=@CollaboratorsCount,followerscount=@FollowersCount,createrfirstname=@CreaterFirstName,createrlastname=@CreaterLastName,createrid=@CreaterID,creatorurl=@CreatorUrl,type=@type,autounfollow=@autounfollow WHERE boardid=@boardID";
+            // Always updates, matched on boardid and accountid. Unlike SaveUnFollowBoards, it
+            // writes CollectedOn and ErrorName from the board itself and also writes autounfollow,
+            // so it keeps whatever collection time the board already carries.
+            var cmdText = "Update unfollowboards SET boardid=@boardID,accountid=@accountID,imagethumbnail=@imagethumbnail,tableboardid=@tableBoardID,Posted=@Posted,postedOn=@postedOn,isError=@isError,ErrorName=@ErrorName,IsHide=@IsHide,CollectedOn=@CollectedOn,description=@description,name=@name,url=@url,createddate=@CreatedDate,privacy=@Privacy,pincount=@PinsCount,collaboratorscount=@CollaboratorsCount,followerscount=@FollowersCount,createrfirstname=@CreaterFirstName,createrlastname=@CreaterLastName,createrid=@CreaterID,creatorurl=@CreatorUrl,type=@type,autounfollow=@autounfollow WHERE boardid=@boardID AND accountid=@accountID";
 
             try
             {
@@ -249,8 +256,8 @@ namespace PinFlux
                     {"CreatorUrl", board.CreatorUrl},
                     { "autounfollow", board.AutoUnfollow }
                 });
-                // Returns 0 when no unfollowboards row has this boardid, and also when the update
-                // throws.
+                // Returns 0 when no unfollowboards row of this account has this boardid, and also
+                // when the update throws.
                 if (noRowAffected > 0)
                     return Convert.ToInt32(noRowAffected);
             }
@@ -270,9 +277,9 @@ namespace PinFlux
         public static int SaveUnFollowBoards(Pinterest.Board board, bool autoUnFollow)
         {
             string cmdText;
-            // The existence check uses both boardid and accountid, but the UPDATE branch matches
-            // on boardid only. A board stored under another account therefore leads to an insert
-            // for this account. Setting autoUnFollow skips the insert completely.
+            // The existence check and the UPDATE both match on boardid and accountid, so a board
+            // stored under another account leads to an insert for this account and leaves the
+            // other account's row as it is. Setting autoUnFollow skips the insert completely.
             if (!IsUnFollowBoardExisting(board.BoardId, board.AccountID) && !autoUnFollow)
             {
                 // The insert leaves out the type and autounfollow columns, so a new row gets
@@ -283,7 +290,7 @@ namespace PinFlux
             {
                 // This update writes type but not autounfollow, so an existing row keeps its
                 // autounfollow flag through a re-save.
-                cmdText = "Update unfollowboards SET boardid=@boardID,accountid=@accountID,imagethumbnail=@imagethumbnail,tableboardid=@tableBoardID,Posted=@Posted,postedOn=@postedOn,isError=@isError,ErrorName=@ErrorName,IsHide=@IsHide,CollectedOn=@CollectedOn,description=@description,name=@name,url=@url,createddate=@CreatedDate,privacy=@Privacy,pincount=@PinsCount,collaboratorscount=@CollaboratorsCount,followerscount=@FollowersCount,createrfirstname=@CreaterFirstName,createrlastname=@CreaterLastName,createrid=@CreaterID,creatorurl=@CreatorUrl,type=@type WHERE boardid=@boardID";
+                cmdText = "Update unfollowboards SET boardid=@boardID,accountid=@accountID,imagethumbnail=@imagethumbnail,tableboardid=@tableBoardID,Posted=@Posted,postedOn=@postedOn,isError=@isError,ErrorName=@ErrorName,IsHide=@IsHide,CollectedOn=@CollectedOn,description=@description,name=@name,url=@url,createddate=@CreatedDate,privacy=@Privacy,pincount=@PinsCount,collaboratorscount=@CollaboratorsCount,followerscount=@FollowersCount,createrfirstname=@CreaterFirstName,createrlastname=@CreaterLastName,createrid=@CreaterID,creatorurl=@CreatorUrl,type=@type WHERE boardid=@boardID AND accountid=@accountID";
             }
 
             try
@@ -368,14 +375,14 @@ namespace PinFlux
         }
 
         /// <summary>
-        /// Get the first value of the account's 'unfollowboards' as a date
+        /// Get the latest CollectedOn of the account's 'unfollowboards'
         /// </summary>
         /// <param name="accountID"></param>
         /// <returns></returns>
         public static DateTime GetUnFollowBoardMaxDate(int accountID)
         {
-            // Passes a SELECT * to ExecuteScalar and converts the value it returns to a date.
-            var scal = DBManager.ExecuteScalar("SELECT * FROM unfollowboards WHERE accountID=@accountID", new Dictionary<string, object>
+            // MAX over no rows yields SQL NULL, which arrives as DBNull.
+            var scal = DBManager.ExecuteScalar("SELECT MAX(CollectedOn) FROM unfollowboards WHERE accountID=@accountID", new Dictionary<string, object>
              {
                 {"accountID", accountID}
             });
@@ -638,7 +645,7 @@ namespace PinFlux
         {
             // Mirrors GetUnFollowBoard on the unfollowusers table: same offset arithmetic based on
             // PAGE_SIZE, same choice between the sort path and the id-bound path, and same
-            // posting-mode switch to QueuedOn ordering.
+            // posting-mode switch to CollectedOn ordering and a CollectedOn bound.
             var qFollower = "ORDER BY id DESC";
             int startCount = 0;
             int maximumid = 0;
@@ -650,7 +657,7 @@ namespace PinFlux
             if (ISpostingpin)
             {
                 startCount = 1;
-                qFollower = "ORDER BY QueuedOn DESC";
+                qFollower = "ORDER BY CollectedOn DESC";
                 maximumdate = GetUnFollowUserMaxDate(accountID);
                 maximumid = GetUnFollowUserMaxID(accountID, ISpostingpin);
             }
@@ -671,15 +678,19 @@ namespace PinFlux
                 // added after that read are left out of this call.
                 cmdText = "SELECT * FROM unfollowusers WHERE accountid=@accountID AND Posted=0 AND ishide=0 AND id<=@startid " + qFollower + " LIMIT " + starting_point + "," + end_value;
             }
+            else if (startCount == 1)
+            {
+                cmdText = "SELECT * FROM unfollowusers WHERE accountid=@accountID AND Posted=0 AND ishide=0 AND CollectedOn<=@startid " + qFollower + " LIMIT " + starting_point + "," + end_value;
+            }
             var luser = new List<UserInfo>();
             using (var conn = DBManager.GetConnection())
+            using (var cmd = new SQLiteCommand(cmdText, conn))
             {
-                var cmd = new SQLiteCommand(cmdText, conn);
                 cmd.Parameters.AddWithValue("accountID", accountID);
-                // In posting mode @startid is bound as the text form of the date, not as a
-                // DateTime value as in the board reader.
+                // In posting mode @startid is bound as a DateTime value, as in the board reader,
+                // so it compares with CollectedOn in the form the provider stores it.
                 if (ISpostingpin)
-                    cmd.Parameters.AddWithValue("@startid", maximumdate.ToString());
+                    cmd.Parameters.AddWithValue("@startid", Convert.ToDateTime(maximumdate));
                 else
                     cmd.Parameters.AddWithValue("@startid", maximumid);
                 using (var reader = cmd.ExecuteReader())
@@ -724,17 +735,17 @@ namespace PinFlux
                 imgUrl = user.imagesmallurl;
 
             string cmdText;
-            // Existence is checked per user and account, but the UPDATE below matches on userid
-            // only. Setting autoFollow always routes to the update.
+            // Existence is checked per user and account, and the UPDATE below matches on both as
+            // well. Setting autoFollow always routes to the update.
             if (!IsUnFollowUserExisting(user.UserID, user.AccountID) && !autoFollow)
             {
                 cmdText = "INSERT INTO unfollowusers(firstname,lastname,username,url,userid,boardid,accountid,imagesmallurl,Posted,postedOn,isError,ErrorName,IsHide,CollectedOn,bio,accounttype,createdate,pinscount,followingcount,followerscount,boardscount,likescount) VALUES(@firstName,@lastName,@userName,@url,@userID,@boardID,@accountID,@imageSmallUrl,@Posted,@postedOn,@isError,@ErrorName,@IsHide,@CollectedOn,@Bio,@AccountType,@CreateDate,@PinsCount,@FollowingCount,@FollowersCount,@BoardsCount,@LikesCount);";
             }
             else
             {
-                // Rewrites all profile fields and counts, and sets CollectedOn to now, on every
-                // row with this userid.
-                cmdText = "Update unfollowusers SET firstname=@firstName,lastname=@lastName,username=@userName,url=@url,userid=@userID,boardid=@boardID,accountid=@accountID,imagesmallurl=@imageSmallUrl,Posted=@Posted,postedOn=@postedOn,isError=@isError,ErrorName=@ErrorName,IsHide=@IsHide,CollectedOn=@CollectedOn,bio=@Bio,accounttype=@AccountType,createdate=@CreateDate,pinscount=@PinsCount,followingcount=@FollowingCount,followerscount=@FollowersCount,boardscount=@BoardsCount,likescount=@LikesCount WHERE userid=@userID";
+                // Rewrites all profile fields and counts, and sets CollectedOn to now, on the row
+                // with this userid and accountid.
+                cmdText = "Update unfollowusers SET firstname=@firstName,lastname=@lastName,username=@userName,url=@url,userid=@userID,boardid=@boardID,accountid=@accountID,imagesmallurl=@imageSmallUrl,Posted=@Posted,postedOn=@postedOn,isError=@isError,ErrorName=@ErrorName,IsHide=@IsHide,CollectedOn=@CollectedOn,bio=@Bio,accounttype=@AccountType,createdate=@CreateDate,pinscount=@PinsCount,followingcount=@FollowingCount,followerscount=@FollowersCount,boardscount=@BoardsCount,likescount=@LikesCount WHERE userid=@userID AND accountid=@accountID";
             }
 
             try
@@ -785,9 +796,9 @@ namespace PinFlux
         /// <returns></returns>
         public static bool IsUnFollowUserExisting(string userId, int accountid)
         {
-            // COUNT(boardid) counts only rows whose boardid is not NULL, so a stored user with no
-            // boardid is reported as not existing. Exceptions are also reported as false.
-            var cmdText = "SELECT COUNT(boardid) FROM unfollowusers WHERE userid=@userId AND accountid=@accountid";
+            // COUNT(id) counts every matching row, also one whose boardid is NULL. Exceptions are
+            // reported as false.
+            var cmdText = "SELECT COUNT(id) FROM unfollowusers WHERE userid=@userId AND accountid=@accountid";
             try
             {
                 if (Convert.ToInt32(DBManager.ExecuteScalar(cmdText, new Dictionary<string, object>
@@ -819,14 +830,14 @@ namespace PinFlux
         }
 
         /// <summary>
-        /// Get the first value of the account's 'unfollowusers' as a date
+        /// Get the latest CollectedOn of the account's 'unfollowusers'
         /// </summary>
         /// <param name="accountID"></param>
         /// <returns></returns>
         public static DateTime GetUnFollowUserMaxDate(int accountID)
         {
             // Same scalar read as GetUnFollowBoardMaxDate, run on unfollowusers.
-            var scal = DBManager.ExecuteScalar("SELECT * FROM unfollowusers WHERE accountid=@accountID", new Dictionary<string, object>
+            var scal = DBManager.ExecuteScalar("SELECT MAX(CollectedOn) FROM unfollowusers WHERE accountid=@accountID", new Dictionary<string, object>
              {
                 {"accountID", accountID}
             });

@@ -387,7 +387,7 @@ namespace PinFlux
             if (reader["CollectedOn"] != null && reader["CollectedOn"] != DBNull.Value)
                 UserInfo.CollectedOn = Convert.ToDateTime(reader["CollectedOn"]);
             if (reader["isUnfollowed"] != null && reader["isUnfollowed"] != DBNull.Value)
-                UserInfo.FollowersCount = Convert.ToInt32(reader["isUnfollowed"]);
+                UserInfo.IsUnFollowed = Convert.ToBoolean(reader["isUnfollowed"]);
             
             // The returned object is new for each row, so callers can collect the results in a
             // list without the entries sharing state.

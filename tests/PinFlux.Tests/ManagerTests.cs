@@ -221,12 +221,16 @@ namespace PinFlux.Tests
             Assert.Equal(1, Manager.SaveUnFollowBoards(unfollow, false));
             Assert.True(Manager.IsUnFollowBoardExisting("x1", acc));
             Assert.Equal(new[] { "x1" }, Manager.GetUnFollowBoard(acc, 1, 30, "", "", false).Select(b => b.BoardId));
+            Assert.Equal(new[] { "x1" }, Manager.GetUnFollowBoard(acc, 1, 30, "", "", true).Select(b => b.BoardId));
             Assert.Equal(1, Manager.GetUnpostedBoardUnFollowCount(acc));
             Assert.True(Manager.UnfollowBoradIsLessOrNot(acc, "x1", 11, 4));
             Assert.False(Manager.UnfollowBoradIsLessOrNot(acc, "x1", 10, 4));
+            int other = Account("u2");
+            Manager.SaveUnFollowBoards(new Board { BoardId = "x1", AccountID = other, PinsCount = 7 }, false);
             unfollow.PinsCount = 2;
             Assert.Equal(1, Manager.SaveUnFollowBoards(unfollow, true));
             Assert.Equal(2, Manager.GetUnFollowBoardFromID(acc, "x1").PinsCount);
+            Assert.Equal(7, Manager.GetUnFollowBoardFromID(other, "x1").PinsCount);
         }
 
         [Fact]
@@ -238,6 +242,9 @@ namespace PinFlux.Tests
             Assert.Equal(1, Manager.SaveFollowUserSetting(Follow("f1", false), false));
             Manager.SaveFollowUserSetting(Follow("f2", true), false);
             Assert.True(Manager.IsUserExisting(0, acc, "f2"));
+            int other = Account("u2");
+            Assert.Equal(1, Manager.SaveFollowUserSetting(new UserInfo { UserID = "f1", AccountID = other }, false));
+            Assert.True(Manager.IsUserExisting(0, acc, "f1") && Manager.IsUserExisting(0, other, "f1"));
             Assert.Equal((1, 1), (Manager.GetUnpostedUserFollowCount(acc), Manager.GetFollowUserCountInQueued(acc)));
             Assert.Equal(new[] { "f1" }, Manager.GetFollowUser(acc, 1, 30, false).Select(u => u.UserID));
             Assert.Equal(new[] { "f2" }, Manager.GetFollowUser(acc, 1, 30, true).Select(u => u.UserID));
@@ -245,6 +252,7 @@ namespace PinFlux.Tests
             stored.PinsCount = 4;
             Assert.Equal(1, Manager.SaveFollowUserSetting(stored, true));
             Assert.Equal((4, board.ID), (Manager.GetFollowUserFromUserID(acc, "f1").PinsCount, stored.BoardID));
+            Assert.Equal((0, other), (Manager.GetFollowUserFromUserID(other, "f1").PinsCount, Manager.GetFollowUserFromUserID(other, "f1").AccountID));
             Manager.SaveForAutoPost(board.ID, acc, 5, 9, true, false, "", "", "", 0, TaskType.UserFollow);
             Assert.Equal("f2", Manager.GetFollowUser(board.ID, true, TaskType.UserFollow).UserID);
 
@@ -252,11 +260,16 @@ namespace PinFlux.Tests
             Assert.True(Manager.IsUnFollowUserExisting("x1", acc));
             Assert.Equal(1, Manager.GetUnpostedUserUnFollowCount(acc));
             Assert.Equal(new[] { "x1" }, Manager.GetUnFollowUser(acc, 1, 30, "", "", false).Select(u => u.UserID));
+            Assert.Equal(new[] { "x1" }, Manager.GetUnFollowUser(acc, 1, 30, "", "", true).Select(u => u.UserID));
             UserInfo unfollow = Manager.GetUnFollowUserFromID(acc, "x1");
             Assert.Equal(("l", 3), (unfollow.imagesmallurl, unfollow.PinsCount));
+            Manager.SaveUnFollowUsers(new UserInfo { UserID = "x1", AccountID = other }, false);
             unfollow.Posted = true;
             Assert.Equal(1, Manager.SaveUnFollowUsers(unfollow, true));
             Assert.Empty(Manager.GetUnFollowUser(acc, 1, 30, "", "", false));
+            Assert.Equal(new[] { "x1" }, Manager.GetUnFollowUser(other, 1, 30, "", "", false).Select(u => u.UserID));
+            DBManager.ExecuteNonQuery("INSERT INTO unfollowusers (userid, accountid) VALUES ('n1', @acc)", new Dictionary<string, object> { { "acc", acc } });
+            Assert.True(Manager.IsUnFollowUserExisting("n1", acc));
         }
 
         [Fact]
