@@ -144,11 +144,11 @@ namespace PinFlux
             int startCount = 0;
             int maximumid = 0;
             DateTime maximumdate = new DateTime();
-            // The offset is based on PAGE_SIZE and not on the pagesize argument. For example, if
-            // PAGE_SIZE were 20, page 3 gives an offset of 40 and "LIMIT 40,20", which skips 40
-            // rows and returns the next 20. A page below 1 would give a negative offset.
-            int starting_point = ((page) - 1) * PAGE_SIZE;
-            int end_value = PAGE_SIZE;
+            // The offset is based on the pagesize argument. For example, with a pagesize of 20,
+            // page 3 gives an offset of 40 and "LIMIT 40,20", which skips 40 rows and returns the
+            // next 20. A page below 1 would give a negative offset.
+            int starting_point = ((page) - 1) * pagesize;
+            int end_value = pagesize;
             // In posting mode the date bound comes from GetUnFollowBoardMaxDate, and the id comes
             // from GetUnFollowBoardMaxID with ISpostingpin true, which reads followboards rather
             // than unfollowboards. The unfollow tables have no queue columns, so posting mode
@@ -167,7 +167,7 @@ namespace PinFlux
             string cmdText = "";
             // When sortBy is set, the query takes the caller's column and direction and ignores
             // the id bound. For example, "name" and "desc" on page 1 become ORDER BY "name" DESC
-            // LIMIT 0,PAGE_SIZE.
+            // LIMIT 0,pagesize.
             if (sortBy)
             {
                 cmdText = "SELECT * FROM unfollowboards WHERE accountID=@accountID AND Posted=0 AND ishide=0 ORDER BY " + QuoteOrderColumn(accordingToPaging) + " " + NormalizeOrderDirection(orderBy) + " LIMIT " + starting_point + "," + end_value;
@@ -644,16 +644,15 @@ namespace PinFlux
         public static List<UserInfo> GetUnFollowUser(int accountID, int page, int pagesize, string accordingToPaging, string order, bool ISpostingpin, bool sortBy = false)
         {
             // Mirrors GetUnFollowBoard on the unfollowusers table: same offset arithmetic based on
-            // PAGE_SIZE, same choice between the sort path and the id-bound path, and same
+            // pagesize, same choice between the sort path and the id-bound path, and same
             // posting-mode switch to CollectedOn ordering and a CollectedOn bound.
             var qFollower = "ORDER BY id DESC";
             int startCount = 0;
             int maximumid = 0;
             DateTime maximumdate = new DateTime();
-            // For example, if PAGE_SIZE were 25, page 2 yields "LIMIT 25,25". The pagesize
-            // argument does not take part.
-            int starting_point = ((page) - 1) * PAGE_SIZE;
-            int end_value = PAGE_SIZE;
+            // For example, with a pagesize of 25, page 2 yields "LIMIT 25,25".
+            int starting_point = ((page) - 1) * pagesize;
+            int end_value = pagesize;
             if (ISpostingpin)
             {
                 startCount = 1;
