@@ -707,10 +707,7 @@ namespace PinFlux
                 idParams.Add("@" + name);
                 parameters.Add(name, value);
             }
-            int result = DBManager.ExecuteNonQuery("Delete from board WHERE boardid IN (" + string.Join(",", idParams) + ") AND accountid=@accid", parameters);
-            if (result > 0)
-                return result;
-            return 0;
+            return DBManager.ExecuteNonQuery("Delete from board WHERE boardid IN (" + string.Join(",", idParams) + ") AND accountid=@accid", parameters);
         }
         /// <summary>
         /// Deletes one board by its local primary key, but only when it belongs to accid and
