@@ -98,7 +98,7 @@ namespace PinFlux
                 // matching row returns 1.
                 if (result > 0)
                 {
-                    return Convert.ToInt32(result);
+                    return result;
                 }
             }
             catch (Exception)
@@ -715,12 +715,12 @@ namespace PinFlux
         /// </summary>
         public static int DeleteBoard(int bid, int accid)
         {
-            int result = Convert.ToInt32(DBManager.ExecuteNonQuery("Delete from board WHERE id=@bid AND accountid=@accid AND selectedboard=1", new Dictionary<string, object>
+            int result = DBManager.ExecuteNonQuery("Delete from board WHERE id=@bid AND accountid=@accid AND selectedboard=1", new Dictionary<string, object>
             {
                 {"bid",bid }, {"accid",accid }
-            }));
+            });
             if (result > 0)
-                return Convert.ToInt32(result);
+                return result;
             return 0;
         }
         /// <summary>
@@ -756,7 +756,7 @@ namespace PinFlux
                      });
                     if (result > 0)
                     {
-                        return Convert.ToInt32(result);
+                        return result;
                     }
                 }
                 catch (Exception)
@@ -787,7 +787,7 @@ namespace PinFlux
                     });
                     if (resultd > 0)
                     {
-                        return Convert.ToInt32(resultd);
+                        return resultd;
                     }
                 }
                 catch (Exception)
