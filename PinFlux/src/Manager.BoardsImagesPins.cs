@@ -474,7 +474,7 @@ namespace PinFlux
             });
                     if (result > 0)
                     {
-                        return Convert.ToInt32(result);
+                        return result;
                     }
             }
             catch (Exception)
@@ -954,7 +954,7 @@ namespace PinFlux
             });
             if (result > 0)
             {
-                return Convert.ToInt32(result);
+                return result;
             }
             }
             catch(Exception)
