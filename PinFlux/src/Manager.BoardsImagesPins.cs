@@ -637,7 +637,7 @@ namespace PinFlux
         /// <param name="order">order</param>
         /// <returns>Pin list</returns>
         public static List<SearchPinsInfo> GetImages(int boardid, int currentAccountID, int page,
-            int pagesize, string accordingToPaging, string order, bool ISpostingpin, TaskType Images, bool sortBy = false)
+            int pagesize, string accordingToPaging, string order, bool ISpostingpin, TaskType manageType, bool sortBy = false)
         {
             // Builds one page of images for a board and account, in either posting mode (queued or
             // autoqueued) or unposted mode. Before the SQL is built, it computes the maximum id,
@@ -672,12 +672,12 @@ namespace PinFlux
             {
                 spostingpin = 1;
                 orderByColumn = "ORDER BY QueuedOn DESC";
-                maxDate = GetImageMaxDate(boardid,Images);
-                maxImageID = GetImageMaxID(boardid, ISpostingpin, Images);
+                maxDate = GetImageMaxDate(boardid,manageType);
+                maxImageID = GetImageMaxID(boardid, ISpostingpin, manageType);
             }
             else
             {
-                maxImageID = GetImageMaxID(boardid, ISpostingpin, Images);
+                maxImageID = GetImageMaxID(boardid, ISpostingpin, manageType);
             }
 
 
@@ -724,7 +724,7 @@ namespace PinFlux
                 SQLiteCommand cmd = new SQLiteCommand(query, conn);
                 cmd.Parameters.AddWithValue("currentAccountID", currentAccountID);
                 cmd.Parameters.AddWithValue("boardid", boardid);
-                cmd.Parameters.AddWithValue("type", Images);
+                cmd.Parameters.AddWithValue("type", manageType);
                 // @startid is bound as a date in posting mode and as an integer id otherwise, to
                 // match the QueuedOn or id comparison in the chosen query.
                 if (ISpostingpin)
