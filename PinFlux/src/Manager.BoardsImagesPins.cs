@@ -720,7 +720,6 @@ namespace PinFlux
             List<SearchPinsInfo> imageList = new List<SearchPinsInfo>();
             using (SQLiteConnection conn = DBManager.GetConnection())
             {
-                SearchPinsInfo img = null;
                 SQLiteCommand cmd = new SQLiteCommand(query, conn);
                 cmd.Parameters.AddWithValue("currentAccountID", currentAccountID);
                 cmd.Parameters.AddWithValue("boardid", boardid);
@@ -741,9 +740,7 @@ namespace PinFlux
                     {
                         while (reader.Read())
                         {
-                            img = GetImage(reader);
-                            imageList.Add(img);
-                            img = null;
+                            imageList.Add(GetImage(reader));
                         }
 
                     }
