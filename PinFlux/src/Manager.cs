@@ -36,13 +36,13 @@ namespace PinFlux
         private static bool IsAccountExisting(string userID)
         {
             //Would be better to use a global constant SQL queries, but whatever
-            string _strQuery = "SELECT COUNT(userid) FROM account WHERE userid=@userId";
+            string query = "SELECT COUNT(userid) FROM account WHERE userid=@userId";
 
             try
             {
                 // Any count above zero means the account exists, so two rows with the same userid
                 // also count as existing.
-                return Convert.ToInt32(DBManager.ExecuteScalar(_strQuery, new Dictionary<string, object>
+                return Convert.ToInt32(DBManager.ExecuteScalar(query, new Dictionary<string, object>
                 {
                     {"userId",userID}
                 })) > 0;
@@ -600,13 +600,13 @@ namespace PinFlux
         public static bool IsBoardExisting(string boardID, int accountid)
         {
             //Would be better to use a global constant SQL queries, but whatever
-            string _strQuery = "SELECT COUNT(boardid) FROM board WHERE boardid=@boardID AND accountid=@accountid";
+            string query = "SELECT COUNT(boardid) FROM board WHERE boardid=@boardID AND accountid=@accountid";
 
             // Matches the board's own boardid within one account. SaveBoard uses this to choose
             // between insert and update, and any exception is reported as false.
             try
             {
-                return Convert.ToInt32(DBManager.ExecuteScalar(_strQuery, new Dictionary<string, object>
+                return Convert.ToInt32(DBManager.ExecuteScalar(query, new Dictionary<string, object>
                 {
                     {"boardID",boardID },{ "accountid",accountid}
                 })) > 0;
@@ -626,8 +626,8 @@ namespace PinFlux
         public static bool IsBoardExists(string boardName,int accountid)
         {
             //Would be better to use a global constant SQL queries, but whatever
-            string _strQuery = "SELECT COUNT(id) FROM board WHERE boardname=@boardName AND accountid = @accountid AND isDeleted=0;";
-            return Convert.ToInt32(DBManager.ExecuteScalar(_strQuery, new Dictionary<string, object>
+            string query = "SELECT COUNT(id) FROM board WHERE boardname=@boardName AND accountid = @accountid AND isDeleted=0;";
+            return Convert.ToInt32(DBManager.ExecuteScalar(query, new Dictionary<string, object>
                 {
                     {"boardName",boardName.ToLower() }, { "accountid", accountid }
                 })) > 0;
@@ -640,8 +640,8 @@ namespace PinFlux
         public static bool IsBoardExist(string boardName)
         {
             //Would be better to use a global constant SQL queries, but whatever
-            string _strQuery = "SELECT COUNT(id) FROM board WHERE boardname=@boardName;";
-            return Convert.ToInt32(DBManager.ExecuteScalar(_strQuery, new Dictionary<string, object>
+            string query = "SELECT COUNT(id) FROM board WHERE boardname=@boardName;";
+            return Convert.ToInt32(DBManager.ExecuteScalar(query, new Dictionary<string, object>
                 {
                     {"boardName",boardName.ToLower() }
                 })) > 0;
@@ -654,11 +654,11 @@ namespace PinFlux
         public static bool IsUserHaveBoard(string boardID)
         {
             //Would be better to use a global constant SQL queries, but whatever
-            string _strQuery = "SELECT COUNT(boardid) FROM board WHERE boardid=@boardID and selectedboard=@selectedboard";
+            string query = "SELECT COUNT(boardid) FROM board WHERE boardid=@boardID and selectedboard=@selectedboard";
 
             try
             {
-                return Convert.ToInt32(DBManager.ExecuteScalar(_strQuery, new Dictionary<string, object>
+                return Convert.ToInt32(DBManager.ExecuteScalar(query, new Dictionary<string, object>
                 {
                     {"boardID",boardID }, {"selectedboard", true }
                 })) > 0;
