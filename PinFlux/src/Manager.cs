@@ -772,7 +772,7 @@ namespace PinFlux
                 query = "Update board SET boardname=@boardName,boardid=@boardID,boardurl=@boardUrl,autoqueue=@autoQueue,automaticallypin=@automaticallyPin,errorname=@errorName,selectedboard=@SelectedBoard,nextSearchOn=@nextSearchOn,isDeleted=@isDeleted WHERE boardid=@boardID AND accountid=@accountID";
                 try
                 {
-                    int resultd = DBManager.ExecuteNonQuery(query, new Dictionary<string, object>
+                    int result = DBManager.ExecuteNonQuery(query, new Dictionary<string, object>
                     {
                          { "boardID",board.BoardId },
                          { "boardName",board.BoardName.ToLower()},
@@ -785,9 +785,9 @@ namespace PinFlux
                          { "nextSearchOn",board.NextSearchOn.ToString()},
                          {"isDeleted",board.isDeleted }
                     });
-                    if (resultd > 0)
+                    if (result > 0)
                     {
-                        return resultd;
+                        return result;
                     }
                 }
                 catch (Exception)
