@@ -371,7 +371,7 @@ namespace PinFlux
                 // above.
                 if (ISpostingpin)
                 {
-                    cmd.Parameters.AddWithValue("startid", Convert.ToDateTime(MaxQueuesOnDate));
+                    cmd.Parameters.AddWithValue("startid", MaxQueuesOnDate);
                 }
                 else
                 {
@@ -457,7 +457,7 @@ namespace PinFlux
                 cmd.Parameters.AddWithValue("cdate", DateTime.MinValue.AddMinutes(1));
                 if (ISpostingpin)
                 {
-                    cmd.Parameters.AddWithValue("startid", Convert.ToDateTime(MaxQueuesOnDate));
+                    cmd.Parameters.AddWithValue("startid", MaxQueuesOnDate);
                 }
                 else
                 {
@@ -720,7 +720,7 @@ namespace PinFlux
                 // the key is unique, so a successful save normally returns 1.
                 if (status > 0)
                 {
-                    return Convert.ToInt32(status);
+                    return status;
                 }
             }
             catch (Exception)
@@ -789,12 +789,10 @@ namespace PinFlux
         {
             GetEnumValue(Convert.ToString(type));
 
-            // The stored value goes through Convert.ToInt32 twice; the second call has no further
-            // effect.
-            return (Convert.ToInt32(Convert.ToInt32(DBManager.ExecuteScalar("Select minimumgap from autopost WHERE boardid=@bid AND accountid=@accid AND type=@type ", new Dictionary<string, object>()
+            return Convert.ToInt32(DBManager.ExecuteScalar("Select minimumgap from autopost WHERE boardid=@bid AND accountid=@accid AND type=@type ", new Dictionary<string, object>()
             {
                 {"bid",bid },{ "accid",accid},{ "type",type}
-            }))));
+            }));
         }
         /// <summary>
         /// Reads maximumgap for this board, account and type. Unlike GetMinimumGap, any exception
@@ -806,14 +804,14 @@ namespace PinFlux
             {
                 GetEnumValue(Convert.ToString(type));
 
-                return (Convert.ToInt32(Convert.ToInt32(DBManager.ExecuteScalar("Select maximumgap from autopost WHERE boardid=@bid AND accountid=@accid AND type=@type", new Dictionary<string, object>()
+                return Convert.ToInt32(DBManager.ExecuteScalar("Select maximumgap from autopost WHERE boardid=@bid AND accountid=@accid AND type=@type", new Dictionary<string, object>()
             {
                 {"bid",bid },{ "accid",accid},{ "type",type}
-            }))));
+            }));
             }
             catch (Exception)
             {
-                return Convert.ToInt32(70);
+                return 70;
             }
         }
     }
