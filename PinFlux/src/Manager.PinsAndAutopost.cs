@@ -625,7 +625,6 @@ namespace PinFlux
             // Reads the certaintime setting of the autopost row for this board, account and type,
             // converted with Convert.ToInt32.
             string query = "SELECT certaintime from autopost WHERE boardid=@boardID AND accountid=@accountID AND type=@type;";
-            Pinterest.UserInfo userinfo = new Pinterest.UserInfo();
             return Convert.ToInt32(DBManager.ExecuteScalar(query, new Dictionary<string, object>()
             {
                 {"boardID",boardID },{ "accountID",accountID},{ "type",manageType}
