@@ -297,7 +297,7 @@ namespace PinFlux
         /// <summary>
         /// Get List Of pins
         /// </summary>
-        public static List<Pinterest.SearchPinsInfo> GetPins(int boardid, int currentAccountID, int page, int pagesize, string accordingToPaging, string order, bool ISpostingpin,Manager.TaskType Pins,bool sortBy = false)
+        public static List<Pinterest.SearchPinsInfo> GetPins(int boardid, int currentAccountID, int page, int pagesize, string accordingToPaging, string order, bool ISpostingpin,Manager.TaskType manageType,bool sortBy = false)
         {
             // Returns one page of pins for a board and account. With ISpostingpin it returns the
             // posting queue (queued or auto-queued, newest QueuedOn first); otherwise it returns
@@ -318,12 +318,12 @@ namespace PinFlux
                 order2 = "ORDER BY QueuedOn DESC";
                 // In posting mode the @startid parameter is bound to this date, and the integer
                 // startid takes no part in the query.
-                MaxQueuesOnDate = GetPinMaxDate(boardid,Pins);
-                startid = GetPinMaxID(boardid, ISpostingpin,Pins);
+                MaxQueuesOnDate = GetPinMaxDate(boardid,manageType);
+                startid = GetPinMaxID(boardid, ISpostingpin,manageType);
             }
             else
             {
-                startid = GetPinMaxID(boardid, ISpostingpin,Pins);
+                startid = GetPinMaxID(boardid, ISpostingpin,manageType);
             }
             if (isQueued == 1)
             {
@@ -365,7 +365,7 @@ namespace PinFlux
                 // The TaskType enum is bound directly as the parameter value, so the stored type
                 // must match whatever form the provider writes for an enum value. The counting and
                 // lookup methods in this file bind it the same way.
-                cmd.Parameters.AddWithValue("type", Pins);
+                cmd.Parameters.AddWithValue("type", manageType);
                 // The @startid parameter holds a date in posting mode (compared with QueuedOn) and
                 // an integer id otherwise (compared with id), matching whichever query was built
                 // above.
@@ -396,7 +396,7 @@ namespace PinFlux
         /// <summary>
         /// Get List Of scheduled pins
         /// </summary>
-        public static List<Pinterest.SearchPinsInfo> GetScheduledPins(int boardid, int currentAccountID, int page, int pagesize, string accordingToPaging, string order, bool ISpostingpin, Manager.TaskType Pins, bool sortBy = false)
+        public static List<Pinterest.SearchPinsInfo> GetScheduledPins(int boardid, int currentAccountID, int page, int pagesize, string accordingToPaging, string order, bool ISpostingpin, Manager.TaskType manageType, bool sortBy = false)
         {
             // Same paging and sorting as GetPins, but the default posting view lists only pins
             // scheduled for a real date. The collected-list branches are identical to those in
@@ -412,12 +412,12 @@ namespace PinFlux
             {
                 isQueued = 1;
                 order2 = "ORDER BY QueuedOn DESC";
-                MaxQueuesOnDate = GetPinMaxDate(boardid, Pins);
-                startid = GetPinMaxID(boardid, ISpostingpin, Pins);
+                MaxQueuesOnDate = GetPinMaxDate(boardid, manageType);
+                startid = GetPinMaxID(boardid, ISpostingpin, manageType);
             }
             else
             {
-                startid = GetPinMaxID(boardid, ISpostingpin, Pins);
+                startid = GetPinMaxID(boardid, ISpostingpin, manageType);
             }
             if (isQueued == 1)
             {
@@ -451,7 +451,7 @@ namespace PinFlux
                 SQLiteCommand cmd = new SQLiteCommand(query, conn);
                 cmd.Parameters.AddWithValue("currentAccountID", currentAccountID);
                 cmd.Parameters.AddWithValue("boardid", boardid);
-                cmd.Parameters.AddWithValue("type", Pins);
+                cmd.Parameters.AddWithValue("type", manageType);
                 // @cdate is bound on every branch, but only the default posting query refers to
                 // it.
                 cmd.Parameters.AddWithValue("cdate", DateTime.MinValue.AddMinutes(1));
