@@ -415,20 +415,20 @@ namespace PinFlux
         /// </summary>
         public static List<Pinterest.Board> GetFollowBoard(int accountID, int page, int pagesize, bool ISpostingpin, bool ShowAll = false)
         {
-            string str = "ORDER BY id DESC";
-            int num = 0;
+            string orderBy = "ORDER BY id DESC";
+            int isQueued = 0;
             int fromId = 0;
             DateTime maxDate = default(DateTime);
-            // SQLite LIMIT offset,count skips num2 rows and takes num3. With a page size of 20,
+            // SQLite LIMIT offset,count skips offset rows and takes count. With a page size of 20,
             // page 1 gives LIMIT 0,20 and page 3 gives LIMIT 40,20.
-            int num2 = (page - 1) * pagesize;
-            int num3 = pagesize;
-            // num records which list is wanted and is also spliced into the SQL as the IsQueued
+            int offset = (page - 1) * pagesize;
+            int count = pagesize;
+            // isQueued records which list is wanted and is also spliced into the SQL as the IsQueued
             // value: 1 for the queue, 0 for the pool.
             if (ISpostingpin)
             {
-                num = 1;
-                str = "ORDER BY QueuedOn DESC";
+                isQueued = 1;
+                orderBy = "ORDER BY QueuedOn DESC";
                 // When the account has no queued rows, GetFollowBoardMaxDate returns the current
                 // time, so the bound admits every QueuedOn up to now.
                 maxDate = Manager.GetFollowBoardMaxDate(accountID);
@@ -439,22 +439,22 @@ namespace PinFlux
                 fromId = Manager.GetFollowBoardMaxID(accountID, ISpostingpin);
             }
             string cmdText = "";
-            if (num == 1)
+            if (isQueued == 1)
             {
                 if (ISpostingpin)
                 {
                     // Only integers are concatenated into this text; the account and the bound
                     // stay bound parameters. The parentheses around IsQueued OR autoqueue make
                     // IsError, accountid and the QueuedOn bound apply to both kinds of queued row.
-                    cmdText = "SELECT * FROM followboards WHERE IsError=0 AND accountid=@accountID AND (IsQueued=" + num.ToString() + " OR autoqueue=1) AND QueuedOn<=@startid " + str + " LIMIT " + num2.ToString() + "," + num3.ToString();
+                    cmdText = "SELECT * FROM followboards WHERE IsError=0 AND accountid=@accountID AND (IsQueued=" + isQueued.ToString() + " OR autoqueue=1) AND QueuedOn<=@startid " + orderBy + " LIMIT " + offset.ToString() + "," + count.ToString();
                 }
             }
-            else if (num == 0)
+            else if (isQueued == 0)
             {
                 // In the pool the bound is an id. When GetFollowBoardMaxID found nothing it
                 // returns 0, so id<=0 admits no row with a positive id and the page comes back
                 // empty.
-                cmdText = "SELECT * FROM followboards WHERE IsError=0 AND accountid=@accountID AND Posted=0 AND IsQueued=" + num.ToString() + " AND autoqueue=0 AND ishide=0 AND id<=@startid " + str + " LIMIT " + num2.ToString() + "," + num3.ToString();
+                cmdText = "SELECT * FROM followboards WHERE IsError=0 AND accountid=@accountID AND Posted=0 AND IsQueued=" + isQueued.ToString() + " AND autoqueue=0 AND ishide=0 AND id<=@startid " + orderBy + " LIMIT " + offset.ToString() + "," + count.ToString();
             }
             List<Pinterest.Board> list = new List<Pinterest.Board>();
             using (SQLiteConnection connection = DBManager.GetConnection())
