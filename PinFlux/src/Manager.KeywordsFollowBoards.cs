@@ -465,7 +465,7 @@ namespace PinFlux
                 // column each query compares it with.
                 if (ISpostingpin)
                 {
-                    sQLiteCommand.Parameters.AddWithValue("@startid", Convert.ToDateTime(maxDate));
+                    sQLiteCommand.Parameters.AddWithValue("@startid", maxDate);
                 }
                 else
                 {
