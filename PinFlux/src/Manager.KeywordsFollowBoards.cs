@@ -668,8 +668,7 @@ namespace PinFlux
             DateTime now = DateTime.Now;
             // The minutes are negated so AddMinutes moves the cutoff back in time. A certaintime
             // of 0 makes the cutoff now, and a negative value moves it into the future.
-            double value = -certaintime;
-            DateTime dateTime = now.AddMinutes(value);
+            DateTime cutoff = now.AddMinutes(-certaintime);
             string cmdText = "";
             cmdText = "SELECT * FROM followboards INNER JOIN autopost ON followboards.tableboardid=autopost.boardid  WHERE followboards.postedOn<=@currentTime AND followboards.tableboardid=@boardID AND autopost.accountid=@accountID AND followboards.posted = 1 AND followboards.IsError = 0 AND followboards.IsHide = 1 AND followboards.isAutoPosted = 0 AND autopost.type=@taskType ORDER BY followboards.postedOn LIMIT 1";
             using (SQLiteConnection connection = DBManager.GetConnection())
@@ -677,7 +676,7 @@ namespace PinFlux
                 SQLiteCommand sQLiteCommand = new SQLiteCommand(cmdText, connection);
                 sQLiteCommand.Parameters.AddWithValue("accountID", accountID);
                 sQLiteCommand.Parameters.AddWithValue("boardID", boardID);
-                sQLiteCommand.Parameters.AddWithValue("currentTime", dateTime);
+                sQLiteCommand.Parameters.AddWithValue("currentTime", cutoff);
                 sQLiteCommand.Parameters.AddWithValue("taskType", tasktype);
                 using (SQLiteDataReader reader = sQLiteCommand.ExecuteReader())
                 {
