@@ -527,8 +527,7 @@ namespace PinFlux
         /// </summary>
         public static Pinterest.Board GetUnFollowBoard(string boardID, Manager.TaskType tasktype, int accountID)
         {
-            string cmdText = "";
-            cmdText = "SELECT * FROM followboards WHERE boardid=@boardID AND IsHide=1 AND Posted=1 AND isAutoPosted=0 AND accountid=@accountID";
+            string cmdText = "SELECT * FROM followboards WHERE boardid=@boardID AND IsHide=1 AND Posted=1 AND isAutoPosted=0 AND accountid=@accountID";
             using (SQLiteConnection connection = DBManager.GetConnection())
             {
                 SQLiteCommand sQLiteCommand = new SQLiteCommand(cmdText, connection);
@@ -669,8 +668,7 @@ namespace PinFlux
             // The minutes are negated so AddMinutes moves the cutoff back in time. A certaintime
             // of 0 makes the cutoff now, and a negative value moves it into the future.
             DateTime cutoff = now.AddMinutes(-certaintime);
-            string cmdText = "";
-            cmdText = "SELECT * FROM followboards INNER JOIN autopost ON followboards.tableboardid=autopost.boardid  WHERE followboards.postedOn<=@currentTime AND followboards.tableboardid=@boardID AND autopost.accountid=@accountID AND followboards.posted = 1 AND followboards.IsError = 0 AND followboards.IsHide = 1 AND followboards.isAutoPosted = 0 AND autopost.type=@taskType ORDER BY followboards.postedOn LIMIT 1";
+            string cmdText = "SELECT * FROM followboards INNER JOIN autopost ON followboards.tableboardid=autopost.boardid  WHERE followboards.postedOn<=@currentTime AND followboards.tableboardid=@boardID AND autopost.accountid=@accountID AND followboards.posted = 1 AND followboards.IsError = 0 AND followboards.IsHide = 1 AND followboards.isAutoPosted = 0 AND autopost.type=@taskType ORDER BY followboards.postedOn LIMIT 1";
             using (SQLiteConnection connection = DBManager.GetConnection())
             {
                 SQLiteCommand sQLiteCommand = new SQLiteCommand(cmdText, connection);
