@@ -767,16 +767,16 @@ namespace PinFlux
         /// </summary>
         public static DateTime GetFollowBoardMaxDate(int accountID)
         {
-            object obj = DBManager.ExecuteScalar("SELECT MAX(QueuedOn) FROM followboards WHERE accountid=@accountID AND (IsQueued =1 OR autoqueue=1)", new Dictionary<string, dynamic>
+            object maxQueuedOn = DBManager.ExecuteScalar("SELECT MAX(QueuedOn) FROM followboards WHERE accountid=@accountID AND (IsQueued =1 OR autoqueue=1)", new Dictionary<string, dynamic>
         {
             {
                 "accountID",
                 accountID
             }
         });
-            if (obj != DBNull.Value)
+            if (maxQueuedOn != DBNull.Value)
             {
-                return Convert.ToDateTime(obj);
+                return Convert.ToDateTime(maxQueuedOn);
             }
             return DateTime.Now;
         }
@@ -808,29 +808,29 @@ namespace PinFlux
         {
             if (!ISpostingpin)
             {
-                object obj = DBManager.ExecuteScalar("SELECT MAX(id) FROM followboards WHERE IsError=0 AND accountid=@accountID AND ishide = 0 AND Posted = 0 AND IsQueued=0 AND autoqueue=0", new Dictionary<string, dynamic>
+                object poolMaxId = DBManager.ExecuteScalar("SELECT MAX(id) FROM followboards WHERE IsError=0 AND accountid=@accountID AND ishide = 0 AND Posted = 0 AND IsQueued=0 AND autoqueue=0", new Dictionary<string, dynamic>
         {
             {
                 "accountID",
                 accountID
             }
         });
-                if (obj != DBNull.Value)
+                if (poolMaxId != DBNull.Value)
                 {
-                    return Convert.ToInt32(obj);
+                    return Convert.ToInt32(poolMaxId);
                 }
                 return 0;
             }
-            object obj2 = DBManager.ExecuteScalar("SELECT MAX(id) FROM followboards WHERE IsError=0 AND accountid=@accountID AND (IsQueued=1 OR autoqueue=1)", new Dictionary<string, dynamic>
+            object queueMaxId = DBManager.ExecuteScalar("SELECT MAX(id) FROM followboards WHERE IsError=0 AND accountid=@accountID AND (IsQueued=1 OR autoqueue=1)", new Dictionary<string, dynamic>
         {
             {
                 "accountID",
                 accountID
             }
         });
-            if (obj2 != DBNull.Value)
+            if (queueMaxId != DBNull.Value)
             {
-                return Convert.ToInt32(obj2);
+                return Convert.ToInt32(queueMaxId);
             }
             return 0;
         }
@@ -902,10 +902,10 @@ namespace PinFlux
         /// </summary>
         public static DateTime GetErrorPostPinMaxDate()
         {
-            object obj = DBManager.ExecuteScalar("SELECT MAX(p),err FROM(SELECT postedOn as p,IsError as err from pins UNION  all SELECT postedOn as p,isError as err from followusers UNION all SELECT  postedOn as p,IsError as err from followboards WHERE err=1)", new Dictionary<string, dynamic>());
-            if (obj != DBNull.Value)
+            object maxPostedOn = DBManager.ExecuteScalar("SELECT MAX(p),err FROM(SELECT postedOn as p,IsError as err from pins UNION  all SELECT postedOn as p,isError as err from followusers UNION all SELECT  postedOn as p,IsError as err from followboards WHERE err=1)", new Dictionary<string, dynamic>());
+            if (maxPostedOn != DBNull.Value)
             {
-                return Convert.ToDateTime(obj);
+                return Convert.ToDateTime(maxPostedOn);
             }
             return DateTime.Now;
         }
