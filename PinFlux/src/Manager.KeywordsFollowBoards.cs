@@ -725,14 +725,14 @@ namespace PinFlux
             string sql = "SELECT COUNT(boardid) FROM followboards WHERE boardid=@boardID ";
             try
             {
-                int num = Convert.ToInt32(DBManager.ExecuteScalar(sql, new Dictionary<string, dynamic>
+                int count = Convert.ToInt32(DBManager.ExecuteScalar(sql, new Dictionary<string, dynamic>
         {
             {
                 "boardID",
                 boardID
             }
         }));
-                if (num != 0)
+                if (count != 0)
                 {
                     return true;
                 }
