@@ -415,20 +415,20 @@ namespace PinFlux
         /// </summary>
         public static List<Pinterest.Board> GetFollowBoard(int accountID, int page, int pagesize, bool ISpostingpin, bool ShowAll = false)
         {
-            string str = "ORDER BY id DESC";
-            int num = 0;
+            string orderBy = "ORDER BY id DESC";
+            int isQueued = 0;
             int fromId = 0;
             DateTime maxDate = default(DateTime);
-            // SQLite LIMIT offset,count skips num2 rows and takes num3. With a page size of 20,
+            // SQLite LIMIT offset,count skips offset rows and takes count. With a page size of 20,
             // page 1 gives LIMIT 0,20 and page 3 gives LIMIT 40,20.
-            int num2 = (page - 1) * pagesize;
-            int num3 = pagesize;
-            // num records which list is wanted and is also spliced into the SQL as the IsQueued
+            int offset = (page - 1) * pagesize;
+            int count = pagesize;
+            // isQueued records which list is wanted and is also spliced into the SQL as the IsQueued
             // value: 1 for the queue, 0 for the pool.
             if (ISpostingpin)
             {
-                num = 1;
-                str = "ORDER BY QueuedOn DESC";
+                isQueued = 1;
+                orderBy = "ORDER BY QueuedOn DESC";
                 // When the account has no queued rows, GetFollowBoardMaxDate returns the current
                 // time, so the bound admits every QueuedOn up to now.
                 maxDate = Manager.GetFollowBoardMaxDate(accountID);
@@ -439,22 +439,22 @@ namespace PinFlux
                 fromId = Manager.GetFollowBoardMaxID(accountID, ISpostingpin);
             }
             string cmdText = "";
-            if (num == 1)
+            if (isQueued == 1)
             {
                 if (ISpostingpin)
                 {
                     // Only integers are concatenated into this text; the account and the bound
                     // stay bound parameters. The parentheses around IsQueued OR autoqueue make
                     // IsError, accountid and the QueuedOn bound apply to both kinds of queued row.
-                    cmdText = "SELECT * FROM followboards WHERE IsError=0 AND accountid=@accountID AND (IsQueued=" + num.ToString() + " OR autoqueue=1) AND QueuedOn<=@startid " + str + " LIMIT " + num2.ToString() + "," + num3.ToString();
+                    cmdText = "SELECT * FROM followboards WHERE IsError=0 AND accountid=@accountID AND (IsQueued=" + isQueued.ToString() + " OR autoqueue=1) AND QueuedOn<=@startid " + orderBy + " LIMIT " + offset.ToString() + "," + count.ToString();
                 }
             }
-            else if (num == 0)
+            else if (isQueued == 0)
             {
                 // In the pool the bound is an id. When GetFollowBoardMaxID found nothing it
                 // returns 0, so id<=0 admits no row with a positive id and the page comes back
                 // empty.
-                cmdText = "SELECT * FROM followboards WHERE IsError=0 AND accountid=@accountID AND Posted=0 AND IsQueued=" + num.ToString() + " AND autoqueue=0 AND ishide=0 AND id<=@startid " + str + " LIMIT " + num2.ToString() + "," + num3.ToString();
+                cmdText = "SELECT * FROM followboards WHERE IsError=0 AND accountid=@accountID AND Posted=0 AND IsQueued=" + isQueued.ToString() + " AND autoqueue=0 AND ishide=0 AND id<=@startid " + orderBy + " LIMIT " + offset.ToString() + "," + count.ToString();
             }
             List<Pinterest.Board> list = new List<Pinterest.Board>();
             using (SQLiteConnection connection = DBManager.GetConnection())
@@ -465,7 +465,7 @@ namespace PinFlux
                 // column each query compares it with.
                 if (ISpostingpin)
                 {
-                    sQLiteCommand.Parameters.AddWithValue("@startid", Convert.ToDateTime(maxDate));
+                    sQLiteCommand.Parameters.AddWithValue("@startid", maxDate);
                 }
                 else
                 {
@@ -527,8 +527,7 @@ namespace PinFlux
         /// </summary>
         public static Pinterest.Board GetUnFollowBoard(string boardID, Manager.TaskType tasktype, int accountID)
         {
-            string cmdText = "";
-            cmdText = "SELECT * FROM followboards WHERE boardid=@boardID AND IsHide=1 AND Posted=1 AND isAutoPosted=0 AND accountid=@accountID";
+            string cmdText = "SELECT * FROM followboards WHERE boardid=@boardID AND IsHide=1 AND Posted=1 AND isAutoPosted=0 AND accountid=@accountID";
             using (SQLiteConnection connection = DBManager.GetConnection())
             {
                 SQLiteCommand sQLiteCommand = new SQLiteCommand(cmdText, connection);
@@ -668,16 +667,14 @@ namespace PinFlux
             DateTime now = DateTime.Now;
             // The minutes are negated so AddMinutes moves the cutoff back in time. A certaintime
             // of 0 makes the cutoff now, and a negative value moves it into the future.
-            double value = -certaintime;
-            DateTime dateTime = now.AddMinutes(value);
-            string cmdText = "";
-            cmdText = "SELECT * FROM followboards INNER JOIN autopost ON followboards.tableboardid=autopost.boardid  WHERE followboards.postedOn<=@currentTime AND followboards.tableboardid=@boardID AND autopost.accountid=@accountID AND followboards.posted = 1 AND followboards.IsError = 0 AND followboards.IsHide = 1 AND followboards.isAutoPosted = 0 AND autopost.type=@taskType ORDER BY followboards.postedOn LIMIT 1";
+            DateTime cutoff = now.AddMinutes(-certaintime);
+            string cmdText = "SELECT * FROM followboards INNER JOIN autopost ON followboards.tableboardid=autopost.boardid  WHERE followboards.postedOn<=@currentTime AND followboards.tableboardid=@boardID AND autopost.accountid=@accountID AND followboards.posted = 1 AND followboards.IsError = 0 AND followboards.IsHide = 1 AND followboards.isAutoPosted = 0 AND autopost.type=@taskType ORDER BY followboards.postedOn LIMIT 1";
             using (SQLiteConnection connection = DBManager.GetConnection())
             {
                 SQLiteCommand sQLiteCommand = new SQLiteCommand(cmdText, connection);
                 sQLiteCommand.Parameters.AddWithValue("accountID", accountID);
                 sQLiteCommand.Parameters.AddWithValue("boardID", boardID);
-                sQLiteCommand.Parameters.AddWithValue("currentTime", dateTime);
+                sQLiteCommand.Parameters.AddWithValue("currentTime", cutoff);
                 sQLiteCommand.Parameters.AddWithValue("taskType", tasktype);
                 using (SQLiteDataReader reader = sQLiteCommand.ExecuteReader())
                 {
@@ -728,14 +725,14 @@ namespace PinFlux
             string sql = "SELECT COUNT(boardid) FROM followboards WHERE boardid=@boardID ";
             try
             {
-                int num = Convert.ToInt32(DBManager.ExecuteScalar(sql, new Dictionary<string, dynamic>
+                int count = Convert.ToInt32(DBManager.ExecuteScalar(sql, new Dictionary<string, dynamic>
         {
             {
                 "boardID",
                 boardID
             }
         }));
-                if (num != 0)
+                if (count != 0)
                 {
                     return true;
                 }
@@ -770,16 +767,16 @@ namespace PinFlux
         /// </summary>
         public static DateTime GetFollowBoardMaxDate(int accountID)
         {
-            object obj = DBManager.ExecuteScalar("SELECT MAX(QueuedOn) FROM followboards WHERE accountid=@accountID AND (IsQueued =1 OR autoqueue=1)", new Dictionary<string, dynamic>
+            object maxQueuedOn = DBManager.ExecuteScalar("SELECT MAX(QueuedOn) FROM followboards WHERE accountid=@accountID AND (IsQueued =1 OR autoqueue=1)", new Dictionary<string, dynamic>
         {
             {
                 "accountID",
                 accountID
             }
         });
-            if (obj != DBNull.Value)
+            if (maxQueuedOn != DBNull.Value)
             {
-                return Convert.ToDateTime(obj);
+                return Convert.ToDateTime(maxQueuedOn);
             }
             return DateTime.Now;
         }
@@ -811,29 +808,29 @@ namespace PinFlux
         {
             if (!ISpostingpin)
             {
-                object obj = DBManager.ExecuteScalar("SELECT MAX(id) FROM followboards WHERE IsError=0 AND accountid=@accountID AND ishide = 0 AND Posted = 0 AND IsQueued=0 AND autoqueue=0", new Dictionary<string, dynamic>
+                object poolMaxId = DBManager.ExecuteScalar("SELECT MAX(id) FROM followboards WHERE IsError=0 AND accountid=@accountID AND ishide = 0 AND Posted = 0 AND IsQueued=0 AND autoqueue=0", new Dictionary<string, dynamic>
         {
             {
                 "accountID",
                 accountID
             }
         });
-                if (obj != DBNull.Value)
+                if (poolMaxId != DBNull.Value)
                 {
-                    return Convert.ToInt32(obj);
+                    return Convert.ToInt32(poolMaxId);
                 }
                 return 0;
             }
-            object obj2 = DBManager.ExecuteScalar("SELECT MAX(id) FROM followboards WHERE IsError=0 AND accountid=@accountID AND (IsQueued=1 OR autoqueue=1)", new Dictionary<string, dynamic>
+            object queueMaxId = DBManager.ExecuteScalar("SELECT MAX(id) FROM followboards WHERE IsError=0 AND accountid=@accountID AND (IsQueued=1 OR autoqueue=1)", new Dictionary<string, dynamic>
         {
             {
                 "accountID",
                 accountID
             }
         });
-            if (obj2 != DBNull.Value)
+            if (queueMaxId != DBNull.Value)
             {
-                return Convert.ToInt32(obj2);
+                return Convert.ToInt32(queueMaxId);
             }
             return 0;
         }
@@ -905,10 +902,10 @@ namespace PinFlux
         /// </summary>
         public static DateTime GetErrorPostPinMaxDate()
         {
-            object obj = DBManager.ExecuteScalar("SELECT MAX(p),err FROM(SELECT postedOn as p,IsError as err from pins UNION  all SELECT postedOn as p,isError as err from followusers UNION all SELECT  postedOn as p,IsError as err from followboards WHERE err=1)", new Dictionary<string, dynamic>());
-            if (obj != DBNull.Value)
+            object maxPostedOn = DBManager.ExecuteScalar("SELECT MAX(p),err FROM(SELECT postedOn as p,IsError as err from pins UNION  all SELECT postedOn as p,isError as err from followusers UNION all SELECT  postedOn as p,IsError as err from followboards WHERE err=1)", new Dictionary<string, dynamic>());
+            if (maxPostedOn != DBNull.Value)
             {
-                return Convert.ToDateTime(obj);
+                return Convert.ToDateTime(maxPostedOn);
             }
             return DateTime.Now;
         }
