@@ -79,7 +79,7 @@ namespace PinFlux
                 // A statement that changes no rows and one that throws both end as 0, so callers
                 // can only tell success (a value above 0) from "nothing saved".
                 if (noRowAffected > 0)
-                    return Convert.ToInt32(noRowAffected);
+                    return noRowAffected;
             }
             catch (Exception)
             {
@@ -116,7 +116,7 @@ namespace PinFlux
                 // Returns 0 when no followusers row has this userid, and also when the update
                 // throws.
                 if (noRowAffected > 0)
-                    return Convert.ToInt32(noRowAffected);
+                    return noRowAffected;
             }
             catch (Exception)
             {
@@ -259,7 +259,7 @@ namespace PinFlux
                 // Returns 0 when no unfollowboards row of this account has this boardid, and also
                 // when the update throws.
                 if (noRowAffected > 0)
-                    return Convert.ToInt32(noRowAffected);
+                    return noRowAffected;
             }
             catch (Exception)
             {
@@ -324,7 +324,7 @@ namespace PinFlux
                     {"CreatorUrl", board.CreatorUrl}
                 });
                 if (noRowAffected > 0)
-                    return Convert.ToInt32(noRowAffected);
+                    return noRowAffected;
             }
             catch (Exception)
             {
@@ -778,7 +778,7 @@ namespace PinFlux
                     {"LikesCount", user.LikesCount}
                 });
                 if (noRowAffected > 0)
-                    return Convert.ToInt32(noRowAffected);
+                    return noRowAffected;
             }
             catch (Exception)
             {
