@@ -191,7 +191,7 @@ namespace PinFlux
                 // @startid is bound as a DateTime in posting mode, where it is compared with
                 // CollectedOn, and as the integer max id otherwise.
                 if (ISpostingpin)
-                    cmd.Parameters.AddWithValue("startid", Convert.ToDateTime(maximumdate));
+                    cmd.Parameters.AddWithValue("startid", maximumdate);
                 else
                     cmd.Parameters.AddWithValue("startid", maximumid);
                 using (var reader = cmd.ExecuteReader())
@@ -689,7 +689,7 @@ namespace PinFlux
                 // In posting mode @startid is bound as a DateTime value, as in the board reader,
                 // so it compares with CollectedOn in the form the provider stores it.
                 if (ISpostingpin)
-                    cmd.Parameters.AddWithValue("@startid", Convert.ToDateTime(maximumdate));
+                    cmd.Parameters.AddWithValue("@startid", maximumdate);
                 else
                     cmd.Parameters.AddWithValue("@startid", maximumid);
                 using (var reader = cmd.ExecuteReader())
