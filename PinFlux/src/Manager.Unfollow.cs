@@ -205,7 +205,6 @@ namespace PinFlux
                             // null.
                             var board = GetUnFollowBoard(reader);
                             lboards.Add(board);
-                            board = null;
                         }
                     }
                     reader.Close();
@@ -700,7 +699,6 @@ namespace PinFlux
                         {
                             var user = GetUnFollowUser(reader);
                             luser.Add(user);
-                            user = null;
                         }
                     }
                     reader.Close();
