@@ -454,7 +454,7 @@ namespace PinFlux
                             // the last row returned wins.
                             while (reader.Read())
                             {
-                                board = GetUnFollowBoard1(reader);
+                                board = GetUnFollowBoardWithStatus(reader);
                             }
                         }
                         // With no match, the caller gets a new Board with default fields, not
@@ -470,7 +470,7 @@ namespace PinFlux
         /// </summary>
         /// <param name="reader"></param>
         /// <returns></returns>
-        private static Pinterest.Board GetUnFollowBoard1(SQLiteDataReader reader)
+        private static Pinterest.Board GetUnFollowBoardWithStatus(SQLiteDataReader reader)
         {
             // Every column is copied only when it holds a value, so a NULL column leaves the Board
             // property at its default. Each column name must exist in the result set, because the
@@ -539,7 +539,7 @@ namespace PinFlux
         public static Pinterest.Board GetUnFollowBoardFromID(int accountID, string boardID)
         {
             // Matches on account and boardid. It maps rows with the
-            // GetUnFollowBoard(SQLiteDataReader) overload rather than GetUnFollowBoard1.
+            // GetUnFollowBoard(SQLiteDataReader) overload rather than GetUnFollowBoardWithStatus.
             var cmdText = "SELECT * FROM unfollowboards WHERE accountid=@accountID AND boardid=@boardID";
             var board = new Pinterest.Board();
             using (var conn = DBManager.GetConnection())
