@@ -140,7 +140,7 @@ namespace PinFlux
         {
             // These defaults serve the non-posting path, which orders newest id first and bounds
             // the page by the largest visible, unposted id.
-            var qBoard = "ORDER BY id DESC";
+            var orderClause = "ORDER BY id DESC";
             int startCount = 0;
             int maximumid = 0;
             DateTime maximumdate = new DateTime();
@@ -156,7 +156,7 @@ namespace PinFlux
             if (ISpostingpin)
             {
                 startCount = 1;
-                qBoard = "ORDER BY CollectedOn DESC";
+                orderClause = "ORDER BY CollectedOn DESC";
                 maximumdate = GetUnFollowBoardMaxDate(accountID);
                 maximumid = GetUnFollowBoardMaxID(accountID, ISpostingpin);
             }
@@ -176,12 +176,12 @@ namespace PinFlux
             {
                 // The upper bound id<=@startid is read just before this query, so a row inserted
                 // after that read has a higher id and stays out of this call's pages.
-                cmdText = "SELECT * FROM unfollowboards WHERE accountID=@accountID AND Posted=0 AND ishide=0 AND id<=@startid " + qBoard + " LIMIT " + starting_point + "," + end_value;
+                cmdText = "SELECT * FROM unfollowboards WHERE accountID=@accountID AND Posted=0 AND ishide=0 AND id<=@startid " + orderClause + " LIMIT " + starting_point + "," + end_value;
             }
             else if (startCount == 1)
             {
                 // The same rows as above, bounded by the CollectedOn date read just before.
-                cmdText = "SELECT * FROM unfollowboards WHERE accountID=@accountID AND Posted=0 AND ishide=0 AND CollectedOn<=@startid " + qBoard + " LIMIT " + starting_point + "," + end_value;
+                cmdText = "SELECT * FROM unfollowboards WHERE accountID=@accountID AND Posted=0 AND ishide=0 AND CollectedOn<=@startid " + orderClause + " LIMIT " + starting_point + "," + end_value;
             }
             var lboards = new List<Board>();
             using (var conn = DBManager.GetConnection())
@@ -645,7 +645,7 @@ namespace PinFlux
             // Mirrors GetUnFollowBoard on the unfollowusers table: same offset arithmetic based on
             // pagesize, same choice between the sort path and the id-bound path, and same
             // posting-mode switch to CollectedOn ordering and a CollectedOn bound.
-            var qFollower = "ORDER BY id DESC";
+            var orderClause = "ORDER BY id DESC";
             int startCount = 0;
             int maximumid = 0;
             DateTime maximumdate = new DateTime();
@@ -655,7 +655,7 @@ namespace PinFlux
             if (ISpostingpin)
             {
                 startCount = 1;
-                qFollower = "ORDER BY CollectedOn DESC";
+                orderClause = "ORDER BY CollectedOn DESC";
                 maximumdate = GetUnFollowUserMaxDate(accountID);
                 maximumid = GetUnFollowUserMaxID(accountID, ISpostingpin);
             }
@@ -674,11 +674,11 @@ namespace PinFlux
             {
                 // The bound comes from GetUnFollowUserMaxID, read just before this query, so rows
                 // added after that read are left out of this call.
-                cmdText = "SELECT * FROM unfollowusers WHERE accountid=@accountID AND Posted=0 AND ishide=0 AND id<=@startid " + qFollower + " LIMIT " + starting_point + "," + end_value;
+                cmdText = "SELECT * FROM unfollowusers WHERE accountid=@accountID AND Posted=0 AND ishide=0 AND id<=@startid " + orderClause + " LIMIT " + starting_point + "," + end_value;
             }
             else if (startCount == 1)
             {
-                cmdText = "SELECT * FROM unfollowusers WHERE accountid=@accountID AND Posted=0 AND ishide=0 AND CollectedOn<=@startid " + qFollower + " LIMIT " + starting_point + "," + end_value;
+                cmdText = "SELECT * FROM unfollowusers WHERE accountid=@accountID AND Posted=0 AND ishide=0 AND CollectedOn<=@startid " + orderClause + " LIMIT " + starting_point + "," + end_value;
             }
             var luser = new List<UserInfo>();
             using (var conn = DBManager.GetConnection())
