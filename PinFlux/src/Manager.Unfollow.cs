@@ -141,7 +141,7 @@ namespace PinFlux
             // These defaults serve the non-posting path, which orders newest id first and bounds
             // the page by the largest visible, unposted id.
             var orderClause = "ORDER BY id DESC";
-            int startCount = 0;
+            int boundMode = 0;
             int maximumid = 0;
             DateTime maximumdate = new DateTime();
             // The offset is based on the pagesize argument. For example, with a pagesize of 20,
@@ -155,7 +155,7 @@ namespace PinFlux
             // orders by CollectedOn, newest first.
             if (ISpostingpin)
             {
-                startCount = 1;
+                boundMode = 1;
                 orderClause = "ORDER BY CollectedOn DESC";
                 maximumdate = GetUnFollowBoardMaxDate(accountID);
                 maximumid = GetUnFollowBoardMaxID(accountID, ISpostingpin);
@@ -172,13 +172,13 @@ namespace PinFlux
             {
                 cmdText = "SELECT * FROM unfollowboards WHERE accountID=@accountID AND Posted=0 AND ishide=0 ORDER BY " + QuoteOrderColumn(accordingToPaging) + " " + NormalizeOrderDirection(orderBy) + " LIMIT " + starting_point + "," + end_value;
             }
-            else if (startCount == 0)
+            else if (boundMode == 0)
             {
                 // The upper bound id<=@startid is read just before this query, so a row inserted
                 // after that read has a higher id and stays out of this call's pages.
                 cmdText = "SELECT * FROM unfollowboards WHERE accountID=@accountID AND Posted=0 AND ishide=0 AND id<=@startid " + orderClause + " LIMIT " + starting_point + "," + end_value;
             }
-            else if (startCount == 1)
+            else if (boundMode == 1)
             {
                 // The same rows as above, bounded by the CollectedOn date read just before.
                 cmdText = "SELECT * FROM unfollowboards WHERE accountID=@accountID AND Posted=0 AND ishide=0 AND CollectedOn<=@startid " + orderClause + " LIMIT " + starting_point + "," + end_value;
@@ -646,7 +646,7 @@ namespace PinFlux
             // pagesize, same choice between the sort path and the id-bound path, and same
             // posting-mode switch to CollectedOn ordering and a CollectedOn bound.
             var orderClause = "ORDER BY id DESC";
-            int startCount = 0;
+            int boundMode = 0;
             int maximumid = 0;
             DateTime maximumdate = new DateTime();
             // For example, with a pagesize of 25, page 2 yields "LIMIT 25,25".
@@ -654,7 +654,7 @@ namespace PinFlux
             int end_value = pagesize;
             if (ISpostingpin)
             {
-                startCount = 1;
+                boundMode = 1;
                 orderClause = "ORDER BY CollectedOn DESC";
                 maximumdate = GetUnFollowUserMaxDate(accountID);
                 maximumid = GetUnFollowUserMaxID(accountID, ISpostingpin);
@@ -670,13 +670,13 @@ namespace PinFlux
                 // before they are joined into the SQL.
                 cmdText = "SELECT * FROM unfollowusers WHERE accountID=@accountID AND Posted=0 AND ishide=0 ORDER BY " + QuoteOrderColumn(accordingToPaging) + " " + NormalizeOrderDirection(order) + " LIMIT " + starting_point + "," + end_value;
             }
-            else if (startCount == 0)
+            else if (boundMode == 0)
             {
                 // The bound comes from GetUnFollowUserMaxID, read just before this query, so rows
                 // added after that read are left out of this call.
                 cmdText = "SELECT * FROM unfollowusers WHERE accountid=@accountID AND Posted=0 AND ishide=0 AND id<=@startid " + orderClause + " LIMIT " + starting_point + "," + end_value;
             }
-            else if (startCount == 1)
+            else if (boundMode == 1)
             {
                 cmdText = "SELECT * FROM unfollowusers WHERE accountid=@accountID AND Posted=0 AND ishide=0 AND CollectedOn<=@startid " + orderClause + " LIMIT " + starting_point + "," + end_value;
             }
