@@ -28,7 +28,7 @@ namespace PinFlux
         /// </summary>
         private static UserInfo GetFollowUsers(SQLiteDataReader reader)
         {
-            UserInfo drUsers = new UserInfo();
+            UserInfo user = new UserInfo();
 
             // The null test covers a missing object and the DBNull.Value test covers SQL NULL.
             // Only a present value reaches Convert.ToInt32, which would otherwise throw
@@ -38,129 +38,129 @@ namespace PinFlux
             {
                 // Convert.ToInt32 takes the boxed column value as stored, so a 64-bit value
                 // outside the Int32 range, such as 3000000000, throws OverflowException.
-                drUsers.ID = Convert.ToInt32(reader["id"]);
+                user.ID = Convert.ToInt32(reader["id"]);
             }
             if (reader["boardid"] != null && reader["boardid"] != DBNull.Value)
             {
-                drUsers.BoardID = Convert.ToInt32(reader["boardid"]);
+                user.BoardID = Convert.ToInt32(reader["boardid"]);
             }
             if (reader["firstname"] != null && reader["firstname"] != DBNull.Value)
             {
-                drUsers.FirstName = reader["firstname"].ToString();
+                user.FirstName = reader["firstname"].ToString();
             }
 
             if (reader["lastname"] != null && reader["lastname"] != DBNull.Value)
             {
-                drUsers.LastName = reader["lastname"].ToString();
+                user.LastName = reader["lastname"].ToString();
             }
 
             if (reader["fullname"] != null && reader["fullname"] != DBNull.Value)
             {
-                drUsers.FullName = reader["fullname"].ToString();
+                user.FullName = reader["fullname"].ToString();
             }
 
             if (reader["username"] != null && reader["username"] != DBNull.Value)
             {
-                drUsers.UserName = reader["username"].ToString();
+                user.UserName = reader["username"].ToString();
             }
 
             if (reader["userid"] != null && reader["userid"] != DBNull.Value)
             {
                 // Unlike ID, UserID is kept as text, so whatever the column holds is copied
                 // unchanged through ToString.
-                drUsers.UserID = reader["userid"].ToString();
+                user.UserID = reader["userid"].ToString();
             }
 
             if (reader["gender"] != null && reader["gender"] != DBNull.Value)
             {
-                drUsers.Gender = reader["gender"].ToString();
+                user.Gender = reader["gender"].ToString();
             }
             // The image link columns are copied as text with no check that they are well-formed
             // links.
             if (reader["imagemediumurl"] != null && reader["imagemediumurl"] != DBNull.Value)
             {
-                drUsers.imagemediumurl = reader["imagemediumurl"].ToString();
+                user.imagemediumurl = reader["imagemediumurl"].ToString();
             }
 
             if (reader["imagexlargeurl"] != null && reader["imagexlargeurl"] != DBNull.Value)
             {
-                drUsers.imagexlargeurl = reader["imagexlargeurl"].ToString();
+                user.imagexlargeurl = reader["imagexlargeurl"].ToString();
             }
 
             if (reader["imagesmallurl"] != null && reader["imagesmallurl"] != DBNull.Value)
             {
-                drUsers.imagesmallurl = reader["imagesmallurl"].ToString();
+                user.imagesmallurl = reader["imagesmallurl"].ToString();
             }
 
             if (reader["type"] != null && reader["type"] != DBNull.Value)
             {
-                drUsers.Type = reader["type"].ToString();
+                user.Type = reader["type"].ToString();
             }
 
             if (reader["imagelargeurl"] != null && reader["imagelargeurl"] != DBNull.Value)
             {
-                drUsers.imagelargeurl = reader["imagelargeurl"].ToString();
+                user.imagelargeurl = reader["imagelargeurl"].ToString();
             }
 
             if (reader["boardid"] != null && reader["boardid"] != DBNull.Value)
             {
-                drUsers.BoardID = Convert.ToInt32(reader["boardid"]);
+                user.BoardID = Convert.ToInt32(reader["boardid"]);
             }
 
             if (reader["accountid"] != null && reader["accountid"] != DBNull.Value)
             {
-                drUsers.AccountID = Convert.ToInt32(reader["accountid"]);
+                user.AccountID = Convert.ToInt32(reader["accountid"]);
             }
             // The gap pair is copied as stored, with no check that the minimum is below the
             // maximum: a row with minimumgap 10 and maximumgap 5 yields MinimumGap 10 and
             // MaximumGap 5.
             if (reader["minimumgap"] != null && reader["minimumgap"] != DBNull.Value)
             {
-                drUsers.MinimumGap = Convert.ToInt32(reader["minimumgap"]);
+                user.MinimumGap = Convert.ToInt32(reader["minimumgap"]);
             }
 
             if (reader["maximumgap"] != null && reader["maximumgap"] != DBNull.Value)
             {
-                drUsers.MaximumGap = Convert.ToInt32(reader["maximumgap"]);
+                user.MaximumGap = Convert.ToInt32(reader["maximumgap"]);
             }
             // Convert.ToDateTime returns a stored DateTime unchanged and parses a text value with
             // the current culture's rules, so a text date that the culture cannot read throws
             // FormatException.
             if (reader["QueuedOn"] != null && reader["QueuedOn"] != DBNull.Value)
             {
-                drUsers.QueuedOn = Convert.ToDateTime(reader["QueuedOn"]);
+                user.QueuedOn = Convert.ToDateTime(reader["QueuedOn"]);
             }
             if (reader["PostedOn"] != null && reader["PostedOn"] != DBNull.Value)
             {
-                drUsers.PostedOn = Convert.ToDateTime(reader["PostedOn"]);
+                user.PostedOn = Convert.ToDateTime(reader["PostedOn"]);
             }
             if (reader["CollectedOn"] != null && reader["CollectedOn"] != DBNull.Value)
             {
-                drUsers.CollectedOn = Convert.ToDateTime(reader["CollectedOn"]);
+                user.CollectedOn = Convert.ToDateTime(reader["CollectedOn"]);
             }
             // Convert.ToBoolean maps a numeric 0 to false and any other number to true, so 1 and 2
             // both give true. A text value must read True or False, ignoring case, or it throws
             // FormatException.
             if (reader["isUnfollowed"] != null && reader["isUnfollowed"] != DBNull.Value)
             {
-                drUsers.IsUnFollowed = Convert.ToBoolean(reader["isUnfollowed"]);
+                user.IsUnFollowed = Convert.ToBoolean(reader["isUnfollowed"]);
             }
             // Counts are copied as stored. A null count leaves PinsCount, FollowersCount or
             // BoardsCount at the value a new UserInfo has, and that value cannot be told apart
             // from a stored count equal to it.
             if (reader["pinscount"] != null && reader["pinscount"] != DBNull.Value)
             {
-                drUsers.PinsCount = Convert.ToInt32(reader["pinscount"]);
+                user.PinsCount = Convert.ToInt32(reader["pinscount"]);
             }
             if (reader["followerscount"] != null && reader["followerscount"] != DBNull.Value)
             {
-                drUsers.FollowersCount = Convert.ToInt32(reader["followerscount"]);
+                user.FollowersCount = Convert.ToInt32(reader["followerscount"]);
             }
             if (reader["boardcount"] != null && reader["boardcount"] != DBNull.Value)
             {
-                drUsers.BoardsCount = Convert.ToInt32(reader["boardcount"]);
+                user.BoardsCount = Convert.ToInt32(reader["boardcount"]);
             }
-            return drUsers;
+            return user;
         }
 
         /// <summary>
