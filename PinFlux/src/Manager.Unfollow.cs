@@ -79,7 +79,7 @@ namespace PinFlux
                 // A statement that changes no rows and one that throws both end as 0, so callers
                 // can only tell success (a value above 0) from "nothing saved".
                 if (noRowAffected > 0)
-                    return Convert.ToInt32(noRowAffected);
+                    return noRowAffected;
             }
             catch (Exception)
             {
@@ -116,7 +116,7 @@ namespace PinFlux
                 // Returns 0 when no followusers row has this userid, and also when the update
                 // throws.
                 if (noRowAffected > 0)
-                    return Convert.ToInt32(noRowAffected);
+                    return noRowAffected;
             }
             catch (Exception)
             {
@@ -140,8 +140,8 @@ namespace PinFlux
         {
             // These defaults serve the non-posting path, which orders newest id first and bounds
             // the page by the largest visible, unposted id.
-            var qBoard = "ORDER BY id DESC";
-            int startCount = 0;
+            var orderClause = "ORDER BY id DESC";
+            int boundMode = 0;
             int maximumid = 0;
             DateTime maximumdate = new DateTime();
             // The offset is based on the pagesize argument. For example, with a pagesize of 20,
@@ -155,8 +155,8 @@ namespace PinFlux
             // orders by CollectedOn, newest first.
             if (ISpostingpin)
             {
-                startCount = 1;
-                qBoard = "ORDER BY CollectedOn DESC";
+                boundMode = 1;
+                orderClause = "ORDER BY CollectedOn DESC";
                 maximumdate = GetUnFollowBoardMaxDate(accountID);
                 maximumid = GetUnFollowBoardMaxID(accountID, ISpostingpin);
             }
@@ -172,16 +172,16 @@ namespace PinFlux
             {
                 cmdText = "SELECT * FROM unfollowboards WHERE accountID=@accountID AND Posted=0 AND ishide=0 ORDER BY " + QuoteOrderColumn(accordingToPaging) + " " + NormalizeOrderDirection(orderBy) + " LIMIT " + starting_point + "," + end_value;
             }
-            else if (startCount == 0)
+            else if (boundMode == 0)
             {
                 // The upper bound id<=@startid is read just before this query, so a row inserted
                 // after that read has a higher id and stays out of this call's pages.
-                cmdText = "SELECT * FROM unfollowboards WHERE accountID=@accountID AND Posted=0 AND ishide=0 AND id<=@startid " + qBoard + " LIMIT " + starting_point + "," + end_value;
+                cmdText = "SELECT * FROM unfollowboards WHERE accountID=@accountID AND Posted=0 AND ishide=0 AND id<=@startid " + orderClause + " LIMIT " + starting_point + "," + end_value;
             }
-            else if (startCount == 1)
+            else if (boundMode == 1)
             {
                 // The same rows as above, bounded by the CollectedOn date read just before.
-                cmdText = "SELECT * FROM unfollowboards WHERE accountID=@accountID AND Posted=0 AND ishide=0 AND CollectedOn<=@startid " + qBoard + " LIMIT " + starting_point + "," + end_value;
+                cmdText = "SELECT * FROM unfollowboards WHERE accountID=@accountID AND Posted=0 AND ishide=0 AND CollectedOn<=@startid " + orderClause + " LIMIT " + starting_point + "," + end_value;
             }
             var lboards = new List<Board>();
             using (var conn = DBManager.GetConnection())
@@ -191,7 +191,7 @@ namespace PinFlux
                 // @startid is bound as a DateTime in posting mode, where it is compared with
                 // CollectedOn, and as the integer max id otherwise.
                 if (ISpostingpin)
-                    cmd.Parameters.AddWithValue("startid", Convert.ToDateTime(maximumdate));
+                    cmd.Parameters.AddWithValue("startid", maximumdate);
                 else
                     cmd.Parameters.AddWithValue("startid", maximumid);
                 using (var reader = cmd.ExecuteReader())
@@ -205,7 +205,6 @@ namespace PinFlux
                             // null.
                             var board = GetUnFollowBoard(reader);
                             lboards.Add(board);
-                            board = null;
                         }
                     }
                     reader.Close();
@@ -259,7 +258,7 @@ namespace PinFlux
                 // Returns 0 when no unfollowboards row of this account has this boardid, and also
                 // when the update throws.
                 if (noRowAffected > 0)
-                    return Convert.ToInt32(noRowAffected);
+                    return noRowAffected;
             }
             catch (Exception)
             {
@@ -324,7 +323,7 @@ namespace PinFlux
                     {"CreatorUrl", board.CreatorUrl}
                 });
                 if (noRowAffected > 0)
-                    return Convert.ToInt32(noRowAffected);
+                    return noRowAffected;
             }
             catch (Exception)
             {
@@ -455,7 +454,7 @@ namespace PinFlux
                             // the last row returned wins.
                             while (reader.Read())
                             {
-                                board = GetUnFollowBoard1(reader);
+                                board = GetUnFollowBoardWithStatus(reader);
                             }
                         }
                         // With no match, the caller gets a new Board with default fields, not
@@ -471,7 +470,7 @@ namespace PinFlux
         /// </summary>
         /// <param name="reader"></param>
         /// <returns></returns>
-        private static Pinterest.Board GetUnFollowBoard1(SQLiteDataReader reader)
+        private static Pinterest.Board GetUnFollowBoardWithStatus(SQLiteDataReader reader)
         {
             // Every column is copied only when it holds a value, so a NULL column leaves the Board
             // property at its default. Each column name must exist in the result set, because the
@@ -540,7 +539,7 @@ namespace PinFlux
         public static Pinterest.Board GetUnFollowBoardFromID(int accountID, string boardID)
         {
             // Matches on account and boardid. It maps rows with the
-            // GetUnFollowBoard(SQLiteDataReader) overload rather than GetUnFollowBoard1.
+            // GetUnFollowBoard(SQLiteDataReader) overload rather than GetUnFollowBoardWithStatus.
             var cmdText = "SELECT * FROM unfollowboards WHERE accountid=@accountID AND boardid=@boardID";
             var board = new Pinterest.Board();
             using (var conn = DBManager.GetConnection())
@@ -646,8 +645,8 @@ namespace PinFlux
             // Mirrors GetUnFollowBoard on the unfollowusers table: same offset arithmetic based on
             // pagesize, same choice between the sort path and the id-bound path, and same
             // posting-mode switch to CollectedOn ordering and a CollectedOn bound.
-            var qFollower = "ORDER BY id DESC";
-            int startCount = 0;
+            var orderClause = "ORDER BY id DESC";
+            int boundMode = 0;
             int maximumid = 0;
             DateTime maximumdate = new DateTime();
             // For example, with a pagesize of 25, page 2 yields "LIMIT 25,25".
@@ -655,8 +654,8 @@ namespace PinFlux
             int end_value = pagesize;
             if (ISpostingpin)
             {
-                startCount = 1;
-                qFollower = "ORDER BY CollectedOn DESC";
+                boundMode = 1;
+                orderClause = "ORDER BY CollectedOn DESC";
                 maximumdate = GetUnFollowUserMaxDate(accountID);
                 maximumid = GetUnFollowUserMaxID(accountID, ISpostingpin);
             }
@@ -671,15 +670,15 @@ namespace PinFlux
                 // before they are joined into the SQL.
                 cmdText = "SELECT * FROM unfollowusers WHERE accountID=@accountID AND Posted=0 AND ishide=0 ORDER BY " + QuoteOrderColumn(accordingToPaging) + " " + NormalizeOrderDirection(order) + " LIMIT " + starting_point + "," + end_value;
             }
-            else if (startCount == 0)
+            else if (boundMode == 0)
             {
                 // The bound comes from GetUnFollowUserMaxID, read just before this query, so rows
                 // added after that read are left out of this call.
-                cmdText = "SELECT * FROM unfollowusers WHERE accountid=@accountID AND Posted=0 AND ishide=0 AND id<=@startid " + qFollower + " LIMIT " + starting_point + "," + end_value;
+                cmdText = "SELECT * FROM unfollowusers WHERE accountid=@accountID AND Posted=0 AND ishide=0 AND id<=@startid " + orderClause + " LIMIT " + starting_point + "," + end_value;
             }
-            else if (startCount == 1)
+            else if (boundMode == 1)
             {
-                cmdText = "SELECT * FROM unfollowusers WHERE accountid=@accountID AND Posted=0 AND ishide=0 AND CollectedOn<=@startid " + qFollower + " LIMIT " + starting_point + "," + end_value;
+                cmdText = "SELECT * FROM unfollowusers WHERE accountid=@accountID AND Posted=0 AND ishide=0 AND CollectedOn<=@startid " + orderClause + " LIMIT " + starting_point + "," + end_value;
             }
             var luser = new List<UserInfo>();
             using (var conn = DBManager.GetConnection())
@@ -689,7 +688,7 @@ namespace PinFlux
                 // In posting mode @startid is bound as a DateTime value, as in the board reader,
                 // so it compares with CollectedOn in the form the provider stores it.
                 if (ISpostingpin)
-                    cmd.Parameters.AddWithValue("@startid", Convert.ToDateTime(maximumdate));
+                    cmd.Parameters.AddWithValue("@startid", maximumdate);
                 else
                     cmd.Parameters.AddWithValue("@startid", maximumid);
                 using (var reader = cmd.ExecuteReader())
@@ -700,7 +699,6 @@ namespace PinFlux
                         {
                             var user = GetUnFollowUser(reader);
                             luser.Add(user);
-                            user = null;
                         }
                     }
                     reader.Close();
@@ -778,7 +776,7 @@ namespace PinFlux
                     {"LikesCount", user.LikesCount}
                 });
                 if (noRowAffected > 0)
-                    return Convert.ToInt32(noRowAffected);
+                    return noRowAffected;
             }
             catch (Exception)
             {
