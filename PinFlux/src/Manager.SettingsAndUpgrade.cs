@@ -233,7 +233,7 @@ namespace PinFlux
                 });
                 if (val > 0)
                 {
-                    return Convert.ToInt32(val);
+                    return val;
                 }
             }
             catch (Exception)
@@ -421,7 +421,7 @@ namespace PinFlux
                 // returns more than 1.
                 if (val > 0)
                 {
-                    return Convert.ToInt32(val);
+                    return val;
                 }
             }
             catch (Exception)
@@ -532,7 +532,7 @@ namespace PinFlux
                 });
                 if (val > 0)
                 {
-                    return Convert.ToInt32(val);
+                    return val;
                 }
             }
             catch (Exception)
@@ -791,7 +791,7 @@ namespace PinFlux
                 });
                 if (val > 0)
                 {
-                    return Convert.ToInt32(val);
+                    return val;
                 }
             }
             catch (Exception)
