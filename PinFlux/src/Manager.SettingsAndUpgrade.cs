@@ -122,7 +122,7 @@ namespace PinFlux
         public static Dictionary<string, Pinterest.AppDetail> GetAllAPI()
         {
             string query = "SELECT * FROM appdetails WHERE IsActive = 1 ORDER BY CreateDate";
-            Dictionary<string, Pinterest.AppDetail> obj = new Dictionary<string, Pinterest.AppDetail>();
+            Dictionary<string, Pinterest.AppDetail> appDetailsById = new Dictionary<string, Pinterest.AppDetail>();
             using (SQLiteConnection connection = DBManager.GetConnection())
             {
                 using (SQLiteDataReader reader = new SQLiteCommand(query, connection).ExecuteReader())
@@ -133,13 +133,13 @@ namespace PinFlux
                         {
                             Pinterest.AppDetail appDetail = new Pinterest.AppDetail();
                             appDetail = GetAPI(reader);
-                            obj.Add(appDetail.AppID, appDetail);
+                            appDetailsById.Add(appDetail.AppID, appDetail);
                         }
                     }
                 }
             }
 
-            return obj;
+            return appDetailsById;
         }
 
         /// <summary>
