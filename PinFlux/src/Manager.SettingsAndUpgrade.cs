@@ -131,8 +131,7 @@ namespace PinFlux
                     {
                         while (reader.Read())
                         {
-                            Pinterest.AppDetail appDetail = new Pinterest.AppDetail();
-                            appDetail = GetAPI(reader);
+                            Pinterest.AppDetail appDetail = GetAPI(reader);
                             appDetailsById.Add(appDetail.AppID, appDetail);
                         }
                     }
