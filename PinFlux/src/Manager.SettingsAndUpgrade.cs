@@ -471,9 +471,9 @@ namespace PinFlux
 
             List<Pinterest.UserInfo> list = new List<Pinterest.UserInfo>();
 
-            using (SQLiteConnection connetionn = DBManager.GetConnection())
+            using (SQLiteConnection connection = DBManager.GetConnection())
             {
-                SQLiteCommand command = new SQLiteCommand(query, connetionn);
+                SQLiteCommand command = new SQLiteCommand(query, connection);
                 command.Parameters.AddWithValue("accountID", accountID);
                 command.Parameters.AddWithValue("userid", userid);
                 using (SQLiteDataReader reader = command.ExecuteReader())
@@ -482,9 +482,9 @@ namespace PinFlux
                     {
                         while (reader.Read())
                         {
-                            Pinterest.UserInfo followeduserlist = GetFollowedUsers(reader);
-                            list.Add(followeduserlist);
-                            followeduserlist = null;
+                            Pinterest.UserInfo followedUser = GetFollowedUsers(reader);
+                            list.Add(followedUser);
+                            followedUser = null;
                         }
                     }
                     reader.Close();
