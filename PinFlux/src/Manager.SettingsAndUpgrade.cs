@@ -466,8 +466,7 @@ namespace PinFlux
         /// </summary>
         public static List<Pinterest.UserInfo> GetFollowedUserinfo(int accountID, int userid)
         {
-            string query = "";
-            query = "SELECT * FROM FollowedUsers WHERE accountID=@accountID AND userid=@userid ";
+            string query = "SELECT * FROM FollowedUsers WHERE accountID=@accountID AND userid=@userid ";
 
             List<Pinterest.UserInfo> list = new List<Pinterest.UserInfo>();
 
