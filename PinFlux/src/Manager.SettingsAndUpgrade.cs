@@ -317,17 +317,17 @@ namespace PinFlux
         public static void UpdatedModeFacebook(int boardID)
         {
             // Sets the board's fbpgacctok to NULL, matching on board id.
-            string selectQuery = @"UPDATE board SET fbpgacctok=NULL WHERE id=@boardID";
+            string query = @"UPDATE board SET fbpgacctok=NULL WHERE id=@boardID";
 
-            DBManager.ExecuteNonQuery(selectQuery, new Dictionary<string, object>() { { "boardID", boardID } });
+            DBManager.ExecuteNonQuery(query, new Dictionary<string, object>() { { "boardID", boardID } });
         }
 
         public static void UpdatedModeTwiter(int boardID, int accountID)
         {
             // Sets the board's twsceenname to NULL, matching on board id only.
-            string selectQuery = @"UPDATE board SET twsceenname=NULL WHERE id=@boardID";
+            string query = @"UPDATE board SET twsceenname=NULL WHERE id=@boardID";
 
-            DBManager.ExecuteNonQuery(selectQuery, new Dictionary<string, object>() { { "boardID", boardID } });
+            DBManager.ExecuteNonQuery(query, new Dictionary<string, object>() { { "boardID", boardID } });
         }
         #endregion
 
