@@ -437,7 +437,7 @@ namespace PinFlux
             // Joins followedusers to autopost on account. ExecuteScalar yields the first column of
             // the first row, which is f.followeddate.
             string selectQuery = "SELECT f.followeddate , u.certaintime FROM FollowedUsers f join autopost u on f.accountID=u.accountID where f.boardid=@boardid AND f.userid=@userid";
-            object x = DBManager.ExecuteScalar(selectQuery, new Dictionary<string, object>()
+            object followedDate = DBManager.ExecuteScalar(selectQuery, new Dictionary<string, object>()
             {
 
                 {"userid",userid},
@@ -445,9 +445,9 @@ namespace PinFlux
 
             });
             // No matching row or a NULL followeddate falls back to the current time.
-            if (x != null && x != DBNull.Value)
+            if (followedDate != null && followedDate != DBNull.Value)
             {
-                return Convert.ToDateTime(x);
+                return Convert.ToDateTime(followedDate);
             }
             else
             {
