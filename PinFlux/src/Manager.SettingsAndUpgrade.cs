@@ -828,15 +828,15 @@ namespace PinFlux
         /// </summary>
         private static ProxyDetails GetProxy(SQLiteDataReader reader)
         {
-            ProxyDetails user = new ProxyDetails();
+            ProxyDetails proxyDetail = new ProxyDetails();
 
             if (reader["ip"] != null && reader["ip"] != DBNull.Value)
-                user.IP = reader["ip"].ToString();
+                proxyDetail.IP = reader["ip"].ToString();
 
             if (reader["useproxy"] != null && reader["useproxy"] != DBNull.Value)
-                user.UseProxy = Convert.ToBoolean(reader["useproxy"]);
+                proxyDetail.UseProxy = Convert.ToBoolean(reader["useproxy"]);
 
-            return user;
+            return proxyDetail;
         }
 
         /// <summary>
