@@ -498,7 +498,7 @@ namespace PinFlux
         #region Setting For Unfollow Users
         /// <summary>
         /// Keeps one Unfollowsettings row per board/account pair, choosing INSERT or UPDATE through
-        /// IsUsesettingExisting. Both timestamps are set to now on every save, and certaintime is
+        /// IsUnfollowSettingExisting. Both timestamps are set to now on every save, and certaintime is
         /// stored as given. Returns rows affected, or 0 when nothing changed or an exception was
         /// swallowed.
         /// </summary>
@@ -506,7 +506,7 @@ namespace PinFlux
         {
             string query;
 
-            if (!IsUsesettingExisting(boardID, accountID))
+            if (!IsUnfollowSettingExisting(boardID, accountID))
             {
                 query = "INSERT INTO Unfollowsettings(boardid,accountid,lastUpdated,nextUpdatedOn,automatically,boarddescription,certaintime) VALUES(@boardID,@accountID,@lastUpdated,@nextUpdatedOn,@automatically,@boarddescription,@certaintime);";
             }
@@ -558,7 +558,7 @@ namespace PinFlux
         /// <summary>
         /// True when a settings row already exists for this exact board and account.
         /// </summary>
-        private static bool IsUsesettingExisting(int boardID, int accountID)
+        private static bool IsUnfollowSettingExisting(int boardID, int accountID)
         {
             string query = "SELECT COUNT(id) FROM Unfollowsettings WHERE boardid=@boardID AND accountid=@accountID ";
             int count = Convert.ToInt32(DBManager.ExecuteScalar(query, new Dictionary<string, object>() { { "@boardID", boardID }, { "@accountID", accountID } }));
