@@ -578,9 +578,9 @@ namespace PinFlux
             {
                 version = Convert.ToDouble(DBManager.ExecuteScalar(getVersionQ));
             }
-            catch (SQLiteException exg)
+            catch (SQLiteException ex)
             {
-                if (exg.ErrorCode == -2147217865)
+                if (ex.ErrorCode == -2147217865)
                 {
                     version = 1;
                 }
