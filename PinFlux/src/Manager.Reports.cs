@@ -227,7 +227,7 @@ namespace PinFlux
                 SQLiteCommand command = new SQLiteCommand(SelectQuery, con);
                 // The date bound is bound as a parameter instead of being concatenated into the
                 // SQL, so the provider handles the date format.
-                command.Parameters.AddWithValue("startid", Convert.ToDateTime(tempdateTime));
+                command.Parameters.AddWithValue("startid", tempdateTime);
                 using (SQLiteDataReader reader = command.ExecuteReader())
                 {
                     // When the query returns no rows, the list comes back empty rather than null.
@@ -275,7 +275,7 @@ namespace PinFlux
                 SQLiteCommand command = new SQLiteCommand(SelectQuery, con);
                 // The parameter binding is the same as in GetReport; the bound value is the
                 // maximum error date computed above.
-                command.Parameters.AddWithValue("startid", Convert.ToDateTime(tempdateTime));
+                command.Parameters.AddWithValue("startid", tempdateTime);
                 using (SQLiteDataReader reader = command.ExecuteReader())
                 {
                     if (reader.HasRows)
