@@ -201,14 +201,14 @@ namespace PinFlux
         {
             // Pages the merged activity list newest first and returns at most pagesize rows per
             // call.
-            DateTime tempdateTime = new DateTime();
+            DateTime postedUntil = new DateTime();
             // The offset is (page - 1) times pagesize. For example, with a pagesize of 20, page 3
             // gives LIMIT 40,20, which is rows 41 to 60; page 1 gives offset 0.
             int pagingStart = (page - 1) * pagesize;
             int pagingLength = pagesize;
             // Only actions posted at or before the moment of the call are listed, which bounds the
             // page to the present.
-            tempdateTime = DateTime.Now;
+            postedUntil = DateTime.Now;
             string SelectQuery = "";
             // Each branch of the UNION ALL renames its own columns to one shared set: ppin is a
             // fixed label for the source, pid is the row id, boid is the board key, bname is a
@@ -227,7 +227,7 @@ namespace PinFlux
                 SQLiteCommand command = new SQLiteCommand(SelectQuery, con);
                 // The date bound is bound as a parameter instead of being concatenated into the
                 // SQL, so the provider handles the date format.
-                command.Parameters.AddWithValue("startid", tempdateTime);
+                command.Parameters.AddWithValue("startid", postedUntil);
                 using (SQLiteDataReader reader = command.ExecuteReader())
                 {
                     // When the query returns no rows, the list comes back empty rather than null.
@@ -254,12 +254,12 @@ namespace PinFlux
         public static List<Pinterest.SearchPinsInfo> GetErrorReport(int page, int pagesize)
         {
             // Pages failed actions newest first, using the same offset arithmetic as GetReport.
-            DateTime tempdateTime = new DateTime();
+            DateTime postedUntil = new DateTime();
             int pagingStart = (page - 1) * pagesize;
             int pagingLength = pagesize;
             // The upper date bound comes from GetErrorPostPinMaxDate instead of the current time,
             // so the error list is limited to rows posted at or before that date.
-            tempdateTime = GetErrorPostPinMaxDate();
+            postedUntil = GetErrorPostPinMaxDate();
 
             // Four sources are merged here: pins, followusers, followboards and harddriveImage.
             // The hard-drive branch supplies NULL for redirectid and takes its link from imageurl.
@@ -275,7 +275,7 @@ namespace PinFlux
                 SQLiteCommand command = new SQLiteCommand(SelectQuery, con);
                 // The parameter binding is the same as in GetReport; the bound value is the
                 // maximum error date computed above.
-                command.Parameters.AddWithValue("startid", tempdateTime);
+                command.Parameters.AddWithValue("startid", postedUntil);
                 using (SQLiteDataReader reader = command.ExecuteReader())
                 {
                     if (reader.HasRows)
