@@ -122,7 +122,7 @@ namespace PinFlux
         public static Dictionary<string, Pinterest.AppDetail> GetAllAPI()
         {
             string query = "SELECT * FROM appdetails WHERE IsActive = 1 ORDER BY CreateDate";
-            Dictionary<string, Pinterest.AppDetail> obj = new Dictionary<string, Pinterest.AppDetail>();
+            Dictionary<string, Pinterest.AppDetail> appDetailsById = new Dictionary<string, Pinterest.AppDetail>();
             using (SQLiteConnection connection = DBManager.GetConnection())
             {
                 using (SQLiteDataReader reader = new SQLiteCommand(query, connection).ExecuteReader())
@@ -131,15 +131,14 @@ namespace PinFlux
                     {
                         while (reader.Read())
                         {
-                            Pinterest.AppDetail appDetail = new Pinterest.AppDetail();
-                            appDetail = GetAPI(reader);
-                            obj.Add(appDetail.AppID, appDetail);
+                            Pinterest.AppDetail appDetail = GetAPI(reader);
+                            appDetailsById.Add(appDetail.AppID, appDetail);
                         }
                     }
                 }
             }
 
-            return obj;
+            return appDetailsById;
         }
 
         /// <summary>
@@ -233,7 +232,7 @@ namespace PinFlux
                 });
                 if (val > 0)
                 {
-                    return Convert.ToInt32(val);
+                    return val;
                 }
             }
             catch (Exception)
@@ -318,17 +317,17 @@ namespace PinFlux
         public static void UpdatedModeFacebook(int boardID)
         {
             // Sets the board's fbpgacctok to NULL, matching on board id.
-            string selectQuery = @"UPDATE board SET fbpgacctok=NULL WHERE id=@boardID";
+            string query = @"UPDATE board SET fbpgacctok=NULL WHERE id=@boardID";
 
-            DBManager.ExecuteNonQuery(selectQuery, new Dictionary<string, object>() { { "boardID", boardID } });
+            DBManager.ExecuteNonQuery(query, new Dictionary<string, object>() { { "boardID", boardID } });
         }
 
         public static void UpdatedModeTwiter(int boardID, int accountID)
         {
             // Sets the board's twsceenname to NULL, matching on board id only.
-            string selectQuery = @"UPDATE board SET twsceenname=NULL WHERE id=@boardID";
+            string query = @"UPDATE board SET twsceenname=NULL WHERE id=@boardID";
 
-            DBManager.ExecuteNonQuery(selectQuery, new Dictionary<string, object>() { { "boardID", boardID } });
+            DBManager.ExecuteNonQuery(query, new Dictionary<string, object>() { { "boardID", boardID } });
         }
         #endregion
 
@@ -421,7 +420,7 @@ namespace PinFlux
                 // returns more than 1.
                 if (val > 0)
                 {
-                    return Convert.ToInt32(val);
+                    return val;
                 }
             }
             catch (Exception)
@@ -438,7 +437,7 @@ namespace PinFlux
             // Joins followedusers to autopost on account. ExecuteScalar yields the first column of
             // the first row, which is f.followeddate.
             string selectQuery = "SELECT f.followeddate , u.certaintime FROM FollowedUsers f join autopost u on f.accountID=u.accountID where f.boardid=@boardid AND f.userid=@userid";
-            object x = DBManager.ExecuteScalar(selectQuery, new Dictionary<string, object>()
+            object followedDate = DBManager.ExecuteScalar(selectQuery, new Dictionary<string, object>()
             {
 
                 {"userid",userid},
@@ -446,9 +445,9 @@ namespace PinFlux
 
             });
             // No matching row or a NULL followeddate falls back to the current time.
-            if (x != null && x != DBNull.Value)
+            if (followedDate != null && followedDate != DBNull.Value)
             {
-                return Convert.ToDateTime(x);
+                return Convert.ToDateTime(followedDate);
             }
             else
             {
@@ -467,14 +466,13 @@ namespace PinFlux
         /// </summary>
         public static List<Pinterest.UserInfo> GetFollowedUserinfo(int accountID, int userid)
         {
-            string query = "";
-            query = "SELECT * FROM FollowedUsers WHERE accountID=@accountID AND userid=@userid ";
+            string query = "SELECT * FROM FollowedUsers WHERE accountID=@accountID AND userid=@userid ";
 
             List<Pinterest.UserInfo> list = new List<Pinterest.UserInfo>();
 
-            using (SQLiteConnection connetionn = DBManager.GetConnection())
+            using (SQLiteConnection connection = DBManager.GetConnection())
             {
-                SQLiteCommand command = new SQLiteCommand(query, connetionn);
+                SQLiteCommand command = new SQLiteCommand(query, connection);
                 command.Parameters.AddWithValue("accountID", accountID);
                 command.Parameters.AddWithValue("userid", userid);
                 using (SQLiteDataReader reader = command.ExecuteReader())
@@ -483,9 +481,9 @@ namespace PinFlux
                     {
                         while (reader.Read())
                         {
-                            Pinterest.UserInfo followeduserlist = GetFollowedUsers(reader);
-                            list.Add(followeduserlist);
-                            followeduserlist = null;
+                            Pinterest.UserInfo followedUser = GetFollowedUsers(reader);
+                            list.Add(followedUser);
+                            followedUser = null;
                         }
                     }
                     reader.Close();
@@ -500,7 +498,7 @@ namespace PinFlux
         #region Setting For Unfollow Users
         /// <summary>
         /// Keeps one Unfollowsettings row per board/account pair, choosing INSERT or UPDATE through
-        /// IsUsesettingExisting. Both timestamps are set to now on every save, and certaintime is
+        /// IsUnfollowSettingExisting. Both timestamps are set to now on every save, and certaintime is
         /// stored as given. Returns rows affected, or 0 when nothing changed or an exception was
         /// swallowed.
         /// </summary>
@@ -508,7 +506,7 @@ namespace PinFlux
         {
             string query;
 
-            if (!IsUsesettingExisting(boardID, accountID))
+            if (!IsUnfollowSettingExisting(boardID, accountID))
             {
                 query = "INSERT INTO Unfollowsettings(boardid,accountid,lastUpdated,nextUpdatedOn,automatically,boarddescription,certaintime) VALUES(@boardID,@accountID,@lastUpdated,@nextUpdatedOn,@automatically,@boarddescription,@certaintime);";
             }
@@ -532,7 +530,7 @@ namespace PinFlux
                 });
                 if (val > 0)
                 {
-                    return Convert.ToInt32(val);
+                    return val;
                 }
             }
             catch (Exception)
@@ -560,7 +558,7 @@ namespace PinFlux
         /// <summary>
         /// True when a settings row already exists for this exact board and account.
         /// </summary>
-        private static bool IsUsesettingExisting(int boardID, int accountID)
+        private static bool IsUnfollowSettingExisting(int boardID, int accountID)
         {
             string query = "SELECT COUNT(id) FROM Unfollowsettings WHERE boardid=@boardID AND accountid=@accountID ";
             int count = Convert.ToInt32(DBManager.ExecuteScalar(query, new Dictionary<string, object>() { { "@boardID", boardID }, { "@accountID", accountID } }));
@@ -580,9 +578,9 @@ namespace PinFlux
             {
                 version = Convert.ToDouble(DBManager.ExecuteScalar(getVersionQ));
             }
-            catch (SQLiteException exg)
+            catch (SQLiteException ex)
             {
-                if (exg.ErrorCode == -2147217865)
+                if (ex.ErrorCode == -2147217865)
                 {
                     version = 1;
                 }
@@ -791,7 +789,7 @@ namespace PinFlux
                 });
                 if (val > 0)
                 {
-                    return Convert.ToInt32(val);
+                    return val;
                 }
             }
             catch (Exception)
@@ -830,15 +828,15 @@ namespace PinFlux
         /// </summary>
         private static ProxyDetails GetProxy(SQLiteDataReader reader)
         {
-            ProxyDetails user = new ProxyDetails();
+            ProxyDetails proxyDetail = new ProxyDetails();
 
             if (reader["ip"] != null && reader["ip"] != DBNull.Value)
-                user.IP = reader["ip"].ToString();
+                proxyDetail.IP = reader["ip"].ToString();
 
             if (reader["useproxy"] != null && reader["useproxy"] != DBNull.Value)
-                user.UseProxy = Convert.ToBoolean(reader["useproxy"]);
+                proxyDetail.UseProxy = Convert.ToBoolean(reader["useproxy"]);
 
-            return user;
+            return proxyDetail;
         }
 
         /// <summary>
