@@ -122,7 +122,7 @@ namespace PinFlux
             }
             try
             {
-                int rowIndex = DBManager.ExecuteNonQuery(query, new Dictionary<string, object>
+                int rowsAffected = DBManager.ExecuteNonQuery(query, new Dictionary<string, object>
                     {
                         {"name", board.FollowName},
                         {"boardID", board.BoardId},
@@ -145,8 +145,8 @@ namespace PinFlux
                         {"privacy", board.Privacy  },
                      {"isAutoPosted", board.isAutoPosted }});
 
-                if (rowIndex > 0)
-                    return Convert.ToInt32(rowIndex);
+                if (rowsAffected > 0)
+                    return rowsAffected;
 
             }
             catch (Exception)
@@ -180,7 +180,7 @@ namespace PinFlux
                 // Reading the clock once keeps the three timestamps identical. Three separate
                 // DateTime.Now reads could differ by a few ticks.
                 DateTime currenttimeandDate = DateTime.Now;
-                int rowIndex = DBManager.ExecuteNonQuery(query, new Dictionary<string, object>
+                int rowsAffected = DBManager.ExecuteNonQuery(query, new Dictionary<string, object>
                     {
                         {"name", board.FollowName},
                         {"boardID", board.BoardId},
@@ -203,8 +203,8 @@ namespace PinFlux
                         {"privacy", board.Privacy  },
                      {"isAutoPosted", board.isAutoPosted }});
 
-                if (rowIndex > 0)
-                    return Convert.ToInt32(rowIndex);
+                if (rowsAffected > 0)
+                    return rowsAffected;
 
             }
             catch (Exception)
@@ -447,15 +447,15 @@ namespace PinFlux
                     string query = "INSERT INTO followers(accountid,userid) VALUES(@accountid,@userid);";
                     try
                     {
-                        int rowIndex = DBManager.ExecuteNonQuery(query, new Dictionary<string, object>
+                        int rowsAffected = DBManager.ExecuteNonQuery(query, new Dictionary<string, object>
                     {
                         {"accountid", accountid},
                         {"userid", user.Userid }
 
                     });
 
-                        if (rowIndex > 0)
-                            return Convert.ToInt32(rowIndex);
+                        if (rowsAffected > 0)
+                            return rowsAffected;
 
                     }
                     catch (Exception)
