@@ -280,7 +280,7 @@ namespace PinFlux
                 // hold the user and board segments. For "/someuser/recipes/" the stored value is
                 // "someuser/recipes". A path with fewer than two segments makes index 2 throw.
                 splitusername = username.Split(split);
-                searchPinsInfo.BoardName = Convert.ToString(splitusername[1] + "/" + splitusername[2]);
+                searchPinsInfo.BoardName = splitusername[1] + "/" + splitusername[2];
                 // The builder is reused across iterations, so clearing it here stops the next URL
                 // from being appended onto this one.
                 str1.Clear();
@@ -371,9 +371,9 @@ namespace PinFlux
 
                 }
                 if (splitusername.Length > 2)
-                    searchPinsInfo.BoardName = Convert.ToString(splitusername[1] + "/" + splitusername[2]);
+                    searchPinsInfo.BoardName = splitusername[1] + "/" + splitusername[2];
                 else
-                    searchPinsInfo.BoardName = Convert.ToString(splitusername[1] + "/");
+                    searchPinsInfo.BoardName = splitusername[1] + "/";
 
                 if (!IsBoardUrlExisting(searchPinsInfo.BoardName, boardID, accountID, manageType))
                 {
@@ -636,7 +636,7 @@ namespace PinFlux
                 // The @startid placeholder takes a DateTime in the queued view and an integer id
                 // in the pending view, matching the column each query compares it against.
                 if (ISpostingpin) {
-                    cmd.Parameters.AddWithValue("startid", Convert.ToDateTime(starttimeid));
+                    cmd.Parameters.AddWithValue("startid", starttimeid);
                 }
                 else
                 {
@@ -699,14 +699,14 @@ namespace PinFlux
         {
             string query = "SELECT isfollowed from FollowUsers WHERE boardid=@boardID AND accountid=@accountID AND userid=@userId;";
             UserInfo user = new UserInfo();
-            return Convert.ToInt32(Convert.ToInt32(DBManager.ExecuteScalar(query, new Dictionary<string, object>
+            return Convert.ToInt32(DBManager.ExecuteScalar(query, new Dictionary<string, object>
             {
 
                 {"boardID", boardID},
                 {"accountID",accountID },
                 {"userId",  userId }
 
-            })));
+            }));
         }
         /// <summary>
         /// Scans every error-free row of the board in id order and keeps only the last one read, so
