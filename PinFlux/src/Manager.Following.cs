@@ -395,8 +395,7 @@ namespace PinFlux
         /// </summary>
         public static List<Followers> GetFollowers(int accountid)
         {
-            string query = "";
-                query = "SELECT * FROM followers WHERE accountid=@accountid";
+            string query = "SELECT * FROM followers WHERE accountid=@accountid";
             List<Followers> followers = new List<Followers>();
             using (SQLiteConnection conn = DBManager.GetConnection())
             {
@@ -556,9 +555,7 @@ namespace PinFlux
         public static UserInfo GetUnFollowUser(int boardID, TaskType tasktype, int accountID,int certaintime)
         {
             DateTime tm = DateTime.Now;
-            var date = tm.ToString();
-            double value = (double)-certaintime;
-            DateTime result = tm.AddMinutes(value);
+            DateTime cutoff = tm.AddMinutes(-certaintime);
             string query = "SELECT * FROM followusers INNER JOIN autopost ON followusers.boardid=autopost.boardid WHERE followusers.postedOn<=@currentTime AND followusers.boardid=@boardID AND autopost.accountid=@accountID AND  followusers.posted = 1 AND followusers.IsError = 0 AND followusers.IsHide = 1 AND (followusers.isUnfollowed is NULL OR followusers.isUnfollowed = 0) AND autopost.type=@taskType ORDER BY followusers.postedOn LIMIT 1";
             using (SQLiteConnection conn = DBManager.GetConnection())
             {
@@ -567,7 +564,7 @@ namespace PinFlux
                 cmd.Parameters.AddWithValue("accountID", accountID);
                 cmd.Parameters.AddWithValue("boardID", boardID);
                 cmd.Parameters.AddWithValue("taskType", tasktype);
-                cmd.Parameters.AddWithValue("currentTime",result);
+                cmd.Parameters.AddWithValue("currentTime",cutoff);
                 
 
                 using (SQLiteDataReader reader = cmd.ExecuteReader())
@@ -681,7 +678,6 @@ namespace PinFlux
         public static DateTime GetFollowedTime(int boardID, int accountID, string userId)
         {
             string query = "SELECT followeddate from FollowUsers WHERE boardid=@boardID AND accountid=@accountID AND userid=@userId;";
-            UserInfo user = new UserInfo();
             return Convert.ToDateTime(DBManager.ExecuteScalar(query, new Dictionary<string, object>
             {
 
@@ -698,7 +694,6 @@ namespace PinFlux
         public static int GetIsFollowing(int boardID, int accountID, string userId)
         {
             string query = "SELECT isfollowed from FollowUsers WHERE boardid=@boardID AND accountid=@accountID AND userid=@userId;";
-            UserInfo user = new UserInfo();
             return Convert.ToInt32(DBManager.ExecuteScalar(query, new Dictionary<string, object>
             {
 
