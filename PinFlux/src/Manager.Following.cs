@@ -261,13 +261,13 @@ namespace PinFlux
         {
             string query = "INSERT INTO repinurl(boardid,url,accountid,selectpincount,type)VALUES(@boardID,@url,@accountID,@selectPinCount,@type)";
             System.Text.StringBuilder str1 = new System.Text.StringBuilder();
-            Uri result = new Uri("https://www.pinterest.com/");
+            Uri baseUri = new Uri("https://www.pinterest.com/");
 
             
             SearchPinsInfo searchPinsInfo = new SearchPinsInfo();
             foreach (var item in repinurl)
             {
-                Uri uri = new Uri(result, item);
+                Uri uri = new Uri(baseUri, item);
                 str1.Append(uri.AbsolutePath??"");
 
                 string username = null;
@@ -759,12 +759,12 @@ namespace PinFlux
         /// </summary>
         public static DateTime GetFollowUserMaxDate(int accountID)
         {
-            var qq = DBManager.ExecuteScalar("SELECT MAX(QueuedOn) FROM followusers WHERE isError=0 AND accountid=@accountID AND (IsQueued=1 OR autoqueue=1)", new Dictionary<string, object>()
+            var maxQueuedOn = DBManager.ExecuteScalar("SELECT MAX(QueuedOn) FROM followusers WHERE isError=0 AND accountid=@accountID AND (IsQueued=1 OR autoqueue=1)", new Dictionary<string, object>()
             {
             {"accountID", accountID  }
             });
-            if (qq != DBNull.Value)
-                return System.Convert.ToDateTime(qq);
+            if (maxQueuedOn != DBNull.Value)
+                return System.Convert.ToDateTime(maxQueuedOn);
             return DateTime.Now;
         }
 
@@ -786,23 +786,23 @@ namespace PinFlux
         {
             if (!ISpostingpin)
             {
-                var qq = DBManager.ExecuteScalar("SELECT MAX(id) FROM followusers WHERE isError=0 AND accountid=@accountID AND ishide = 0 AND Posted = 0 AND IsQueued=0 AND autoqueue=0", new Dictionary<string, object>()
+                var maxId = DBManager.ExecuteScalar("SELECT MAX(id) FROM followusers WHERE isError=0 AND accountid=@accountID AND ishide = 0 AND Posted = 0 AND IsQueued=0 AND autoqueue=0", new Dictionary<string, object>()
                 {
                 {"accountID", accountID  }
                 });
-                if (qq != DBNull.Value)
-                    return Convert.ToInt32(qq);
+                if (maxId != DBNull.Value)
+                    return Convert.ToInt32(maxId);
                 return 0;
             }
             else
             {
-                var qq = DBManager.ExecuteScalar("SELECT MAX(id) FROM followusers WHERE isError=0 AND accountid=@accountID  AND  (IsQueued=1 OR autoqueue=1)", new Dictionary<string, object>()
+                var maxId = DBManager.ExecuteScalar("SELECT MAX(id) FROM followusers WHERE isError=0 AND accountid=@accountID  AND  (IsQueued=1 OR autoqueue=1)", new Dictionary<string, object>()
                 {
                   {"accountID", accountID  }
 
                  });
-                if (qq != DBNull.Value)
-                    return Convert.ToInt32(qq);
+                if (maxId != DBNull.Value)
+                    return Convert.ToInt32(maxId);
                 return 0;
             }
         }
@@ -870,11 +870,11 @@ namespace PinFlux
         /// </summary>
         public static DateTime GetPostFollowUserMaxDate()
         {
-            var qq = DBManager.ExecuteScalar("SELECT MAX(postedOn) FROM followusers WHERE  posted = 1 AND IsError=0", new Dictionary<string, object>()
+            var maxPostedOn = DBManager.ExecuteScalar("SELECT MAX(postedOn) FROM followusers WHERE  posted = 1 AND IsError=0", new Dictionary<string, object>()
             {
             });
-            if (qq != DBNull.Value)
-                return System.Convert.ToDateTime(qq);
+            if (maxPostedOn != DBNull.Value)
+                return System.Convert.ToDateTime(maxPostedOn);
             return DateTime.Now;
         }
     }
