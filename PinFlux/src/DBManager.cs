@@ -18,15 +18,13 @@ namespace PinFlux
     {
         private static string GetConnectionString()
         {
-            string sURL = Globals.GetAppDataPath() + @"\pinflux2.db";
+            string dbPath = Globals.GetAppDataPath() + @"\pinflux2.db";
             // The journal, cache, page size and sync settings are written into the connection
             // string, so they apply to every connection built here.
-            string ConnectionString = "Data Source = " + sURL + "; " + "Version = 3;" + "Journal Mode=WAL; " +
+            return "Data Source = " + dbPath + "; " + "Version = 3;" + "Journal Mode=WAL; " +
                                                             "Cache Size=20000; " +
                                                             "Page Size=32768; " +
                                                             "Synchronous=Off;";
-
-            return ConnectionString;
         }
 
         /// <summary>
@@ -35,11 +33,10 @@ namespace PinFlux
         /// </summary>
         public static SQLiteConnection GetConnection()
         {
-            SQLiteConnection sqlCon = new SQLiteConnection();
-            SQLiteConnection sqlCon1 = new SQLiteConnection(GetConnectionString());
+            SQLiteConnection connection = new SQLiteConnection(GetConnectionString());
 
-            sqlCon1.Open();
-            return sqlCon1;
+            connection.Open();
+            return connection;
         }
 
         /// <summary>
