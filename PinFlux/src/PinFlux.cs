@@ -113,7 +113,6 @@ namespace PinFlux
         /// </summary>
         public static System.Net.WebProxy GetProxy(string proxy)
         {
-            Random rand = new Random();
             // Splitting on \n leaves any \r from Windows line endings on each entry; the Trim
             // below removes it.
             string[] arrProxy = proxy.Split('\n');
@@ -160,8 +159,7 @@ namespace PinFlux
                     // Credentials are attached only when the entry carried a user name.
                     if (!string.IsNullOrEmpty(strUser))
                     {
-                        System.Net.NetworkCredential nc = new System.Net.NetworkCredential(strUser, strPass);
-                        prox.Credentials = nc;
+                        prox.Credentials = new System.Net.NetworkCredential(strUser, strPass);
                     }
                     return prox;
                 }
