@@ -214,15 +214,15 @@ namespace PinFlux
         /// </summary>
         public static void CreateAppDataPath()
         {
-            string AN = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            if (!Directory.Exists(AN + "\\valtevia"))
+            string appData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+            if (!Directory.Exists(appData + "\\valtevia"))
             {
-                Directory.CreateDirectory(AN + "\\valtevia");
+                Directory.CreateDirectory(appData + "\\valtevia");
             }
 
-            if (!Directory.Exists(AN + "\\valtevia\\Pinflux2"))
+            if (!Directory.Exists(appData + "\\valtevia\\Pinflux2"))
             {
-                Directory.CreateDirectory(AN + "\\valtevia\\Pinflux2");
+                Directory.CreateDirectory(appData + "\\valtevia\\Pinflux2");
             }
         }
 
