@@ -262,7 +262,7 @@ namespace PinFlux
                 request.Method = "GET";
                 // Error status codes such as 404 or 500 make GetResponse throw a WebException,
                 // which the catch below turns into a false result.
-                responseStream = new System.IO.StreamReader(((System.Net.HttpWebResponse)request.GetResponse()).GetResponseStream());
+                responseStream = new System.IO.StreamReader(request.GetResponse().GetResponseStream());
                 strResponse = responseStream.ReadToEnd().Trim();
                 return new Dictionary<string, object>() { { "result", true }, { "content", strResponse } };
             }      
