@@ -122,7 +122,7 @@ namespace PinFlux
             }
             try
             {
-                int rowIndex = DBManager.ExecuteNonQuery(query, new Dictionary<string, object>
+                int rowsAffected = DBManager.ExecuteNonQuery(query, new Dictionary<string, object>
                     {
                         {"name", board.FollowName},
                         {"boardID", board.BoardId},
@@ -145,8 +145,8 @@ namespace PinFlux
                         {"privacy", board.Privacy  },
                      {"isAutoPosted", board.isAutoPosted }});
 
-                if (rowIndex > 0)
-                    return Convert.ToInt32(rowIndex);
+                if (rowsAffected > 0)
+                    return rowsAffected;
 
             }
             catch (Exception)
@@ -180,7 +180,7 @@ namespace PinFlux
                 // Reading the clock once keeps the three timestamps identical. Three separate
                 // DateTime.Now reads could differ by a few ticks.
                 DateTime currenttimeandDate = DateTime.Now;
-                int rowIndex = DBManager.ExecuteNonQuery(query, new Dictionary<string, object>
+                int rowsAffected = DBManager.ExecuteNonQuery(query, new Dictionary<string, object>
                     {
                         {"name", board.FollowName},
                         {"boardID", board.BoardId},
@@ -203,8 +203,8 @@ namespace PinFlux
                         {"privacy", board.Privacy  },
                      {"isAutoPosted", board.isAutoPosted }});
 
-                if (rowIndex > 0)
-                    return Convert.ToInt32(rowIndex);
+                if (rowsAffected > 0)
+                    return rowsAffected;
 
             }
             catch (Exception)
@@ -261,13 +261,13 @@ namespace PinFlux
         {
             string query = "INSERT INTO repinurl(boardid,url,accountid,selectpincount,type)VALUES(@boardID,@url,@accountID,@selectPinCount,@type)";
             System.Text.StringBuilder str1 = new System.Text.StringBuilder();
-            Uri result = new Uri("https://www.pinterest.com/");
+            Uri baseUri = new Uri("https://www.pinterest.com/");
 
             
             SearchPinsInfo searchPinsInfo = new SearchPinsInfo();
             foreach (var item in repinurl)
             {
-                Uri uri = new Uri(result, item);
+                Uri uri = new Uri(baseUri, item);
                 str1.Append(uri.AbsolutePath??"");
 
                 string username = null;
@@ -280,7 +280,7 @@ namespace PinFlux
                 // hold the user and board segments. For "/someuser/recipes/" the stored value is
                 // "someuser/recipes". A path with fewer than two segments makes index 2 throw.
                 splitusername = username.Split(split);
-                searchPinsInfo.BoardName = Convert.ToString(splitusername[1] + "/" + splitusername[2]);
+                searchPinsInfo.BoardName = splitusername[1] + "/" + splitusername[2];
                 // The builder is reused across iterations, so clearing it here stops the next URL
                 // from being appended onto this one.
                 str1.Clear();
@@ -371,9 +371,9 @@ namespace PinFlux
 
                 }
                 if (splitusername.Length > 2)
-                    searchPinsInfo.BoardName = Convert.ToString(splitusername[1] + "/" + splitusername[2]);
+                    searchPinsInfo.BoardName = splitusername[1] + "/" + splitusername[2];
                 else
-                    searchPinsInfo.BoardName = Convert.ToString(splitusername[1] + "/");
+                    searchPinsInfo.BoardName = splitusername[1] + "/";
 
                 if (!IsBoardUrlExisting(searchPinsInfo.BoardName, boardID, accountID, manageType))
                 {
@@ -395,8 +395,7 @@ namespace PinFlux
         /// </summary>
         public static List<Followers> GetFollowers(int accountid)
         {
-            string query = "";
-                query = "SELECT * FROM followers WHERE accountid=@accountid";
+            string query = "SELECT * FROM followers WHERE accountid=@accountid";
             List<Followers> followers = new List<Followers>();
             using (SQLiteConnection conn = DBManager.GetConnection())
             {
@@ -447,15 +446,15 @@ namespace PinFlux
                     string query = "INSERT INTO followers(accountid,userid) VALUES(@accountid,@userid);";
                     try
                     {
-                        int rowIndex = DBManager.ExecuteNonQuery(query, new Dictionary<string, object>
+                        int rowsAffected = DBManager.ExecuteNonQuery(query, new Dictionary<string, object>
                     {
                         {"accountid", accountid},
                         {"userid", user.Userid }
 
                     });
 
-                        if (rowIndex > 0)
-                            return Convert.ToInt32(rowIndex);
+                        if (rowsAffected > 0)
+                            return rowsAffected;
 
                     }
                     catch (Exception)
@@ -556,9 +555,7 @@ namespace PinFlux
         public static UserInfo GetUnFollowUser(int boardID, TaskType tasktype, int accountID,int certaintime)
         {
             DateTime tm = DateTime.Now;
-            var date = tm.ToString();
-            double value = (double)-certaintime;
-            DateTime result = tm.AddMinutes(value);
+            DateTime cutoff = tm.AddMinutes(-certaintime);
             string query = "SELECT * FROM followusers INNER JOIN autopost ON followusers.boardid=autopost.boardid WHERE followusers.postedOn<=@currentTime AND followusers.boardid=@boardID AND autopost.accountid=@accountID AND  followusers.posted = 1 AND followusers.IsError = 0 AND followusers.IsHide = 1 AND (followusers.isUnfollowed is NULL OR followusers.isUnfollowed = 0) AND autopost.type=@taskType ORDER BY followusers.postedOn LIMIT 1";
             using (SQLiteConnection conn = DBManager.GetConnection())
             {
@@ -567,7 +564,7 @@ namespace PinFlux
                 cmd.Parameters.AddWithValue("accountID", accountID);
                 cmd.Parameters.AddWithValue("boardID", boardID);
                 cmd.Parameters.AddWithValue("taskType", tasktype);
-                cmd.Parameters.AddWithValue("currentTime",result);
+                cmd.Parameters.AddWithValue("currentTime",cutoff);
                 
 
                 using (SQLiteDataReader reader = cmd.ExecuteReader())
@@ -636,7 +633,7 @@ namespace PinFlux
                 // The @startid placeholder takes a DateTime in the queued view and an integer id
                 // in the pending view, matching the column each query compares it against.
                 if (ISpostingpin) {
-                    cmd.Parameters.AddWithValue("startid", Convert.ToDateTime(starttimeid));
+                    cmd.Parameters.AddWithValue("startid", starttimeid);
                 }
                 else
                 {
@@ -681,7 +678,6 @@ namespace PinFlux
         public static DateTime GetFollowedTime(int boardID, int accountID, string userId)
         {
             string query = "SELECT followeddate from FollowUsers WHERE boardid=@boardID AND accountid=@accountID AND userid=@userId;";
-            UserInfo user = new UserInfo();
             return Convert.ToDateTime(DBManager.ExecuteScalar(query, new Dictionary<string, object>
             {
 
@@ -698,15 +694,14 @@ namespace PinFlux
         public static int GetIsFollowing(int boardID, int accountID, string userId)
         {
             string query = "SELECT isfollowed from FollowUsers WHERE boardid=@boardID AND accountid=@accountID AND userid=@userId;";
-            UserInfo user = new UserInfo();
-            return Convert.ToInt32(Convert.ToInt32(DBManager.ExecuteScalar(query, new Dictionary<string, object>
+            return Convert.ToInt32(DBManager.ExecuteScalar(query, new Dictionary<string, object>
             {
 
                 {"boardID", boardID},
                 {"accountID",accountID },
                 {"userId",  userId }
 
-            })));
+            }));
         }
         /// <summary>
         /// Scans every error-free row of the board in id order and keeps only the last one read, so
@@ -764,12 +759,12 @@ namespace PinFlux
         /// </summary>
         public static DateTime GetFollowUserMaxDate(int accountID)
         {
-            var qq = DBManager.ExecuteScalar("SELECT MAX(QueuedOn) FROM followusers WHERE isError=0 AND accountid=@accountID AND (IsQueued=1 OR autoqueue=1)", new Dictionary<string, object>()
+            var maxQueuedOn = DBManager.ExecuteScalar("SELECT MAX(QueuedOn) FROM followusers WHERE isError=0 AND accountid=@accountID AND (IsQueued=1 OR autoqueue=1)", new Dictionary<string, object>()
             {
             {"accountID", accountID  }
             });
-            if (qq != DBNull.Value)
-                return System.Convert.ToDateTime(qq);
+            if (maxQueuedOn != DBNull.Value)
+                return System.Convert.ToDateTime(maxQueuedOn);
             return DateTime.Now;
         }
 
@@ -791,23 +786,23 @@ namespace PinFlux
         {
             if (!ISpostingpin)
             {
-                var qq = DBManager.ExecuteScalar("SELECT MAX(id) FROM followusers WHERE isError=0 AND accountid=@accountID AND ishide = 0 AND Posted = 0 AND IsQueued=0 AND autoqueue=0", new Dictionary<string, object>()
+                var maxId = DBManager.ExecuteScalar("SELECT MAX(id) FROM followusers WHERE isError=0 AND accountid=@accountID AND ishide = 0 AND Posted = 0 AND IsQueued=0 AND autoqueue=0", new Dictionary<string, object>()
                 {
                 {"accountID", accountID  }
                 });
-                if (qq != DBNull.Value)
-                    return Convert.ToInt32(qq);
+                if (maxId != DBNull.Value)
+                    return Convert.ToInt32(maxId);
                 return 0;
             }
             else
             {
-                var qq = DBManager.ExecuteScalar("SELECT MAX(id) FROM followusers WHERE isError=0 AND accountid=@accountID  AND  (IsQueued=1 OR autoqueue=1)", new Dictionary<string, object>()
+                var maxId = DBManager.ExecuteScalar("SELECT MAX(id) FROM followusers WHERE isError=0 AND accountid=@accountID  AND  (IsQueued=1 OR autoqueue=1)", new Dictionary<string, object>()
                 {
                   {"accountID", accountID  }
 
                  });
-                if (qq != DBNull.Value)
-                    return Convert.ToInt32(qq);
+                if (maxId != DBNull.Value)
+                    return Convert.ToInt32(maxId);
                 return 0;
             }
         }
@@ -875,11 +870,11 @@ namespace PinFlux
         /// </summary>
         public static DateTime GetPostFollowUserMaxDate()
         {
-            var qq = DBManager.ExecuteScalar("SELECT MAX(postedOn) FROM followusers WHERE  posted = 1 AND IsError=0", new Dictionary<string, object>()
+            var maxPostedOn = DBManager.ExecuteScalar("SELECT MAX(postedOn) FROM followusers WHERE  posted = 1 AND IsError=0", new Dictionary<string, object>()
             {
             });
-            if (qq != DBNull.Value)
-                return System.Convert.ToDateTime(qq);
+            if (maxPostedOn != DBNull.Value)
+                return System.Convert.ToDateTime(maxPostedOn);
             return DateTime.Now;
         }
     }

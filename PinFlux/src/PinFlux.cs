@@ -113,7 +113,6 @@ namespace PinFlux
         /// </summary>
         public static System.Net.WebProxy GetProxy(string proxy)
         {
-            Random rand = new Random();
             // Splitting on \n leaves any \r from Windows line endings on each entry; the Trim
             // below removes it.
             string[] arrProxy = proxy.Split('\n');
@@ -160,8 +159,7 @@ namespace PinFlux
                     // Credentials are attached only when the entry carried a user name.
                     if (!string.IsNullOrEmpty(strUser))
                     {
-                        System.Net.NetworkCredential nc = new System.Net.NetworkCredential(strUser, strPass);
-                        prox.Credentials = nc;
+                        prox.Credentials = new System.Net.NetworkCredential(strUser, strPass);
                     }
                     return prox;
                 }
@@ -216,15 +214,15 @@ namespace PinFlux
         /// </summary>
         public static void CreateAppDataPath()
         {
-            string AN = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            if (!Directory.Exists(AN + "\\valtevia"))
+            string appData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+            if (!Directory.Exists(appData + "\\valtevia"))
             {
-                Directory.CreateDirectory(AN + "\\valtevia");
+                Directory.CreateDirectory(appData + "\\valtevia");
             }
 
-            if (!Directory.Exists(AN + "\\valtevia\\Pinflux2"))
+            if (!Directory.Exists(appData + "\\valtevia\\Pinflux2"))
             {
-                Directory.CreateDirectory(AN + "\\valtevia\\Pinflux2");
+                Directory.CreateDirectory(appData + "\\valtevia\\Pinflux2");
             }
         }
 
@@ -264,7 +262,7 @@ namespace PinFlux
                 request.Method = "GET";
                 // Error status codes such as 404 or 500 make GetResponse throw a WebException,
                 // which the catch below turns into a false result.
-                responseStream = new System.IO.StreamReader(((System.Net.HttpWebResponse)request.GetResponse()).GetResponseStream());
+                responseStream = new System.IO.StreamReader(request.GetResponse().GetResponseStream());
                 strResponse = responseStream.ReadToEnd().Trim();
                 return new Dictionary<string, object>() { { "result", true }, { "content", strResponse } };
             }      
