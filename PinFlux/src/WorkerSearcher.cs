@@ -92,7 +92,7 @@ namespace PinFlux
                     parts = path.Split(separator);
                     for (index = 0; index <= parts.Length - 1; index++)
                     {
-                        article.BoardName = Convert.ToString(parts[1] + "/" + parts[2]);
+                        article.BoardName = parts[1] + "/" + parts[2];
                     }
                     article.AccountID = board.AccountID;
                     article.BoardID = board.ID;
