@@ -23,7 +23,7 @@ namespace PinFlux
 {
     public class WorkerSearcher
     {
-        private static object lockobj1 = new object();
+        private static object savePinLock = new object();
         
         public static void SearchPinterest(object datain)
         {
@@ -107,7 +107,7 @@ namespace PinFlux
                     article.Keyword = keyword;
                     // The lock makes the existence check and the save one step for threads in this
                     // process, so two searches on the same board cannot both insert the same pin.
-                    lock (lockobj1)
+                    lock (savePinLock)
                     {
                         if (!Manager.IsPinExisting(board.ID, board.AccountID, pin.PinId, Manager.TaskType.Pin))
                         {
