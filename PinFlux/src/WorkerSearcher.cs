@@ -32,9 +32,9 @@ namespace PinFlux
             {
                 // datain must be an object array whose first element is the target Board; anything
                 // else throws an invalid cast.
-                Pinterest.Board boards = (Pinterest.Board)(((object[])datain)[0]);
+                Pinterest.Board board = (Pinterest.Board)(((object[])datain)[0]);
                 Pinterest.UserInfo userinfo = new Pinterest.UserInfo();
-                var accountinfo = Manager.GetAccounts(boards.AccountID);
+                var accountinfo = Manager.GetAccounts(board.AccountID);
 
                 if (accountinfo.IsAutoPost)
                 {
@@ -42,13 +42,13 @@ namespace PinFlux
                     userinfo.SessionId = accountinfo.SessionId;
                     userinfo._Bparam = accountinfo._Bparam;
 
-                    foreach (String keyi in Supervisor.boardkeywords)
+                    foreach (String keyword in Supervisor.boardkeywords)
                     {
-                        var pinsSearched = Pinterest.SearchPins(userinfo, keyi, "");
+                        var pinsSearched = Pinterest.SearchPins(userinfo, keyword, "");
                         if (pinsSearched != null)
                         {
                             var cpins = pinsSearched.ToList();
-                            AddPins(cpins, boards, keyi);
+                            AddPins(cpins, board, keyword);
                         }
                     }
                 }
