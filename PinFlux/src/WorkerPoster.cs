@@ -78,9 +78,9 @@ namespace PinFlux
         /// ID is the local follow-board row and BoardId is the site's board id; both go to
         /// PostFollowBoards.
         /// </summary>
-        public static void FollowBoard(object unfollowBoard)
+        public static void FollowBoard(object queuedBoard)
         {
-            Pinterest.Board followBoard = (Pinterest.Board)unfollowBoard;
+            Pinterest.Board followBoard = (Pinterest.Board)queuedBoard;
 
             if (followBoard != null)
             {
@@ -94,9 +94,9 @@ namespace PinFlux
         /// UserID is the site's user id used to find the follow row; ID is passed along as the
         /// follow row number.
         /// </summary>
-        public static void FollowUser(object unfollowUser)
+        public static void FollowUser(object queuedUser)
         {
-            Pinterest.UserInfo followUser = (Pinterest.UserInfo)unfollowUser;
+            Pinterest.UserInfo followUser = (Pinterest.UserInfo)queuedUser;
 
             if (followUser != null)
             {
