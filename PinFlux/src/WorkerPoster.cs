@@ -155,8 +155,7 @@ namespace PinFlux
                         {
                             Manager.SaveUnFollowBoards(unfollowboards, true);
                             Pinterest.Board pin = null;
-                            Manager.TaskType tt = Manager.TaskType.BoardUnFollow;
-                            pin = Manager.GetUnFollowBoard(unfollowboard.BoardId, tt,unfollowboard.AccountID);
+                            pin = Manager.GetUnFollowBoard(unfollowboard.BoardId, Manager.TaskType.BoardUnFollow,unfollowboard.AccountID);
                             if (unfollowBoard != null && pin!= null)
                             {
                                 pin.isAutoPosted = true;
@@ -386,13 +385,12 @@ namespace PinFlux
         {
             if (Globals.IsFeatureAllowed("AutoRePin", 1))//If Auto rePin is enable
             {
-                string Redirectlink = "";
                 Pinterest.SearchPinsInfo pinInfo = Manager.GetPinFromID(pinid, Manager.TaskType.RePin);
                 Pinterest.Board boardselected = Manager.GetBoard(boardID);
                 pinInfo.PostedOn = DateTime.Now;
                 pinInfo.Posted = true;
                 pinInfo.IsHide = true;
-                pinInfo.RedirectLink = Redirectlink;
+                pinInfo.RedirectLink = "";
                 pinInfo.Type = Manager.TaskType.RePin;
                 SubmitRePins(pinInfo, boardselected.AccountID, boardselected.ID.ToString(), boardselected.BoardId, pinInfo.PinId, pinInfo.Description);
             }
