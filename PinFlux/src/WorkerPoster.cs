@@ -284,7 +284,7 @@ namespace PinFlux
                             if (pinInfo.Title.Contains("|"))
                             {
                                 string[] u1 = pinInfo.Title.Split(new string[] { "|" }, StringSplitOptions.None);
-                                string title = u1[0].ToString();
+                                string title = u1[0];
                                 pinURLInfo.Title = title.Replace("{", "");
                             }
                             else
@@ -303,7 +303,7 @@ namespace PinFlux
                         if (pinInfo.Description.Contains("|"))
                         {
                             string[] d1 = pinInfo.Description.Split(new string[] { "|" }, StringSplitOptions.None);
-                            description = d1[0].ToString();
+                            description = d1[0];
                             descri = pinURLInfo.Description + " " + description;
                             if (descri.Length > 500)
                             {
