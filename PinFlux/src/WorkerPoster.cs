@@ -412,11 +412,11 @@ namespace PinFlux
                 {
                     Pinterest.AccessToken = isAuotPost.AccessToken;
                     Pinterest.UserInfo accountinfo = new Pinterest.UserInfo();
-                    Pinterest pin = new Pinterest();
+                    Pinterest client = new Pinterest();
                     accountinfo.CsrfToken = isAuotPost.CsrfToken;
                     accountinfo.SessionId = isAuotPost.SessionId;
                     accountinfo._Bparam = isAuotPost._Bparam;
-                    pinurl = pin.RePins(boardid, pinid, boardNote, accountinfo);
+                    pinurl = client.RePins(boardid, pinid, boardNote, accountinfo);
                     pins.Pinurl = pinurl;
                     // Any non-empty reply other than "NotFound" counts as a successful repin and
                     // is stored as the pin's Pinurl.
