@@ -616,13 +616,13 @@ namespace PinFlux
                 {
                     if (!String.IsNullOrEmpty(str) && !Globals.IsError)
                     {
-                        Pinterest.UserInfo boards = Manager.GetFollowUserFromID(accountID, userid);
-                        boards.IsUnFollowed = true;
-                        Manager.SaveFollowUserSetting(boards, true);
-                        boards.PostedOn = DateTime.Now;
-                        boards.Posted = true;
-                        boards.IsHide = true;
-                        Manager.SaveUnFollowUsers(boards, false);
+                        Pinterest.UserInfo followedUser = Manager.GetFollowUserFromID(accountID, userid);
+                        followedUser.IsUnFollowed = true;
+                        Manager.SaveFollowUserSetting(followedUser, true);
+                        followedUser.PostedOn = DateTime.Now;
+                        followedUser.Posted = true;
+                        followedUser.IsHide = true;
+                        Manager.SaveUnFollowUsers(followedUser, false);
                     }
                     else
                     {
