@@ -22,7 +22,7 @@ namespace PinFlux
     public static class WorkerPoster
     {
 
-        private static object objoPinPostLock = new object();
+        private static object pinPostLock = new object();
         /// <summary>
         /// Position in the comma-separated link list of a board's pin load; it is shared by every
         /// MakePostPin call, so consecutive pins take consecutive links and wrap back to the first.
