@@ -64,13 +64,13 @@ namespace PinFlux
         /// </summary>
         public static void PostImage(object postImage)
         {
-            Pinterest.UserInfo PostImage = (Pinterest.UserInfo)postImage;
+            Pinterest.UserInfo image = (Pinterest.UserInfo)postImage;
 
-            if (PostImage != null)
+            if (image != null)
             {
                 if (Globals.IsFeatureAllowed("AutoPostImage", 1))//If Image publisher is enable
                 {
-                    MakePostImage(PostImage.ID, PostImage.AccountID, PostImage.BoardID);
+                    MakePostImage(image.ID, image.AccountID, image.BoardID);
                 }
             }
         }
