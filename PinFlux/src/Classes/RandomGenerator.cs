@@ -26,7 +26,7 @@ namespace PinFlux.Classes
             }
             catch (Exception ex)
             {
-                return Convert.ToInt32(70);
+                return 70;
             }
         }
     }
