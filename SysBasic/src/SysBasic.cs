@@ -15,8 +15,6 @@ namespace SysBasic
 
             try
             {
-                ConnectionOptions oConn = new ConnectionOptions();
-
                 // The default scope is the local machine's root\cimv2 namespace.
                 ManagementScope oMs = new ManagementScope();
                 ObjectQuery oQuery = new ObjectQuery("SELECT DeviceID,Model,Signature,Name FROM Win32_DiskDrive");
@@ -52,8 +50,6 @@ namespace SysBasic
         {
             try
             {
-                ConnectionOptions oConn = new ConnectionOptions();
-                
                 ManagementScope oMs = new ManagementScope();
                 ObjectQuery oQuery = new ObjectQuery("SELECT SerialNumber FROM Win32_BIOS");
                 using (ManagementObjectSearcher oSearcher = new ManagementObjectSearcher(oMs, oQuery))
@@ -80,8 +76,6 @@ namespace SysBasic
         {
             try
             {
-                ConnectionOptions oConn = new ConnectionOptions();
-
                 ManagementScope oMs = new ManagementScope();
                 ObjectQuery oQuery = new ObjectQuery("SELECT MacAddress FROM Win32_NetworkAdapter");
                 using (ManagementObjectSearcher oSearcher = new ManagementObjectSearcher(oMs, oQuery))
