@@ -22,7 +22,7 @@ namespace PinFlux
     public static class WorkerPoster
     {
 
-        private static object objoPinPostLock = new object();
+        private static object pinPostLock = new object();
         /// <summary>
         /// Position in the comma-separated link list of a board's pin load; it is shared by every
         /// MakePostPin call, so consecutive pins take consecutive links and wrap back to the first.
@@ -64,13 +64,13 @@ namespace PinFlux
         /// </summary>
         public static void PostImage(object postImage)
         {
-            Pinterest.UserInfo PostImage = (Pinterest.UserInfo)postImage;
+            Pinterest.UserInfo image = (Pinterest.UserInfo)postImage;
 
-            if (PostImage != null)
+            if (image != null)
             {
                 if (Globals.IsFeatureAllowed("AutoPostImage", 1))//If Image publisher is enable
                 {
-                    MakePostImage(PostImage.ID, PostImage.AccountID, PostImage.BoardID);
+                    MakePostImage(image.ID, image.AccountID, image.BoardID);
                 }
             }
         }
@@ -78,9 +78,9 @@ namespace PinFlux
         /// ID is the local follow-board row and BoardId is the site's board id; both go to
         /// PostFollowBoards.
         /// </summary>
-        public static void FollowBoard(object unfollowBoard)
+        public static void FollowBoard(object queuedBoard)
         {
-            Pinterest.Board followBoard = (Pinterest.Board)unfollowBoard;
+            Pinterest.Board followBoard = (Pinterest.Board)queuedBoard;
 
             if (followBoard != null)
             {
@@ -94,9 +94,9 @@ namespace PinFlux
         /// UserID is the site's user id used to find the follow row; ID is passed along as the
         /// follow row number.
         /// </summary>
-        public static void FollowUser(object unfollowUser)
+        public static void FollowUser(object queuedUser)
         {
-            Pinterest.UserInfo followUser = (Pinterest.UserInfo)unfollowUser;
+            Pinterest.UserInfo followUser = (Pinterest.UserInfo)queuedUser;
 
             if (followUser != null)
             {
@@ -155,8 +155,7 @@ namespace PinFlux
                         {
                             Manager.SaveUnFollowBoards(unfollowboards, true);
                             Pinterest.Board pin = null;
-                            Manager.TaskType tt = Manager.TaskType.BoardUnFollow;
-                            pin = Manager.GetUnFollowBoard(unfollowboard.BoardId, tt,unfollowboard.AccountID);
+                            pin = Manager.GetUnFollowBoard(unfollowboard.BoardId, Manager.TaskType.BoardUnFollow,unfollowboard.AccountID);
                             if (unfollowBoard != null && pin!= null)
                             {
                                 pin.isAutoPosted = true;
@@ -285,7 +284,7 @@ namespace PinFlux
                             if (pinInfo.Title.Contains("|"))
                             {
                                 string[] u1 = pinInfo.Title.Split(new string[] { "|" }, StringSplitOptions.None);
-                                string title = u1[0].ToString();
+                                string title = u1[0];
                                 pinURLInfo.Title = title.Replace("{", "");
                             }
                             else
@@ -304,7 +303,7 @@ namespace PinFlux
                         if (pinInfo.Description.Contains("|"))
                         {
                             string[] d1 = pinInfo.Description.Split(new string[] { "|" }, StringSplitOptions.None);
-                            description = d1[0].ToString();
+                            description = d1[0];
                             descri = pinURLInfo.Description + " " + description;
                             if (descri.Length > 500)
                             {
@@ -386,13 +385,12 @@ namespace PinFlux
         {
             if (Globals.IsFeatureAllowed("AutoRePin", 1))//If Auto rePin is enable
             {
-                string Redirectlink = "";
                 Pinterest.SearchPinsInfo pinInfo = Manager.GetPinFromID(pinid, Manager.TaskType.RePin);
                 Pinterest.Board boardselected = Manager.GetBoard(boardID);
                 pinInfo.PostedOn = DateTime.Now;
                 pinInfo.Posted = true;
                 pinInfo.IsHide = true;
-                pinInfo.RedirectLink = Redirectlink;
+                pinInfo.RedirectLink = "";
                 pinInfo.Type = Manager.TaskType.RePin;
                 SubmitRePins(pinInfo, boardselected.AccountID, boardselected.ID.ToString(), boardselected.BoardId, pinInfo.PinId, pinInfo.Description);
             }
@@ -414,11 +412,11 @@ namespace PinFlux
                 {
                     Pinterest.AccessToken = isAuotPost.AccessToken;
                     Pinterest.UserInfo accountinfo = new Pinterest.UserInfo();
-                    Pinterest pin = new Pinterest();
+                    Pinterest client = new Pinterest();
                     accountinfo.CsrfToken = isAuotPost.CsrfToken;
                     accountinfo.SessionId = isAuotPost.SessionId;
                     accountinfo._Bparam = isAuotPost._Bparam;
-                    pinurl = pin.RePins(boardid, pinid, boardNote, accountinfo);
+                    pinurl = client.RePins(boardid, pinid, boardNote, accountinfo);
                     pins.Pinurl = pinurl;
                     // Any non-empty reply other than "NotFound" counts as a successful repin and
                     // is stored as the pin's Pinurl.
@@ -618,13 +616,13 @@ namespace PinFlux
                 {
                     if (!String.IsNullOrEmpty(str) && !Globals.IsError)
                     {
-                        Pinterest.UserInfo boards = Manager.GetFollowUserFromID(accountID, userid);
-                        boards.IsUnFollowed = true;
-                        Manager.SaveFollowUserSetting(boards, true);
-                        boards.PostedOn = DateTime.Now;
-                        boards.Posted = true;
-                        boards.IsHide = true;
-                        Manager.SaveUnFollowUsers(boards, false);
+                        Pinterest.UserInfo followedUser = Manager.GetFollowUserFromID(accountID, userid);
+                        followedUser.IsUnFollowed = true;
+                        Manager.SaveFollowUserSetting(followedUser, true);
+                        followedUser.PostedOn = DateTime.Now;
+                        followedUser.Posted = true;
+                        followedUser.IsHide = true;
+                        Manager.SaveUnFollowUsers(followedUser, false);
                     }
                     else
                     {

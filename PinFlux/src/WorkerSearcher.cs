@@ -23,7 +23,7 @@ namespace PinFlux
 {
     public class WorkerSearcher
     {
-        private static object lockobj1 = new object();
+        private static object savePinLock = new object();
         
         public static void SearchPinterest(object datain)
         {
@@ -32,9 +32,9 @@ namespace PinFlux
             {
                 // datain must be an object array whose first element is the target Board; anything
                 // else throws an invalid cast.
-                Pinterest.Board boards = (Pinterest.Board)(((object[])datain)[0]);
+                Pinterest.Board board = (Pinterest.Board)(((object[])datain)[0]);
                 Pinterest.UserInfo userinfo = new Pinterest.UserInfo();
-                var accountinfo = Manager.GetAccounts(boards.AccountID);
+                var accountinfo = Manager.GetAccounts(board.AccountID);
 
                 if (accountinfo.IsAutoPost)
                 {
@@ -42,13 +42,13 @@ namespace PinFlux
                     userinfo.SessionId = accountinfo.SessionId;
                     userinfo._Bparam = accountinfo._Bparam;
 
-                    foreach (String keyi in Supervisor.boardkeywords)
+                    foreach (String keyword in Supervisor.boardkeywords)
                     {
-                        var pinsSearched = Pinterest.SearchPins(userinfo, keyi, "");
+                        var pinsSearched = Pinterest.SearchPins(userinfo, keyword, "");
                         if (pinsSearched != null)
                         {
                             var cpins = pinsSearched.ToList();
-                            AddPins(cpins, boards, keyi);
+                            AddPins(cpins, board, keyword);
                         }
                     }
                 }
@@ -92,7 +92,7 @@ namespace PinFlux
                     parts = path.Split(separator);
                     for (index = 0; index <= parts.Length - 1; index++)
                     {
-                        article.BoardName = Convert.ToString(parts[1] + "/" + parts[2]);
+                        article.BoardName = parts[1] + "/" + parts[2];
                     }
                     article.AccountID = board.AccountID;
                     article.BoardID = board.ID;
@@ -107,7 +107,7 @@ namespace PinFlux
                     article.Keyword = keyword;
                     // The lock makes the existence check and the save one step for threads in this
                     // process, so two searches on the same board cannot both insert the same pin.
-                    lock (lockobj1)
+                    lock (savePinLock)
                     {
                         if (!Manager.IsPinExisting(board.ID, board.AccountID, pin.PinId, Manager.TaskType.Pin))
                         {
