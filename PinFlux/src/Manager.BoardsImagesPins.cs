@@ -2,10 +2,10 @@
  * Reads and writes the local SQLite tables for boards, hard-drive images and collected pins, and
  * turns each board or image row into a Board or SearchPinsInfo object. Board rows come in several
  * filtered lists, and every board reader goes through the shared row mapper so all of them fill
- * the same fields. Images and pins are saved with one method each, which picks INSERT or UPDATE
- * and stamps the collected, posted and queued times with the current time on every save. Counts,
- * maximum id and maximum queue date feed GetImages, which pages through queued or unposted images
- * twenty at a time. Each reader opens its own connection from DBManager and disposes it before
+ * the same fields. Images and pins are saved with one method each, which picks INSERT or UPDATE:
+ * a new row is stamped with the current time, and an update keeps the collected and queued times
+ * and stores the object's posted time. Counts, maximum id and maximum queue date feed GetImages,
+ * which pages through queued or unposted images a page at a time. Each reader opens its own connection from DBManager and disposes it before
  * returning, so no state is held between calls.
  */
 #region Using Directives

@@ -1,7 +1,8 @@
 /*
  * Reads the local SQLite store and turns its rows into the objects the scheduling, queueing and
- * posting code works with. A few public methods run their own queries: the highest unfollow-user
- * id for an account, one unfollow user by user id, and turning a task-type name into its number.
+ * posting code works with. A few public methods run their own queries, for the highest
+ * unfollow-user id for an account and one unfollow user by user id; GetEnumValue turns a task-type
+ * name into its number.
  * The private mappers each take a reader that the caller has already moved onto a row with Read()
  * and copy that row's columns into a fresh object. They copy only the columns that are present and
  * not SQL NULL, so any field whose column is NULL keeps the default the new object starts with.

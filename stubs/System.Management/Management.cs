@@ -23,13 +23,6 @@ using System.Text.RegularExpressions;
 namespace System.Management
 {
     /// <summary>
-    /// Connection settings; the stand-in only reads the local machine, so there are none.
-    /// </summary>
-    internal class ConnectionOptions
-    {
-    }
-
-    /// <summary>
     /// The local machine's namespace.
     /// </summary>
     internal class ManagementScope

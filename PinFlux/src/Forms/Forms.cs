@@ -1,6 +1,6 @@
 /*
- * The program's dialogs. The first commit holds none of their screens; Globals keeps one of each
- * and opens or closes it, so each is a plain Form.
+ * The program's dialogs. Globals keeps one of each and opens or closes it, so each is a plain
+ * Form.
  */
 using System.Windows.Forms;
 
