@@ -170,19 +170,19 @@ namespace PinFlux
         /// </summary>
         private static UserInfo GetPostImage(SQLiteDataReader reader)
         {
-            UserInfo drPinImage = new UserInfo();
+            UserInfo postImage = new UserInfo();
 
             if (reader["boardid"] != null && reader["boardid"] != DBNull.Value)
             {
-                drPinImage.BoardID = Convert.ToInt32(reader["boardid"]);
+                postImage.BoardID = Convert.ToInt32(reader["boardid"]);
             }
             if (reader["boardid"] != null && reader["boardid"] != DBNull.Value)
             {
-                drPinImage.BoardID = Convert.ToInt32(reader["boardid"]);
+                postImage.BoardID = Convert.ToInt32(reader["boardid"]);
             }
             if (reader["id"] != null && reader["id"] != DBNull.Value)
             {
-                drPinImage.ID = Convert.ToInt32(reader["id"]);
+                postImage.ID = Convert.ToInt32(reader["id"]);
             }
 
             // Here accountid is converted through its text form, so the value's ToString output
@@ -190,26 +190,26 @@ namespace PinFlux
             // FormatException.
             if (reader["accountid"] != null && reader["accountid"] != DBNull.Value)
             {
-                drPinImage.AccountID = Convert.ToInt32(reader["accountid"].ToString());
+                postImage.AccountID = Convert.ToInt32(reader["accountid"].ToString());
             }
 
             if (reader["minimumgap"] != null && reader["minimumgap"] != DBNull.Value)
             {
-                drPinImage.MinimumGap = Convert.ToInt32(reader["minimumgap"]);
+                postImage.MinimumGap = Convert.ToInt32(reader["minimumgap"]);
             }
 
             if (reader["maximumgap"] != null && reader["maximumgap"] != DBNull.Value)
             {
-                drPinImage.MaximumGap = Convert.ToInt32(reader["maximumgap"]);
+                postImage.MaximumGap = Convert.ToInt32(reader["maximumgap"]);
             }
             // CollectedOn is the only timestamp this mapper reads, so QueuedOn and PostedOn stay
             // unset even when the query returns them.
             if (reader["CollectedOn"] != null && reader["CollectedOn"] != DBNull.Value)
             {
-                drPinImage.CollectedOn = Convert.ToDateTime(reader["CollectedOn"]);
+                postImage.CollectedOn = Convert.ToDateTime(reader["CollectedOn"]);
             }
 
-            return drPinImage;
+            return postImage;
         }
 
         /// <summary>
@@ -219,79 +219,79 @@ namespace PinFlux
         /// </summary>
         private static Board GetFollowBoard(SQLiteDataReader reader)
         {
-            Board drBoards = new Board();
+            Board board = new Board();
 
             if (reader["boardid"] != null && reader["boardid"] != DBNull.Value)
             {
                 // BoardId is kept as text, while tableboardid and id are read into separate
                 // integer properties, so the three identifiers never overwrite one another.
-                drBoards.BoardId = reader["boardid"].ToString();
+                board.BoardId = reader["boardid"].ToString();
             }
 
             if (reader["name"] != null && reader["name"] != DBNull.Value)
             {
-                drBoards.FollowName = reader["name"].ToString();
+                board.FollowName = reader["name"].ToString();
             }
 
             if (reader["boardname"] != null && reader["boardname"] != DBNull.Value)
             {
-                drBoards.BoardName = reader["boardname"].ToString();
+                board.BoardName = reader["boardname"].ToString();
             }
 
             if (reader["tableboardid"] != null && reader["tableboardid"] != DBNull.Value)
             {
-                drBoards.TableBoardID = Convert.ToInt32(reader["tableboardid"]);
+                board.TableBoardID = Convert.ToInt32(reader["tableboardid"]);
             }
 
             if (reader["id"] != null && reader["id"] != DBNull.Value)
             {
-                drBoards.ID = Convert.ToInt32(reader["id"]);
+                board.ID = Convert.ToInt32(reader["id"]);
             }
 
             if (reader["imagethumbnail"] != null && reader["imagethumbnail"] != DBNull.Value)
             {
-                drBoards.FollowImageUrl = reader["imagethumbnail"].ToString();
+                board.FollowImageUrl = reader["imagethumbnail"].ToString();
             }
 
             if (reader["accountid"] != null && reader["accountid"] != DBNull.Value)
             {
                 // As in GetPostImage, accountid is parsed from its text form, so a non-integer
                 // text value throws FormatException rather than being rounded.
-                drBoards.AccountID = Convert.ToInt32(reader["accountid"].ToString());
+                board.AccountID = Convert.ToInt32(reader["accountid"].ToString());
             }
 
             if (reader["imagethumbnail"] != null && reader["imagethumbnail"] != DBNull.Value)
             {
-                drBoards.FollowImageUrl = reader["imagethumbnail"].ToString();
+                board.FollowImageUrl = reader["imagethumbnail"].ToString();
             }
 
             if (reader["CollectedOn"] != null && reader["CollectedOn"] != DBNull.Value)
             {
-                drBoards.CollectedOn = Convert.ToDateTime(reader["CollectedOn"]);
+                board.CollectedOn = Convert.ToDateTime(reader["CollectedOn"]);
             }
 
             if (reader["creatorname"] != null && reader["creatorname"] != DBNull.Value)
             {
-                drBoards.CreaterFirstName = reader["creatorname"].ToString();
+                board.CreaterFirstName = reader["creatorname"].ToString();
             }
             if (reader["createrusername"] != null && reader["createrusername"] != DBNull.Value)
             {
-                drBoards.CreatorUrl = reader["createrusername"].ToString();
+                board.CreatorUrl = reader["createrusername"].ToString();
             }
 
             // pincount also passes through ToString before Convert.ToInt32. A stored count of 120
             // parses to 120, but any text that is not a plain integer throws FormatException.
             if (reader["pincount"] != null && reader["pincount"] != DBNull.Value)
             {
-                drBoards.PinsCount = Convert.ToInt32(reader["pincount"].ToString());
+                board.PinsCount = Convert.ToInt32(reader["pincount"].ToString());
             }
             // Privacy is copied as free text; nothing here limits it to a set of values.
             if (reader["privacy"] != null && reader["privacy"] != DBNull.Value)
             {
-                drBoards.Privacy = reader["privacy"].ToString();
+                board.Privacy = reader["privacy"].ToString();
             }
 
-            return drBoards;
+            return board;
         }
 
         /// <summary>
@@ -301,67 +301,67 @@ namespace PinFlux
         /// </summary>
         private static Board GetFollowBoardWithAutoPost(SQLiteDataReader reader)
         {
-            Board drBoards = new Board();
+            Board board = new Board();
 
             if (reader["boardid"] != null && reader["boardid"] != DBNull.Value)
             {
-                drBoards.BoardId = reader["boardid"].ToString();
+                board.BoardId = reader["boardid"].ToString();
             }
 
             if (reader["name"] != null && reader["name"] != DBNull.Value)
             {
-                drBoards.FollowName = reader["name"].ToString();
+                board.FollowName = reader["name"].ToString();
             }
 
             if (reader["boardname"] != null && reader["boardname"] != DBNull.Value)
             {
-                drBoards.BoardName = reader["boardname"].ToString();
+                board.BoardName = reader["boardname"].ToString();
             }
 
             if (reader["tableboardid"] != null && reader["tableboardid"] != DBNull.Value)
             {
-                drBoards.TableBoardID = Convert.ToInt32(reader["tableboardid"]);
+                board.TableBoardID = Convert.ToInt32(reader["tableboardid"]);
             }
 
             if (reader["id"] != null && reader["id"] != DBNull.Value)
             {
-                drBoards.ID = Convert.ToInt32(reader["id"]);
+                board.ID = Convert.ToInt32(reader["id"]);
             }
 
             if (reader["imagethumbnail"] != null && reader["imagethumbnail"] != DBNull.Value)
             {
-                drBoards.FollowImageUrl = reader["imagethumbnail"].ToString();
+                board.FollowImageUrl = reader["imagethumbnail"].ToString();
             }
 
             if (reader["accountid"] != null && reader["accountid"] != DBNull.Value)
             {
-                drBoards.AccountID = Convert.ToInt32(reader["accountid"].ToString());
+                board.AccountID = Convert.ToInt32(reader["accountid"].ToString());
             }
 
             if (reader["imagethumbnail"] != null && reader["imagethumbnail"] != DBNull.Value)
             {
-                drBoards.FollowImageUrl = reader["imagethumbnail"].ToString();
+                board.FollowImageUrl = reader["imagethumbnail"].ToString();
             }
 
             if (reader["CollectedOn"] != null && reader["CollectedOn"] != DBNull.Value)
             {
-                drBoards.CollectedOn = Convert.ToDateTime(reader["CollectedOn"]);
+                board.CollectedOn = Convert.ToDateTime(reader["CollectedOn"]);
             }
             // PostedOn is set only when a post time exists, so a board that has never been posted
             // keeps the value a new Board has for it.
             if (reader["postedOn"] != null && reader["postedOn"] != DBNull.Value)
             {
-                drBoards.PostedOn = Convert.ToDateTime(reader["postedOn"]);
+                board.PostedOn = Convert.ToDateTime(reader["postedOn"]);
             }
 
             // As with isUnfollowed in GetFollowUsers, a numeric 0 gives false and any other number
             // gives true, while text must read True or False.
             if (reader["isAutoPosted"] != null && reader["isAutoPosted"] != DBNull.Value)
             {
-                drBoards.isAutoPosted = Convert.ToBoolean(reader["isAutoPosted"]);
+                board.isAutoPosted = Convert.ToBoolean(reader["isAutoPosted"]);
             }
 
-            return drBoards;
+            return board;
         }
 
         /// <summary>
@@ -371,83 +371,83 @@ namespace PinFlux
         /// </summary>
         private static Board GetFollowBoards(SQLiteDataReader reader)
         {
-            Board drBoards = new Board();
+            Board board = new Board();
 
             if (reader["boardid"] != null && reader["boardid"] != DBNull.Value)
             {
-                drBoards.BoardId = reader["boardid"].ToString();
+                board.BoardId = reader["boardid"].ToString();
             }
 
             if (reader["name"] != null && reader["name"] != DBNull.Value)
             {
-                drBoards.FollowName = reader["name"].ToString();
+                board.FollowName = reader["name"].ToString();
             }
 
             if (reader["boardname"] != null && reader["boardname"] != DBNull.Value)
             {
-                drBoards.BoardName = reader["boardname"].ToString();
+                board.BoardName = reader["boardname"].ToString();
             }
 
             if (reader["tableboardid"] != null && reader["tableboardid"] != DBNull.Value)
             {
-                drBoards.TableBoardID = Convert.ToInt32(reader["tableboardid"]);
+                board.TableBoardID = Convert.ToInt32(reader["tableboardid"]);
             }
 
             if (reader["id"] != null && reader["id"] != DBNull.Value)
             {
-                drBoards.ID = Convert.ToInt32(reader["id"]);
+                board.ID = Convert.ToInt32(reader["id"]);
             }
 
             if (reader["imagethumbnail"] != null && reader["imagethumbnail"] != DBNull.Value)
             {
-                drBoards.FollowImageUrl = reader["imagethumbnail"].ToString();
+                board.FollowImageUrl = reader["imagethumbnail"].ToString();
             }
 
             if (reader["accountid"] != null && reader["accountid"] != DBNull.Value)
             {
-                drBoards.AccountID = Convert.ToInt32(reader["accountid"].ToString());
+                board.AccountID = Convert.ToInt32(reader["accountid"].ToString());
             }
 
             if (reader["imagethumbnail"] != null && reader["imagethumbnail"] != DBNull.Value)
             {
-                drBoards.FollowImageUrl = reader["imagethumbnail"].ToString();
+                board.FollowImageUrl = reader["imagethumbnail"].ToString();
             }
 
             // Gap values are copied without range checks, so 3 and 8 in the row become MinimumGap
             // 3 and MaximumGap 8.
             if (reader["minimumgap"] != null && reader["minimumgap"] != DBNull.Value)
             {
-                drBoards.MinimumGap = Convert.ToInt32(reader["minimumgap"]);
+                board.MinimumGap = Convert.ToInt32(reader["minimumgap"]);
             }
 
             if (reader["maximumgap"] != null && reader["maximumgap"] != DBNull.Value)
             {
-                drBoards.MaximumGap = Convert.ToInt32(reader["maximumgap"]);
+                board.MaximumGap = Convert.ToInt32(reader["maximumgap"]);
             }
             if (reader["CollectedOn"] != null && reader["CollectedOn"] != DBNull.Value)
             {
-                drBoards.CollectedOn = Convert.ToDateTime(reader["CollectedOn"]);
+                board.CollectedOn = Convert.ToDateTime(reader["CollectedOn"]);
             }
 
             if (reader["creatorname"] != null && reader["creatorname"] != DBNull.Value)
             {
-                drBoards.CreaterFirstName = reader["creatorname"].ToString();
+                board.CreaterFirstName = reader["creatorname"].ToString();
             }
             if (reader["createrusername"] != null && reader["createrusername"] != DBNull.Value)
             {
-                drBoards.CreatorUrl = reader["createrusername"].ToString();
+                board.CreatorUrl = reader["createrusername"].ToString();
             }
 
             if (reader["pincount"] != null && reader["pincount"] != DBNull.Value)
             {
-                drBoards.PinsCount = Convert.ToInt32(reader["pincount"].ToString());
+                board.PinsCount = Convert.ToInt32(reader["pincount"].ToString());
             }
             if (reader["privacy"] != null && reader["privacy"] != DBNull.Value)
             {
-                drBoards.Privacy = reader["privacy"].ToString();
+                board.Privacy = reader["privacy"].ToString();
             }
 
-            return drBoards;
+            return board;
         }
 
         /// <summary>
@@ -457,20 +457,20 @@ namespace PinFlux
         /// </summary>
         private static Board GetUnFollowBoard(SQLiteDataReader reader)
         {
-            Board drBoards = new Board();
+            Board board = new Board();
 
             if (reader["boardid"] != null && reader["boardid"] != DBNull.Value)
             {
-                drBoards.BoardId = reader["boardid"].ToString();
+                board.BoardId = reader["boardid"].ToString();
             }
             if (reader["url"] != null && reader["url"] != DBNull.Value)
             {
-                drBoards.BoardUrl = reader["url"].ToString();
+                board.BoardUrl = reader["url"].ToString();
             }
 
             if (reader["creatorurl"] != null && reader["creatorurl"] != DBNull.Value)
             {
-                drBoards.CreatorUrl = reader["creatorurl"].ToString();
+                board.CreatorUrl = reader["creatorurl"].ToString();
             }
 
             // Creator columns here are createrfirstname and creatorurl, not creatorname and
@@ -478,22 +478,22 @@ namespace PinFlux
             // different column names for the same properties.
             if (reader["createrfirstname"] != null && reader["createrfirstname"] != DBNull.Value)
             {
-                drBoards.CreaterFirstName = reader["createrfirstname"].ToString();
+                board.CreaterFirstName = reader["createrfirstname"].ToString();
             }
 
             if (reader["createrlastname"] != null && reader["createrlastname"] != DBNull.Value)
             {
-                drBoards.CreaterLastName = reader["createrlastname"].ToString();
+                board.CreaterLastName = reader["createrlastname"].ToString();
             }
 
             if (reader["collaboratorscount"] != null && reader["collaboratorscount"] != DBNull.Value)
             {
-                drBoards.CollaboratorCount = Convert.ToInt32(reader["collaboratorscount"]);
+                board.CollaboratorCount = Convert.ToInt32(reader["collaboratorscount"]);
             }
 
             if (reader["followerscount"] != null && reader["followerscount"] != DBNull.Value)
             {
-                drBoards.FollowersCount = Convert.ToInt32(reader["followerscount"]);
+                board.FollowersCount = Convert.ToInt32(reader["followerscount"]);
             }
 
             // Unlike the follow mappers, pincount here is converted straight from the stored
@@ -501,59 +501,59 @@ namespace PinFlux
             // still has to parse as an integer.
             if (reader["pincount"] != null && reader["pincount"] != DBNull.Value)
             {
-                drBoards.PinsCount = Convert.ToInt32(reader["pincount"]);
+                board.PinsCount = Convert.ToInt32(reader["pincount"]);
             }
 
             if (reader["createddate"] != null && reader["createddate"] != DBNull.Value)
             {
                 // CreatedDate follows the same Convert.ToDateTime rules as CollectedOn: a stored
                 // DateTime passes through unchanged, and text is parsed with the current culture.
-                drBoards.CreatedDate = Convert.ToDateTime(reader["createddate"]);
+                board.CreatedDate = Convert.ToDateTime(reader["createddate"]);
             }
 
             if (reader["privacy"] != null && reader["privacy"] != DBNull.Value)
             {
-                drBoards.Privacy = reader["privacy"].ToString();
+                board.Privacy = reader["privacy"].ToString();
             }
 
             if (reader["id"] != null && reader["id"] != DBNull.Value)
             {
-                drBoards.ID = Convert.ToInt32(reader["id"]);
+                board.ID = Convert.ToInt32(reader["id"]);
             }
 
             if (reader["imagethumbnail"] != null && reader["imagethumbnail"] != DBNull.Value)
             {
-                drBoards.FollowImageUrl = reader["imagethumbnail"].ToString();
+                board.FollowImageUrl = reader["imagethumbnail"].ToString();
             }
             if (reader["accountid"] != null && reader["accountid"] != DBNull.Value)
             {
-                drBoards.AccountID = Convert.ToInt32(reader["accountid"].ToString());
+                board.AccountID = Convert.ToInt32(reader["accountid"].ToString());
             }
             if (reader["name"] != null && reader["name"] != DBNull.Value)
             {
                 // Here the name column fills BoardName, whereas the follow mappers put name into
                 // FollowName and read BoardName from boardname. The same column therefore lands in
                 // different properties depending on which mapper reads it.
-                drBoards.BoardName = reader["name"].ToString();
+                board.BoardName = reader["name"].ToString();
             }
 
             if (reader["description"] != null && reader["description"] != DBNull.Value)
             {
-                drBoards.Description = reader["description"].ToString();
+                board.Description = reader["description"].ToString();
             }
 
             if (reader["CollectedOn"] != null && reader["CollectedOn"] != DBNull.Value)
             {
-                drBoards.CollectedOn = Convert.ToDateTime(reader["CollectedOn"]);
+                board.CollectedOn = Convert.ToDateTime(reader["CollectedOn"]);
             }
             // tableboardid is read last here, but the order does not matter because no two columns
             // in this mapper write the same property.
             if (reader["tableboardid"] != null && reader["tableboardid"] != DBNull.Value)
             {
-                drBoards.TableBoardID = Convert.ToInt32(reader["tableboardid"]);
+                board.TableBoardID = Convert.ToInt32(reader["tableboardid"]);
             }
 
-            return drBoards;
+            return board;
         }
         #endregion GET
     }

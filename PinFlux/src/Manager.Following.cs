@@ -102,7 +102,7 @@ namespace PinFlux
         /// Board object, unlike SaveFollowBoardSetting, which stamps the current time. The method
         /// returns the number of affected rows, or 0 when nothing changed or the write threw.
         /// </summary>
-        public static int SaveFollowBoardSetting1(Board board,bool lockit)
+        public static int SaveFollowBoardWithOwnTimes(Board board,bool lockit)
         {
             string query;
             // An insert only happens when no row has this BoardId and lockit is false. With lockit
@@ -158,7 +158,7 @@ namespace PinFlux
 
     
         /// <summary>
-        /// Same insert-or-update choice as SaveFollowBoardSetting1, but CollectedOn, postedOn and
+        /// Same insert-or-update choice as SaveFollowBoardWithOwnTimes, but CollectedOn, postedOn and
         /// queuedOn are all set to one shared DateTime.Now, so a save always marks the board as
         /// collected, posted and queued at the moment of the call.
         /// </summary>
@@ -214,10 +214,10 @@ namespace PinFlux
             return 0;
         }
         /// <summary>
-        /// Despite the name, this removes one repin source URL row from repinurl for the given
-        /// board and account; the followboards table is not touched.
+        /// Removes one repin source URL row from repinurl for the given board and account; the
+        /// followboards table is not touched.
         /// </summary>
-        public static void DeleteBoard(string url, int boardID,int accountID)
+        public static void DeleteRepinUrl(string url, int boardID,int accountID)
         {
             DBManager.ExecuteNonQuery("DELETE FROM repinurl WHERE url=@url AND boardid=@boardID AND accountid=@accountID", new Dictionary<string, object>
                     {

@@ -4,7 +4,7 @@
  * followkeyword hold search terms, and followboards holds collected boards that move from an
  * unposted pool to a queue and then to posted and hidden. Every reader opens its own connection
  * from DBManager.GetConnection inside a using block, binds named parameters, and hands each row to
- * a row-mapping helper such as GetFollowBoard(reader) or GetFollowBoard1. Inserts, deletes and
+ * a row-mapping helper such as GetFollowBoard(reader) or GetFollowBoardWithStatus. Inserts, deletes and
  * counts instead go through DBManager.ExecuteNonQuery and ExecuteScalar with a name-to-value
  * dictionary. Single-object lookups mostly keep the last row read and return an empty object
  * rather than null, while the queue lookups return null when nothing qualifies. The paged listing
@@ -69,12 +69,12 @@ namespace PinFlux
 
         /// <summary>
         /// Runs only a SELECT and writes nothing: it picks the board's autopost row with the
-        /// earliest nextUpdatedOn and maps it with GetDate. In SQLite, bare columns next to MIN()
+        /// earliest nextUpdatedOn and maps it with GetBoardNextUpdate. In SQLite, bare columns next to MIN()
         /// come from the row holding the minimum. An aggregate with no GROUP BY always yields
         /// exactly one row, so a board with no autopost rows still produces one row of NULL columns
-        /// for GetDate.
+        /// for GetBoardNextUpdate.
         /// </summary>
-        public static Pinterest.Board UpdateDateNextUpdateOn(int ID)
+        public static Pinterest.Board GetNextUpdateOn(int ID)
         {
             string cmdText = "SELECT id,boardid,nextUpdatedOn, MIN(nextUpdatedOn) FROM autopost WHERE boardid=@ID";
             Pinterest.Board result = new Pinterest.Board();
@@ -89,7 +89,7 @@ namespace PinFlux
                     {
                         while (reader.Read())
                         {
-                            result = Manager.GetDate(reader);
+                            result = Manager.GetBoardNextUpdate(reader);
                         }
                     }
                 }
@@ -102,7 +102,7 @@ namespace PinFlux
         /// Collects every schedule that is due: autopost rows with automatically=1 whose
         /// nextUpdatedOn is strictly earlier than now. The inner join drops autopost rows whose
         /// boardid has no board row. A board with schedules of several types appears once per
-        /// schedule. Each row is mapped by GetPostType, and with nothing due the list is empty.
+        /// schedule. Each row is mapped by GetAutoPostSchedule, and with nothing due the list is empty.
         /// </summary>
         public static List<Pinterest.Board> GetPinsToPostOn()
         {
@@ -118,7 +118,7 @@ namespace PinFlux
                     {
                         while (reader.Read())
                         {
-                            Pinterest.Board item = Manager.GetPostType(reader);
+                            Pinterest.Board item = Manager.GetAutoPostSchedule(reader);
                             result.Add(item);
                         }
                     }
@@ -523,7 +523,7 @@ namespace PinFlux
         /// <summary>
         /// Looks up a follow board by its remote id string within the account, limited to rows that
         /// are posted and hidden and not marked isAutoPosted. Only the first matching row is
-        /// mapped, through GetFollowBoard1; null means no such row exists.
+        /// mapped, through GetFollowBoardWithStatus; null means no such row exists.
         /// </summary>
         public static Pinterest.Board GetUnFollowBoard(string boardID, Manager.TaskType tasktype, int accountID)
         {
@@ -538,7 +538,7 @@ namespace PinFlux
                     if (reader.HasRows)
                     {
                         reader.Read();
-                        return Manager.GetFollowBoard1(reader);
+                        return Manager.GetFollowBoardWithStatus(reader);
                     }
                 }
             }
@@ -551,7 +551,7 @@ namespace PinFlux
         /// column by name throws when the result has no column of that name, so the reader must
         /// come from a query that returns every column named here.
         /// </summary>
-        private static Pinterest.Board GetFollowBoard1(SQLiteDataReader reader)
+        private static Pinterest.Board GetFollowBoardWithStatus(SQLiteDataReader reader)
         {
             Pinterest.Board board = new Pinterest.Board();
             if (reader["boardid"] != null && reader["boardid"] != DBNull.Value)

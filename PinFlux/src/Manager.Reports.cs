@@ -116,11 +116,11 @@ namespace PinFlux
         /// <summary>
         /// Purpose:- This function is used to Get Next Update Board Date
         /// </summary>
-        private static Pinterest.Board GetDate(SQLiteDataReader reader)
+        private static Pinterest.Board GetBoardNextUpdate(SQLiteDataReader reader)
         {
             // Only the board key and its next scheduled update are read, so the query may select
             // just boardid and nextUpdatedOn. Note that boardid goes into the numeric ID here,
-            // while GetPostType puts boardid into BoardId.
+            // while GetAutoPostSchedule puts boardid into BoardId.
             Pinterest.Board info = new Pinterest.Board();
 
             if (reader["boardid"] != null && reader["boardid"] != DBNull.Value)
@@ -135,7 +135,7 @@ namespace PinFlux
             return info;
 
         }
-        private static Pinterest.Board GetPostType(SQLiteDataReader reader)
+        private static Pinterest.Board GetAutoPostSchedule(SQLiteDataReader reader)
         {
             // Builds a Board holding a board's posting schedule: its type, account, gap range,
             // last and next update times, and the automatic and fixed-time settings.
@@ -453,7 +453,7 @@ namespace PinFlux
         /// </summary>
         public static void ClearAllErrorReport()
         {
-            // Removes every failed row, whatever its posted flag, as ErrorReportNotFound counts
+            // Removes every failed row, whatever its posted flag, as GetErrorReportCount counts
             // and GetErrorReport lists them all.
             DBManager.ExecuteNonQuery("DELETE FROM followboards WHERE IsError=1;" +
             "DELETE FROM followusers WHERE isError=1;" +
@@ -464,7 +464,7 @@ namespace PinFlux
         /// <summary>
         /// Purpose:- This function is used to count the report rows
         /// </summary>
-        public static int ReportNotFound()
+        public static int GetReportCount()
         {
             // Counts successful posted rows across four tables without joining account or board.
             // The number can therefore be larger than the total the paged GetReport can show, for
@@ -476,7 +476,7 @@ namespace PinFlux
             }
             return 0;
         }
-        public static int ErrorReportNotFound()
+        public static int GetErrorReportCount()
         {
             // Counts failed rows in the same four tables regardless of their posted flag; the
             // result is 0 when there are none.

@@ -383,7 +383,7 @@ namespace PinFlux
         /// <summary>
         /// Inserts only when the userid is new and lockit is false; otherwise it UPDATEs every row
         /// with that userid. Each save stamps lastUpdated, nextUpdatedOn and followeddate with the
-        /// current time, so an update also resets followeddate, which GetfollowedUsersGap reads.
+        /// current time, so an update also resets followeddate, which GetFollowedUserDate reads.
         /// With lockit true and a new userid, the UPDATE matches nothing and 0 is returned.
         /// </summary>
         public static int SaveFollowedUserDetails(Pinterest.UserInfo user, bool lockit)
@@ -432,7 +432,7 @@ namespace PinFlux
         #endregion
 
         #region Set Time GAP in Unfollow user
-        public static DateTime GetfollowedUsersGap(int userid, int boardid)
+        public static DateTime GetFollowedUserDate(int userid, int boardid)
         {
             // Joins followedusers to autopost on account. ExecuteScalar yields the first column of
             // the first row, which is f.followeddate.
@@ -737,7 +737,7 @@ namespace PinFlux
             /// </summary>
             public static void Upg7To8()
             {
-                // Adds title to autopost, the table GetfollowedUsersGap joins on account.
+                // Adds title to autopost, the table GetFollowedUserDate joins on account.
                 DBManager.ExecuteNonQuery("ALTER TABLE autopost ADD title TEXT;", null);
                 DBManager.ExecuteNonQuery("UPDATE version SET version = 8", null);
             }

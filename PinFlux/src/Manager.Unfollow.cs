@@ -574,7 +574,7 @@ namespace PinFlux
         /// <param name="pinsCount"></param>
         /// <param name="followersCount"></param>
         /// <returns></returns>
-        public static bool UnfollowBoradIsLessOrNot(int accountID, string boardID, int pinsCount, int followersCount)
+        public static bool UnfollowBoardIsLessOrNot(int accountID, string boardID, int pinsCount, int followersCount)
         {
             try
             {

@@ -34,7 +34,7 @@ namespace PinFlux
         public const int ELITE_BOARD_COUNT = 10;
         public const int ACE_ACCOUNT_COUNT = 10;
         public const int ACE_BOARD_COUNT = 15;
-        public static int Maxjlength = 50000000;
+        public static int MaxJsonLength = 50000000;
 
         public static wait Wait;
         public static bool cancelled = false;
@@ -75,11 +75,11 @@ namespace PinFlux
 
         public static Pinterest.AppDetail lastApp = null;
         /// <summary>
-        /// Keyed by AppID; RemoveAuth takes objoAuthLock before changing it, so other writers need
+        /// Keyed by AppID; RemoveAuth takes oAuthLock before changing it, so other writers need
         /// the same lock to stay consistent.
         /// </summary>
         public static Dictionary<string, Pinterest.AppDetail> dictOAuth = new Dictionary<string, Pinterest.AppDetail>();
-        private static readonly object objoAuthLock = new object();
+        private static readonly object oAuthLock = new object();
 
         /// <summary>
         /// Does nothing if ShowWait was never called, because Wait is still null.
@@ -99,7 +99,7 @@ namespace PinFlux
 
         public static void RemoveAuth(Pinterest.AppDetail auth)
         {
-            lock (objoAuthLock)
+            lock (oAuthLock)
             {
                 if (dictOAuth.ContainsKey(auth.AppID))
                     dictOAuth.Remove(auth.AppID);
@@ -279,16 +279,16 @@ namespace PinFlux
         }
 
         /// <summary>
-        /// Maxjlength is raised to the longest input seen so far.
+        /// MaxJsonLength is raised to the longest input seen so far.
         /// </summary>
         public static Dictionary<string, object> SerializeJSON(string data)
         {
-            if (data.Length > Maxjlength)
+            if (data.Length > MaxJsonLength)
             {
-                Maxjlength = data.Length;
+                MaxJsonLength = data.Length;
             }
 
-            object des = new System.Web.Script.Serialization.JavaScriptSerializer { MaxJsonLength = Maxjlength }.DeserializeObject(data);
+            object des = new System.Web.Script.Serialization.JavaScriptSerializer { MaxJsonLength = Globals.MaxJsonLength }.DeserializeObject(data);
             // A top-level JSON true or false returns an empty dictionary instead of being cast.
             if (des.GetType() != typeof(Boolean))
             {

@@ -107,7 +107,7 @@ namespace PinFlux
             }
         }
         /// <summary>
-        /// Unfollows a board along one of two paths. When UnfollowBoradIsLessOrNot accepts the
+        /// Unfollows a board along one of two paths. When UnfollowBoardIsLessOrNot accepts the
         /// board's pin and follower counts, the board is unfollowed only if no follower of the
         /// account has a Userid equal to the board id. Otherwise a stored unfollow record is used
         /// directly when one exists, and the same follower check is the fallback when none does.
@@ -121,7 +121,7 @@ namespace PinFlux
                 // in this method catches it.
                 var currentBoardID = Convert.ToInt32(unfollowboard.TableBoardID);
                 var account = Manager.GetAccountDetail(unfollowboard.AccountID, currentBoardID);
-                if (Manager.UnfollowBoradIsLessOrNot(unfollowboard.AccountID, unfollowboard.BoardId, unfollowboard.PinsCount, unfollowboard.FollowersCount))
+                if (Manager.UnfollowBoardIsLessOrNot(unfollowboard.AccountID, unfollowboard.BoardId, unfollowboard.PinsCount, unfollowboard.FollowersCount))
                 {
                     // GetFollowers is called with an empty second argument, and
                     // Globals.followerusers is reset to 0 right after each fetch.
@@ -159,7 +159,7 @@ namespace PinFlux
                             if (unfollowBoard != null && pin!= null)
                             {
                                 pin.isAutoPosted = true;
-                                Manager.SaveFollowBoardSetting1(pin, true);
+                                Manager.SaveFollowBoardWithOwnTimes(pin, true);
                             }
                         }
                     }
@@ -202,15 +202,15 @@ namespace PinFlux
         /// </summary>
         public static void MakePostImage(int pinid, int accountID, int boardID)
         {
-            Pinterest.UserInfo isAuotPost = new Pinterest.UserInfo();
+            Pinterest.UserInfo account = new Pinterest.UserInfo();
             Pinterest.UserInfo pinInfo = new Pinterest.UserInfo();
             Pinterest.SearchPinsInfo pinURLInfo = new Pinterest.SearchPinsInfo();
             Pinterest.Board Boardselected = new Pinterest.Board();
             try
             {
                 pinInfo = Manager.GetAccountDetail(accountID, boardID);
-                isAuotPost = pinInfo;
-                if (isAuotPost.IsAutoPost)
+                account = pinInfo;
+                if (account.IsAutoPost)
                 {
                     Boardselected = Manager.GetBoard(boardID);
                     pinURLInfo = Manager.GetImageFromID(pinid, Manager.TaskType.HardDriveImages);
@@ -263,18 +263,18 @@ namespace PinFlux
             if (Globals.IsFeatureAllowed("AutoPin", 1))//If Auto pin is enable
             {
                 Pinterest.UserInfo pinInfo = new Pinterest.UserInfo();
-                Pinterest.UserInfo isAuotPost = new Pinterest.UserInfo();
+                Pinterest.UserInfo account = new Pinterest.UserInfo();
                 Pinterest.SearchPinsInfo pinURLInfo = new Pinterest.SearchPinsInfo();
                 Pinterest.Board Boardselected = new Pinterest.Board();
                 try
                 {
                     pinInfo = Manager.GetLoad(boardID, 0, Manager.TaskType.Pin);
-                    isAuotPost = Manager.GetAccountDetail(accountID, boardID);
-                    if (isAuotPost.IsAutoPost)
+                    account = Manager.GetAccountDetail(accountID, boardID);
+                    if (account.IsAutoPost)
                     {
                         Boardselected = Manager.GetBoard(boardID);
                         pinURLInfo = Manager.GetPinFromID(pinid, Manager.TaskType.Pin);
-                        pinURLInfo.AccessToken = isAuotPost.AccessToken;
+                        pinURLInfo.AccessToken = account.AccessToken;
                         pinURLInfo.PostedOn = DateTime.Now;
                         // The template title is used only when the pin has no title of its own.
                         // The part before the first "|" is taken and every "{" is removed, so
@@ -350,7 +350,7 @@ namespace PinFlux
                         {
                             pinURLInfo.Link = pinURLInfo.Link;
                         }
-                        pinURLInfo.Pinurl = Pinterest.CPin(pinURLInfo, isAuotPost, Boardselected);
+                        pinURLInfo.Pinurl = Pinterest.CPin(pinURLInfo, account, Boardselected);
                         pinURLInfo.Type = Manager.TaskType.Pin;
                         // Success here requires an "https:" prefix, which is stricter than the
                         // "http" check used for images.
@@ -407,15 +407,15 @@ namespace PinFlux
             try
             {
                 Pinterest.SearchPinsInfo pinURLInfo = Manager.GetPinFromID(pins.ID, Manager.TaskType.RePin);
-                Pinterest.UserInfo isAuotPost = Manager.GetAccountDetail(accountID, Convert.ToInt32(boardID));
-                if (isAuotPost.IsAutoPost)
+                Pinterest.UserInfo account = Manager.GetAccountDetail(accountID, Convert.ToInt32(boardID));
+                if (account.IsAutoPost)
                 {
-                    Pinterest.AccessToken = isAuotPost.AccessToken;
+                    Pinterest.AccessToken = account.AccessToken;
                     Pinterest.UserInfo accountinfo = new Pinterest.UserInfo();
                     Pinterest client = new Pinterest();
-                    accountinfo.CsrfToken = isAuotPost.CsrfToken;
-                    accountinfo.SessionId = isAuotPost.SessionId;
-                    accountinfo._Bparam = isAuotPost._Bparam;
+                    accountinfo.CsrfToken = account.CsrfToken;
+                    accountinfo.SessionId = account.SessionId;
+                    accountinfo._Bparam = account._Bparam;
                     pinurl = client.RePins(boardid, pinid, boardNote, accountinfo);
                     pins.Pinurl = pinurl;
                     // Any non-empty reply other than "NotFound" counts as a successful repin and

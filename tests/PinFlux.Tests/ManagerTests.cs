@@ -172,7 +172,7 @@ namespace PinFlux.Tests
             DateTime last = DateTime.Now.AddMinutes(-50), due = DateTime.Now.AddMinutes(-5);
             Manager.ChangeBoardLastUpdateDate(board.ID, last, TaskType.Pin);
             Manager.ChangeBoardNextUpdateDate(board.ID, due, TaskType.Pin);
-            Assert.Equal(due, Manager.UpdateDateNextUpdateOn(board.ID).NextUpdateOn);
+            Assert.Equal(due, Manager.GetNextUpdateOn(board.ID).NextUpdateOn);
             Board schedule = Manager.GetPinsToPostOn().Single(s => s.Type == TaskType.Pin);
             Assert.Equal((board.ID, acc, 30, 60, 7, last, due), (schedule.ID, schedule.AccountID, schedule.MinimumGap, schedule.MaximumGap, schedule.CertainTime, schedule.LastUpdatedOn, schedule.NextUpdateOn));
 
@@ -232,8 +232,8 @@ namespace PinFlux.Tests
             Assert.Equal(new[] { "x1" }, Manager.GetUnFollowBoard(acc, 1, 30, "", "", false).Select(b => b.BoardId));
             Assert.Equal(new[] { "x1" }, Manager.GetUnFollowBoard(acc, 1, 30, "", "", true).Select(b => b.BoardId));
             Assert.Equal(1, Manager.GetUnpostedBoardUnFollowCount(acc));
-            Assert.True(Manager.UnfollowBoradIsLessOrNot(acc, "x1", 11, 4));
-            Assert.False(Manager.UnfollowBoradIsLessOrNot(acc, "x1", 10, 4));
+            Assert.True(Manager.UnfollowBoardIsLessOrNot(acc, "x1", 11, 4));
+            Assert.False(Manager.UnfollowBoardIsLessOrNot(acc, "x1", 10, 4));
             int other = Account("u2");
             Manager.SaveUnFollowBoards(new Board { BoardId = "x1", AccountID = other, PinsCount = 7 }, false);
             unfollow.PinsCount = 2;
@@ -296,7 +296,7 @@ namespace PinFlux.Tests
             Assert.Equal(new[] { "alice/recipes", "bob/cakes", "carl/pies" }, Manager.GetRepinUrl(board.ID, acc, TaskType.RePin));
             Assert.True(Manager.IsBoardExistings(board.ID, acc, TaskType.RePin));
             Assert.False(Manager.IsBoardExistings(board.ID, acc, TaskType.UserFollow));
-            Manager.DeleteBoard("bob/cakes", board.ID, acc);
+            Manager.DeleteRepinUrl("bob/cakes", board.ID, acc);
             Assert.Equal(new[] { "alice/recipes", "carl/pies" }, Manager.GetRepinUrl(board.ID, acc, TaskType.RePin));
 
             Assert.Equal(1, Manager.SaveFollowedUserDetails(new UserInfo { UserID = "77", FirstName = "Ann", AccountID = acc, BoardID = board.ID, isFollowed = 0 }, false));
@@ -304,7 +304,7 @@ namespace PinFlux.Tests
             UserInfo followed = Assert.Single(Manager.GetFollowedUserinfo(acc, 77));
             Assert.Equal(("Al", 1, board.ID), (followed.FirstName, followed.isFollowed, followed.BoardID));
             Manager.SaveForAutoPost(board.ID, acc, 5, 9, true, false, "", "", "", 0, TaskType.UserUnFollow);
-            Assert.Equal(followed.CollectedOn, Manager.GetfollowedUsersGap(77, board.ID));
+            Assert.Equal(followed.CollectedOn, Manager.GetFollowedUserDate(77, board.ID));
         }
 
         [Fact]
@@ -321,14 +321,14 @@ namespace PinFlux.Tests
 
             SearchPinsInfo row = Assert.Single(Manager.GetReport(1, 30));
             Assert.Equal(("Ann", "b1", TaskType.Pin, board.ID), (row.FirstName, row.BoardName, row.Type, row.BoardID));
-            Assert.Equal(1, Manager.ReportNotFound());
+            Assert.Equal(1, Manager.GetReportCount());
             Assert.Equal(new[] { "boom", null }, Manager.GetErrorReport(1, 30).Select(r => r.ErrorName).OrderBy(e => e == null));
-            Assert.Equal((2, 2), (Manager.ErrorReportNotFound(), Manager.GetErrorCount()));
+            Assert.Equal((2, 2), (Manager.GetErrorReportCount(), Manager.GetErrorCount()));
 
             Manager.ClearAllReport();
-            Assert.Equal((0, 2), (Manager.ReportNotFound(), Manager.ErrorReportNotFound()));
+            Assert.Equal((0, 2), (Manager.GetReportCount(), Manager.GetErrorReportCount()));
             Manager.ClearAllErrorReport();
-            Assert.Equal(0, Manager.ErrorReportNotFound());
+            Assert.Equal(0, Manager.GetErrorReportCount());
         }
 
         [Fact]
@@ -444,13 +444,13 @@ namespace PinFlux.Tests
             int acc = Account("u1");
             Board board = SaveBoard(acc, "b1");
             DateTime hourAgo = DateTime.Now.AddHours(-1);
-            Manager.SaveFollowBoardSetting1(new Board { BoardId = "f1", AccountID = acc, TableBoardID = board.ID, Posted = true, IsHide = true, PostedOn = hourAgo }, false);
+            Manager.SaveFollowBoardWithOwnTimes(new Board { BoardId = "f1", AccountID = acc, TableBoardID = board.ID, Posted = true, IsHide = true, PostedOn = hourAgo }, false);
             Manager.SaveForAutoPost(board.ID, acc, 5, 9, true, false, "", "", "", 90, TaskType.BoardUnFollow);
             Assert.Null(Manager.GetUnFollowBoard(board.ID, TaskType.BoardUnFollow, acc, 90));
             Assert.Equal(("f1", hourAgo), Manager.GetUnFollowBoard(board.ID, TaskType.BoardUnFollow, acc, 30) is Board b ? (b.BoardId, b.PostedOn) : default);
             Board followed = Manager.GetUnFollowBoard("f1", TaskType.BoardUnFollow, acc);
             followed.isAutoPosted = true;
-            Manager.SaveFollowBoardSetting1(followed, true);
+            Manager.SaveFollowBoardWithOwnTimes(followed, true);
             Assert.Null(Manager.GetUnFollowBoard(board.ID, TaskType.BoardUnFollow, acc, 30));
 
             UserInfo user = new UserInfo { UserID = "u1", AccountID = acc, BoardID = board.ID, Posted = true, IsHide = true };
@@ -469,15 +469,15 @@ namespace PinFlux.Tests
             int acc = Account("u1");
             Board board = new Board { BoardId = "x1", AccountID = acc, PinsCount = 10, FollowersCount = 3 };
             Manager.SaveUnFollowBoards(board, false);
-            Assert.Equal((true, false), (Manager.UnfollowBoradIsLessOrNot(acc, "x1", 11, 0), Manager.UnfollowBoradIsLessOrNot(acc, "x1", 10, 0)));
-            Assert.Equal((true, false), (Manager.UnfollowBoradIsLessOrNot(acc, "x1", 0, 4), Manager.UnfollowBoradIsLessOrNot(acc, "x1", 0, 3)));
-            Assert.False(Manager.UnfollowBoradIsLessOrNot(acc, "x1", 0, 0));
-            Assert.False(Manager.UnfollowBoradIsLessOrNot(acc + 1, "x1", 11, 4));
+            Assert.Equal((true, false), (Manager.UnfollowBoardIsLessOrNot(acc, "x1", 11, 0), Manager.UnfollowBoardIsLessOrNot(acc, "x1", 10, 0)));
+            Assert.Equal((true, false), (Manager.UnfollowBoardIsLessOrNot(acc, "x1", 0, 4), Manager.UnfollowBoardIsLessOrNot(acc, "x1", 0, 3)));
+            Assert.False(Manager.UnfollowBoardIsLessOrNot(acc, "x1", 0, 0));
+            Assert.False(Manager.UnfollowBoardIsLessOrNot(acc + 1, "x1", 11, 4));
             board.AutoUnfollow = true;
             Assert.Equal(1, Manager.SaveExistingUnFollowBoards(board, true));
-            Assert.False(Manager.UnfollowBoradIsLessOrNot(acc, "x1", 11, 4));
-            Assert.False(Manager.UnfollowBoradIsLessOrNot(acc, "x1", 11, 0));
-            Assert.False(Manager.UnfollowBoradIsLessOrNot(acc, "x1", 0, 4));
+            Assert.False(Manager.UnfollowBoardIsLessOrNot(acc, "x1", 11, 4));
+            Assert.False(Manager.UnfollowBoardIsLessOrNot(acc, "x1", 11, 0));
+            Assert.False(Manager.UnfollowBoardIsLessOrNot(acc, "x1", 0, 4));
         }
 
         [Fact]
@@ -503,7 +503,7 @@ namespace PinFlux.Tests
             Assert.Equal(new[] { "Follow Board", "HardDriveImages", "Pin", "UnFollow  User", "UnFollow Board", "UserFollow" },
                 report.Select(r => r.CheckType ?? r.Type.ToString()).OrderBy(k => k, StringComparer.Ordinal));
             Assert.All(report, r => Assert.Equal(("b1", "Ann"), (r.BoardName, r.FirstName)));
-            Assert.Equal(5, Manager.ReportNotFound());
+            Assert.Equal(5, Manager.GetReportCount());
             Assert.Equal(6, Manager.GetPostedPinCount());
         }
 
@@ -514,7 +514,7 @@ namespace PinFlux.Tests
             Board board = SaveBoard(acc, "b1");
             DateTime day = new DateTime(2026, 3, 10, 9, 0, 0);
             int n = 0;
-            void Posted(DateTime on, bool error = false) => Manager.SaveFollowBoardSetting1(new Board { BoardId = "f" + n++, AccountID = acc, TableBoardID = board.ID, Posted = true, PostedOn = on, IsError = error }, false);
+            void Posted(DateTime on, bool error = false) => Manager.SaveFollowBoardWithOwnTimes(new Board { BoardId = "f" + n++, AccountID = acc, TableBoardID = board.ID, Posted = true, PostedOn = on, IsError = error }, false);
             Posted(day); Posted(day.AddHours(5)); Posted(day.AddDays(1)); Posted(day.AddDays(1), error: true); Posted(day.AddDays(9));
 
             List<ChartData> all = Manager.GetBoardChart(acc, "0", "0", TaskType.BoardFollow);

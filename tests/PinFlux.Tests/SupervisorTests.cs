@@ -30,12 +30,12 @@ namespace PinFlux.Tests
             DateTime next = DateTime.Now.AddHours(1);
             Manager.ChangeBoardNextUpdateDate(later.ID, next, Manager.TaskType.Pin);
             Manager.SaveForAutoPost(manual.ID, manual.AccountID, 30, 60, false, true, "", "", "", 0, Manager.TaskType.Pin);
-            DateTime manualNext = Manager.UpdateDateNextUpdateOn(manual.ID).NextUpdateOn;
+            DateTime manualNext = Manager.GetNextUpdateOn(manual.ID).NextUpdateOn;
 
             new Supervisor().Pass();
 
-            Assert.Equal(next, Manager.UpdateDateNextUpdateOn(later.ID).NextUpdateOn, TimeSpan.FromSeconds(1));
-            Assert.Equal(manualNext, Manager.UpdateDateNextUpdateOn(manual.ID).NextUpdateOn);
+            Assert.Equal(next, Manager.GetNextUpdateOn(later.ID).NextUpdateOn, TimeSpan.FromSeconds(1));
+            Assert.Equal(manualNext, Manager.GetNextUpdateOn(manual.ID).NextUpdateOn);
         }
 
         [Fact]
@@ -47,7 +47,7 @@ namespace PinFlux.Tests
 
             new Supervisor().Pass();
 
-            DateTime next = Manager.UpdateDateNextUpdateOn(board.ID).NextUpdateOn;
+            DateTime next = Manager.GetNextUpdateOn(board.ID).NextUpdateOn;
             Assert.InRange(next, before.AddMinutes(30), DateTime.Now.AddMinutes(60));
         }
     }
