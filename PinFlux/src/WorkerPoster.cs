@@ -137,29 +137,29 @@ namespace PinFlux
                 }
                 else
                 {
-                    Pinterest.Board unfollowboards = Manager.GetUnFollowBoardFromID(unfollowboard.AccountID, unfollowboard.BoardId);
+                    Pinterest.Board storedUnfollow = Manager.GetUnFollowBoardFromID(unfollowboard.AccountID, unfollowboard.BoardId);
                     // A null BoardId on the returned record means no stored unfollow record
                     // exists, which selects the follower-check fallback below.
-                    if (unfollowboards.BoardId != null)
+                    if (storedUnfollow.BoardId != null)
                     {
-                        unfollowboards.AutoUnfollow = true;
-                        unfollowboards.PostedOn = DateTime.Now;
-                        unfollowboards.Posted = true;
-                        unfollowboards.IsHide = true;
-                        unfollowboards.Type = Manager.TaskType.BoardUnFollow;
-                        string unfollowedboard = Pinterest.UnFollowBoard(account, unfollowboards);
+                        storedUnfollow.AutoUnfollow = true;
+                        storedUnfollow.PostedOn = DateTime.Now;
+                        storedUnfollow.Posted = true;
+                        storedUnfollow.IsHide = true;
+                        storedUnfollow.Type = Manager.TaskType.BoardUnFollow;
+                        string unfollowedboard = Pinterest.UnFollowBoard(account, storedUnfollow);
                         // Any non-empty reply counts as success. The unfollow record is saved,
                         // then the BoardUnFollow task row is looked up and saved with isAutoPosted
                         // set.
                         if (!string.IsNullOrEmpty(unfollowedboard))
                         {
-                            Manager.SaveUnFollowBoards(unfollowboards, true);
-                            Pinterest.Board pin = null;
-                            pin = Manager.GetUnFollowBoard(unfollowboard.BoardId, Manager.TaskType.BoardUnFollow,unfollowboard.AccountID);
-                            if (unfollowBoard != null && pin!= null)
+                            Manager.SaveUnFollowBoards(storedUnfollow, true);
+                            Pinterest.Board followedBoard = null;
+                            followedBoard = Manager.GetUnFollowBoard(unfollowboard.BoardId, Manager.TaskType.BoardUnFollow,unfollowboard.AccountID);
+                            if (unfollowBoard != null && followedBoard!= null)
                             {
-                                pin.isAutoPosted = true;
-                                Manager.SaveFollowBoardWithOwnTimes(pin, true);
+                                followedBoard.isAutoPosted = true;
+                                Manager.SaveFollowBoardWithOwnTimes(followedBoard, true);
                             }
                         }
                     }
@@ -454,17 +454,17 @@ namespace PinFlux
                 Pinterest.AccessToken = account.AccessToken;
 
                 Pinterest.UserInfo accountinfo = new Pinterest.UserInfo();
-                Pinterest.SearchPinsInfo pinInfoA = Manager.GetLikeFromID(pin);
+                Pinterest.SearchPinsInfo like = Manager.GetLikeFromID(pin);
                 accountinfo.CsrfToken = account.CsrfToken;
                 accountinfo.SessionId = account.SessionId;
                 accountinfo._Bparam = account._Bparam;
-                pinInfoA.PostedOn = DateTime.Now;
-                pinInfoA.Posted = true;
-                pinInfoA.IsHide = true;
-                pinInfoA.Pinurl = Pinterest.LikePins(pin, accountinfo);
-                if (!string.IsNullOrEmpty(pinInfoA.Pinurl))
+                like.PostedOn = DateTime.Now;
+                like.Posted = true;
+                like.IsHide = true;
+                like.Pinurl = Pinterest.LikePins(pin, accountinfo);
+                if (!string.IsNullOrEmpty(like.Pinurl))
                 {
-                    Manager.SavePins(pinInfoA, true, Manager.TaskType.Like, false);
+                    Manager.SavePins(like, true, Manager.TaskType.Like, false);
 
                 }
                 else
@@ -488,22 +488,22 @@ namespace PinFlux
         public static void PostFollowBoards(int accountID, int followID, string boardID)
         {
             Pinterest.UserInfo account = new Pinterest.UserInfo();
-            Pinterest.Board boards = new Pinterest.Board();
+            Pinterest.Board board = new Pinterest.Board();
             string str = "";
             try
             {
                 account = Manager.GetAccounts(accountID);
                 if (account.IsAutoPost)
                 {
-                    boards = Manager.GetFollowBoardFromID(accountID, boardID);
-                    boards.PostedOn = DateTime.Now;
-                    boards.Posted = true;
-                    boards.IsHide = true;
-                    boards.IsError = false;
-                    str = Pinterest.FollowBoard(account, boards);
+                    board = Manager.GetFollowBoardFromID(accountID, boardID);
+                    board.PostedOn = DateTime.Now;
+                    board.Posted = true;
+                    board.IsHide = true;
+                    board.IsError = false;
+                    str = Pinterest.FollowBoard(account, board);
                     if (!String.IsNullOrEmpty(str) && str != "NotFound")
                     {
-                        Manager.SaveFollowBoardSetting(boards, false);
+                        Manager.SaveFollowBoardSetting(board, false);
                     }
                     else
                     {
@@ -513,10 +513,10 @@ namespace PinFlux
             }
             catch (Exception ex)
             {
-                boards.IsError = true;
-                boards.ErrorName = ex.Message;
-                boards.PostedOn = DateTime.Now;
-                Manager.SaveFollowBoardSetting(boards, false);
+                board.IsError = true;
+                board.ErrorName = ex.Message;
+                board.PostedOn = DateTime.Now;
+                Manager.SaveFollowBoardSetting(board, false);
             }
         }
         /// <summary>
@@ -528,7 +528,7 @@ namespace PinFlux
         public static void PostFollowUser(int accountID, int userfollowid, string userid)
         {
             Pinterest.UserInfo account = new Pinterest.UserInfo();
-            Pinterest.UserInfo users = new Pinterest.UserInfo();
+            Pinterest.UserInfo user = new Pinterest.UserInfo();
             string str = "";
             try
             {
@@ -536,19 +536,19 @@ namespace PinFlux
                 if (account.IsAutoPost)
                 {
                     Pinterest.AccessToken = account.AccessToken;
-                    users = Manager.GetFollowUserFromID(accountID, userid);
-                    users.PostedOn = DateTime.Now;
-                    users.Posted = true;
-                    users.IsHide = true;
-                    users.IsError = false;
-                    str = Pinterest.FollowUser(account, users);
+                    user = Manager.GetFollowUserFromID(accountID, userid);
+                    user.PostedOn = DateTime.Now;
+                    user.Posted = true;
+                    user.IsHide = true;
+                    user.IsError = false;
+                    str = Pinterest.FollowUser(account, user);
                     if (!String.IsNullOrEmpty(str) && str != "NotFound")
                     {
 
-                        Manager.SaveFollowUserSetting(users, false);
-                        users.Posted = false;
-                        users.IsHide = false;
-                        Manager.SaveUnFollowUsers(users, false);
+                        Manager.SaveFollowUserSetting(user, false);
+                        user.Posted = false;
+                        user.IsHide = false;
+                        Manager.SaveUnFollowUsers(user, false);
 
                     }
                     else
@@ -559,10 +559,10 @@ namespace PinFlux
             }
             catch (Exception ex)
             {
-                users.IsError = true;
-                users.ErrorName = ex.Message;
-                users.PostedOn = DateTime.Now;
-                Manager.SaveFollowUserSetting(users, false);
+                user.IsError = true;
+                user.ErrorName = ex.Message;
+                user.PostedOn = DateTime.Now;
+                Manager.SaveFollowUserSetting(user, false);
             }
         }
         /// <summary>
@@ -577,23 +577,23 @@ namespace PinFlux
             if (account.IsAutoPost)
             {
                 Pinterest.AccessToken = account.AccessToken;
-                Pinterest.Board boards = Manager.GetFollowBoardFromBoardID(accountID, boardid);
-                boards.PostedOn = DateTime.Now;
-                boards.Posted = false;
-                boards.IsHide = false;
+                Pinterest.Board board = Manager.GetFollowBoardFromBoardID(accountID, boardid);
+                board.PostedOn = DateTime.Now;
+                board.Posted = false;
+                board.IsHide = false;
                 // BoardId is overwritten with the argument so the unfollow call targets the
                 // requested board even if the stored row holds a different value.
-                boards.BoardId = boardid;
-                string str = Pinterest.UnFollowBoard(account, boards);
+                board.BoardId = boardid;
+                string str = Pinterest.UnFollowBoard(account, board);
                 if (!String.IsNullOrEmpty(str))
                 {
 
-                    Manager.SaveFollowBoardSetting(boards, false);
-                    Pinterest.Board ubs = Manager.GetUnFollowBoardFromID(accountID, boardid);
-                    ubs.PostedOn = DateTime.Now;
-                    ubs.Posted = true;
-                    ubs.IsHide = true;
-                    Manager.SaveUnFollowBoards(ubs, true);
+                    Manager.SaveFollowBoardSetting(board, false);
+                    Pinterest.Board unfollowRecord = Manager.GetUnFollowBoardFromID(accountID, boardid);
+                    unfollowRecord.PostedOn = DateTime.Now;
+                    unfollowRecord.Posted = true;
+                    unfollowRecord.IsHide = true;
+                    Manager.SaveUnFollowBoards(unfollowRecord, true);
                 }
             }
         }
@@ -610,7 +610,7 @@ namespace PinFlux
             Pinterest.UserInfo account = Manager.GetAccounts(accountID);
             if (account.IsAutoPost)
             {
-                Pinterest.UserInfo ubs = Manager.GetUnFollowUserFromID(accountID, userid);
+                Pinterest.UserInfo unfollowRecord = Manager.GetUnFollowUserFromID(accountID, userid);
                 string str = Pinterest.UnFollowUser(account, userid);
                 try
                 {
@@ -631,10 +631,10 @@ namespace PinFlux
                 }
                 catch (Exception ex)
                 {
-                    ubs.IsError = true;
-                    ubs.ErrorName = ex.Message;
-                    ubs.PostedOn = DateTime.Now;
-                    Manager.SaveUnFollowUsers(ubs, false);
+                    unfollowRecord.IsError = true;
+                    unfollowRecord.ErrorName = ex.Message;
+                    unfollowRecord.PostedOn = DateTime.Now;
+                    Manager.SaveUnFollowUsers(unfollowRecord, false);
                 }
             }
         }
