@@ -13,16 +13,16 @@ namespace PinFlux.Classes
             try
             {
                 Random rnd = new Random();
-                TimeSpan start_same = TimeSpan.FromMinutes(start);
-                TimeSpan end_same = TimeSpan.FromMinutes(end);
-                TimeSpan new_time_same = new TimeSpan();
+                TimeSpan startTime = TimeSpan.FromMinutes(start);
+                TimeSpan endTime = TimeSpan.FromMinutes(end);
+                TimeSpan newTime = new TimeSpan();
 
-                int range_same = (int)(end_same - start_same).TotalMinutes;
+                int range = (int)(endTime - startTime).TotalMinutes;
                 // Next(range) gives 0 to range-1, so start 30 and end 60 yield 30 to 59; equal
                 // bounds yield start, and end below start throws and returns 70.
-                int rndmin_same = rnd.Next(range_same);
-                new_time_same = start_same.Add(TimeSpan.FromMinutes(rndmin_same));
-                return Convert.ToInt32(new_time_same.TotalMinutes);
+                int randomMinutes = rnd.Next(range);
+                newTime = startTime.Add(TimeSpan.FromMinutes(randomMinutes));
+                return Convert.ToInt32(newTime.TotalMinutes);
             }
             catch (Exception ex)
             {
