@@ -54,7 +54,7 @@ namespace PinFlux
         public void CheckUpdate()
         {
             ProcessStartInfo startInfo = new ProcessStartInfo();
-            startInfo.FileName = Path.Combine(AppPath, "AppUpdater.exe");
+            startInfo.FileName = Path.Combine(AppPath, Globals.APP_UPDATER);
 
             // The handoff file is written before the updater starts, so it always finds current
             // values.
@@ -65,19 +65,19 @@ namespace PinFlux
         private void CreateUpdateFile()
         {
             // Sits under the roaming application-data folder, which is created when missing.
-            string apppath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\teknikforce\jeetupdate.txt";
-            if (!File.Exists(apppath))
+            string updateFilePath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\teknikforce\" + UPDATE_FILE;
+            if (!File.Exists(updateFilePath))
             {
-                string appDIR = Path.GetDirectoryName(apppath);
-                if (!Directory.Exists(appDIR))
+                string updateDir = Path.GetDirectoryName(updateFilePath);
+                if (!Directory.Exists(updateDir))
                 {
-                    Directory.CreateDirectory(appDIR);
+                    Directory.CreateDirectory(updateDir);
                 }
             }
 
             // Overwrites any earlier content with pipe-separated KEY=value pairs, for example
             // URL=…|VERSION=…|PROCID=1234.
-            File.WriteAllText(apppath, "URL=" + URL + "|VERSION=" + VERSION + "|PROCID=" + procid);
+            File.WriteAllText(updateFilePath, "URL=" + URL + "|VERSION=" + VERSION + "|PROCID=" + procid);
         }
     }
 }
