@@ -260,7 +260,7 @@ namespace PinFlux
         public static void SaveUserBoardUrl(List<string> repinurl, int boardID, int accountID,int selectPinCount, TaskType manageType)
         {
             string query = "INSERT INTO repinurl(boardid,url,accountid,selectpincount,type)VALUES(@boardID,@url,@accountID,@selectPinCount,@type)";
-            System.Text.StringBuilder str1 = new System.Text.StringBuilder();
+            System.Text.StringBuilder pathBuilder = new System.Text.StringBuilder();
             Uri baseUri = new Uri("https://www.pinterest.com/");
 
             
@@ -268,22 +268,22 @@ namespace PinFlux
             foreach (var item in repinurl)
             {
                 Uri uri = new Uri(baseUri, item);
-                str1.Append(uri.AbsolutePath??"");
+                pathBuilder.Append(uri.AbsolutePath??"");
 
-                string username = null;
-                string[] splitusername = null;
+                string path = null;
+                string[] segments = null;
 
 
-                username = str1.ToString();
+                path = pathBuilder.ToString();
                 char[] split = { '/' };
                 // The path starts with '/', so index 0 of the split is empty and indexes 1 and 2
                 // hold the user and board segments. For "/someuser/recipes/" the stored value is
                 // "someuser/recipes". A path with fewer than two segments makes index 2 throw.
-                splitusername = username.Split(split);
-                searchPinsInfo.BoardName = splitusername[1] + "/" + splitusername[2];
+                segments = path.Split(split);
+                searchPinsInfo.BoardName = segments[1] + "/" + segments[2];
                 // The builder is reused across iterations, so clearing it here stops the next URL
                 // from being appended onto this one.
-                str1.Clear();
+                pathBuilder.Clear();
 
                 if (!IsBoardUrlExisting(searchPinsInfo.BoardName, boardID, accountID, manageType))
                 {
@@ -323,7 +323,7 @@ namespace PinFlux
         public static void SaveBoardUrl(List<string> repinurl, int boardID, int accountID, int selectPinCount,TaskType manageType)
         {
             string query = "INSERT INTO repinurl(boardid,url,accountid,selectpincount,type)VALUES(@boardID,@url,@accountID,@selectPinCount,@type)";
-            System.Text.StringBuilder str = new System.Text.StringBuilder();
+            System.Text.StringBuilder pathBuilder = new System.Text.StringBuilder();
 
             SearchPinsInfo searchPinsInfo = new SearchPinsInfo();
             foreach (var item in repinurl)
@@ -352,28 +352,28 @@ namespace PinFlux
                     MessageBox.Show("You have entered an invalid Pinterest Board URL. Please enter a valid URL.", "Message", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
                 }
-                str.Append(url ?? "");
+                pathBuilder.Append(url ?? "");
 
-                string username = null;
-                string[] splitusername = null;
+                string path = null;
+                string[] segments = null;
 
 
-                username = str.ToString();
+                path = pathBuilder.ToString();
                 char[] split = { '/' };
-                splitusername = username.Split(split);
-                str.Clear();
+                segments = path.Split(split);
+                pathBuilder.Clear();
                 // A first path segment made only of digits is rejected. All returns true for an
                 // empty string, so an empty segment, as in a doubled slash after the host, is
                 // rejected too.
-                if (splitusername[1].All(char.IsDigit)) {
+                if (segments[1].All(char.IsDigit)) {
                     MessageBox.Show("You have entered an invalid Pinterest Board URL. Please enter a valid URL.", "Message", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
 
                 }
-                if (splitusername.Length > 2)
-                    searchPinsInfo.BoardName = splitusername[1] + "/" + splitusername[2];
+                if (segments.Length > 2)
+                    searchPinsInfo.BoardName = segments[1] + "/" + segments[2];
                 else
-                    searchPinsInfo.BoardName = splitusername[1] + "/";
+                    searchPinsInfo.BoardName = segments[1] + "/";
 
                 if (!IsBoardUrlExisting(searchPinsInfo.BoardName, boardID, accountID, manageType))
                 {
