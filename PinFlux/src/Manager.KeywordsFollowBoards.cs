@@ -308,13 +308,13 @@ namespace PinFlux
                 // BoardFollow and UserFollow keywords live in followkeyword, and this statement
                 // matches keyword, account and type only, so the keyword is removed from every
                 // board of that account.
-                string sql2 = "DELETE FROM followkeyword WHERE keywords=@keywords AND accountid=@accountID AND type=@taskType;";
-                Dictionary<string, dynamic> dictionary2 = new Dictionary<string, dynamic>();
-                dictionary2.Add("keywords", keyword);
-                dictionary2.Add("boardID", boardID);
-                dictionary2.Add("accountID", accountID);
-                dictionary2.Add("taskType", taskType);
-                DBManager.ExecuteNonQuery(sql2, dictionary2);
+                string sql = "DELETE FROM followkeyword WHERE keywords=@keywords AND accountid=@accountID AND type=@taskType;";
+                Dictionary<string, dynamic> dictionary = new Dictionary<string, dynamic>();
+                dictionary.Add("keywords", keyword);
+                dictionary.Add("boardID", boardID);
+                dictionary.Add("accountID", accountID);
+                dictionary.Add("taskType", taskType);
+                DBManager.ExecuteNonQuery(sql, dictionary);
             }
             else
             {

@@ -304,7 +304,7 @@ namespace PinFlux
             // the collected list (unposted, not queued, visible, highest id first). When sortBy is
             // true and a column is given, the order comes from SafeOrderBy instead.
             string query = "";
-            string order2 = "ORDER BY id DESC";
+            string orderBy = "ORDER BY id DESC";
             int isQueued = 0;
             int startid = 0;
             DateTime MaxQueuesOnDate = new DateTime();
@@ -315,7 +315,7 @@ namespace PinFlux
             if (ISpostingpin)
             {
                 isQueued = 1;
-                order2 = "ORDER BY QueuedOn DESC";
+                orderBy = "ORDER BY QueuedOn DESC";
                 // In posting mode the @startid parameter is bound to this date, and the integer
                 // startid takes no part in the query.
                 MaxQueuesOnDate = GetPinMaxDate(boardid,manageType);
@@ -339,7 +339,7 @@ namespace PinFlux
                     // The default queue view shows only unscheduled rows, meaning schedulefor
                     // stored as DateTime.MinValue's text form. Scheduled rows are listed by
                     // GetScheduledPins instead.
-                    query = "SELECT * FROM pins WHERE IsError=0 AND type=@type AND boardid=@boardid AND accountid=@currentAccountID AND schedulefor ='0001-01-01 00:00:00' AND (IsQueued=" + isQueued + " OR autoqueue=1)  AND QueuedOn<=@startid " + order2 + " LIMIT " + index + "," + count + "";
+                    query = "SELECT * FROM pins WHERE IsError=0 AND type=@type AND boardid=@boardid AND accountid=@currentAccountID AND schedulefor ='0001-01-01 00:00:00' AND (IsQueued=" + isQueued + " OR autoqueue=1)  AND QueuedOn<=@startid " + orderBy + " LIMIT " + index + "," + count + "";
                 }
             }
             else if (isQueued == 0)
@@ -352,7 +352,7 @@ namespace PinFlux
                 }
                 else
                 {
-                    query = "SELECT * FROM pins WHERE IsError=0 AND type=@type AND boardid=@boardid AND accountid=@currentAccountID AND Posted=0 AND autoqueue=0  AND IsQueued=" + isQueued + " AND ishide=0 AND id<=@startid " + order2 + " LIMIT " + index + "," + count + "";
+                    query = "SELECT * FROM pins WHERE IsError=0 AND type=@type AND boardid=@boardid AND accountid=@currentAccountID AND Posted=0 AND autoqueue=0  AND IsQueued=" + isQueued + " AND ishide=0 AND id<=@startid " + orderBy + " LIMIT " + index + "," + count + "";
                 }
             }
             List<Pinterest.SearchPinsInfo> pinlist = new List<Pinterest.SearchPinsInfo>();
@@ -402,7 +402,7 @@ namespace PinFlux
             // scheduled for a real date. The collected-list branches are identical to those in
             // GetPins.
             string query = "";
-            string order2 = "ORDER BY id DESC";
+            string orderBy = "ORDER BY id DESC";
             int isQueued = 0;
             int startid = 0;
             DateTime MaxQueuesOnDate = new DateTime();
@@ -411,7 +411,7 @@ namespace PinFlux
             if (ISpostingpin)
             {
                 isQueued = 1;
-                order2 = "ORDER BY QueuedOn DESC";
+                orderBy = "ORDER BY QueuedOn DESC";
                 MaxQueuesOnDate = GetPinMaxDate(boardid, manageType);
                 startid = GetPinMaxID(boardid, ISpostingpin, manageType);
             }
@@ -430,7 +430,7 @@ namespace PinFlux
                     // schedulefor > @cdate, with @cdate one minute after DateTime.MinValue,
                     // excludes the unscheduled MinValue rows that GetPins shows. So the two
                     // default queue views split the queued pins between them.
-                    query = "SELECT * FROM pins WHERE IsError=0 AND type=@type AND boardid=@boardid AND accountid=@currentAccountID AND (schedulefor > @cdate) AND (IsQueued=" + isQueued + " OR autoqueue=1)  AND QueuedOn<=@startid " + order2 + " LIMIT " + index + "," + count + "";
+                    query = "SELECT * FROM pins WHERE IsError=0 AND type=@type AND boardid=@boardid AND accountid=@currentAccountID AND (schedulefor > @cdate) AND (IsQueued=" + isQueued + " OR autoqueue=1)  AND QueuedOn<=@startid " + orderBy + " LIMIT " + index + "," + count + "";
                 }
             }
             else if (isQueued == 0)
@@ -441,7 +441,7 @@ namespace PinFlux
                 }
                 else
                 {
-                    query = "SELECT * FROM pins WHERE IsError=0 AND type=@type AND boardid=@boardid AND accountid=@currentAccountID AND Posted=0 AND autoqueue=0  AND IsQueued=" + isQueued + " AND ishide=0 AND id<=@startid " + order2 + " LIMIT " + index + "," + count + "";
+                    query = "SELECT * FROM pins WHERE IsError=0 AND type=@type AND boardid=@boardid AND accountid=@currentAccountID AND Posted=0 AND autoqueue=0  AND IsQueued=" + isQueued + " AND ishide=0 AND id<=@startid " + orderBy + " LIMIT " + index + "," + count + "";
                 }
             }
             List<Pinterest.SearchPinsInfo> pinlist = new List<Pinterest.SearchPinsInfo>();
