@@ -587,21 +587,20 @@ namespace PinFlux
         public static List<UserInfo> GetFollowUser(int accountID, int page, int pagesize, bool ISpostingpin,bool ShowAll=false)
         {
             string order = "ORDER BY id DESC";
-            int isquered = 0;
+            int isQueued = 0;
             int startid = 0;
-            DateTime starttimeid = new DateTime();
+            DateTime maxQueuedOn = new DateTime();
             // The offset and limit both come from the pagesize argument. With a pagesize of 20,
             // page 3 skips 40 rows and returns up to 20.
             int beginIndex = (page - 1) * pagesize;
-            int pageSize = pagesize;
             if (ISpostingpin)
             {
-                isquered = 1;
+                isQueued = 1;
                 order = "ORDER BY QueuedOn DESC";
                 // The newest QueuedOn at call time becomes the upper bound of the queued view.
                 // With an empty queue GetFollowUserMaxDate returns DateTime.Now, so the bound
                 // still admits every row.
-                starttimeid = GetFollowUserMaxDate(accountID);
+                maxQueuedOn = GetFollowUserMaxDate(accountID);
                 startid = GetFollowUserMaxID(accountID, ISpostingpin);
             }
             else
@@ -612,16 +611,16 @@ namespace PinFlux
 
             }
             string query = "";
-            if (isquered == 1) {
+            if (isQueued == 1) {
 
                 // The flag, order and limit values are concatenated into the SQL as integers and
                 // fixed strings. Only the account and the bound go through parameters. Unlike the
                 // pending view, the queued view does not filter on Posted or ishide.
-                query = "SELECT * FROM followusers WHERE isError=0 AND accountid=@accountID AND (IsQueued=" + isquered + " OR autoqueue=1) AND QueuedOn<=@startid " + order + " LIMIT " + beginIndex + "," + pageSize;
+                query = "SELECT * FROM followusers WHERE isError=0 AND accountid=@accountID AND (IsQueued=" + isQueued + " OR autoqueue=1) AND QueuedOn<=@startid " + order + " LIMIT " + beginIndex + "," + pagesize;
             }
-            else if (isquered == 0)
+            else if (isQueued == 0)
             {
-                query = "SELECT * FROM followusers WHERE isError=0 AND accountid=@accountID AND Posted=0 AND IsQueued=" + isquered + " AND autoqueue=0 AND ishide=0 AND id<=@startid " + order + " LIMIT " + beginIndex + "," + pageSize;
+                query = "SELECT * FROM followusers WHERE isError=0 AND accountid=@accountID AND Posted=0 AND IsQueued=" + isQueued + " AND autoqueue=0 AND ishide=0 AND id<=@startid " + order + " LIMIT " + beginIndex + "," + pagesize;
             }
 
             List<UserInfo> users = new List<UserInfo>();
@@ -633,7 +632,7 @@ namespace PinFlux
                 // The @startid placeholder takes a DateTime in the queued view and an integer id
                 // in the pending view, matching the column each query compares it against.
                 if (ISpostingpin) {
-                    cmd.Parameters.AddWithValue("startid", starttimeid);
+                    cmd.Parameters.AddWithValue("startid", maxQueuedOn);
                 }
                 else
                 {

@@ -307,7 +307,7 @@ namespace PinFlux
             string orderBy = "ORDER BY id DESC";
             int isQueued = 0;
             int startid = 0;
-            DateTime MaxQueuesOnDate = new DateTime();
+            DateTime maxQueuedOn = new DateTime();
             // The page offset comes from the pagesize argument. With a pagesize of 20, page 3
             // gives "LIMIT 40,20": skip 40 rows, take 20.
             int index = (page - 1) * pagesize;
@@ -318,7 +318,7 @@ namespace PinFlux
                 orderBy = "ORDER BY QueuedOn DESC";
                 // In posting mode the @startid parameter is bound to this date, and the integer
                 // startid takes no part in the query.
-                MaxQueuesOnDate = GetPinMaxDate(boardid,manageType);
+                maxQueuedOn = GetPinMaxDate(boardid,manageType);
                 startid = GetPinMaxID(boardid, ISpostingpin,manageType);
             }
             else
@@ -371,7 +371,7 @@ namespace PinFlux
                 // above.
                 if (ISpostingpin)
                 {
-                    cmd.Parameters.AddWithValue("startid", MaxQueuesOnDate);
+                    cmd.Parameters.AddWithValue("startid", maxQueuedOn);
                 }
                 else
                 {
@@ -405,14 +405,14 @@ namespace PinFlux
             string orderBy = "ORDER BY id DESC";
             int isQueued = 0;
             int startid = 0;
-            DateTime MaxQueuesOnDate = new DateTime();
+            DateTime maxQueuedOn = new DateTime();
             int index = (page - 1) * pagesize;
             int count = pagesize;
             if (ISpostingpin)
             {
                 isQueued = 1;
                 orderBy = "ORDER BY QueuedOn DESC";
-                MaxQueuesOnDate = GetPinMaxDate(boardid, manageType);
+                maxQueuedOn = GetPinMaxDate(boardid, manageType);
                 startid = GetPinMaxID(boardid, ISpostingpin, manageType);
             }
             else
@@ -457,7 +457,7 @@ namespace PinFlux
                 cmd.Parameters.AddWithValue("cdate", DateTime.MinValue.AddMinutes(1));
                 if (ISpostingpin)
                 {
-                    cmd.Parameters.AddWithValue("startid", MaxQueuesOnDate);
+                    cmd.Parameters.AddWithValue("startid", maxQueuedOn);
                 }
                 else
                 {
