@@ -262,13 +262,13 @@ namespace PinFlux
         {
             if (Globals.IsFeatureAllowed("AutoPin", 1))//If Auto pin is enable
             {
-                Pinterest.UserInfo pinInfo = new Pinterest.UserInfo();
+                Pinterest.UserInfo template = new Pinterest.UserInfo();
                 Pinterest.UserInfo account = new Pinterest.UserInfo();
                 Pinterest.SearchPinsInfo pinURLInfo = new Pinterest.SearchPinsInfo();
                 Pinterest.Board Boardselected = new Pinterest.Board();
                 try
                 {
-                    pinInfo = Manager.GetLoad(boardID, 0, Manager.TaskType.Pin);
+                    template = Manager.GetLoad(boardID, 0, Manager.TaskType.Pin);
                     account = Manager.GetAccountDetail(accountID, boardID);
                     if (account.IsAutoPost)
                     {
@@ -281,15 +281,15 @@ namespace PinFlux
                         // "{Sale|Offer}" gives "Sale".
                         if (pinURLInfo.Title.IsNullOrEmptyOrWhiteSpace())
                         {
-                            if (pinInfo.Title.Contains("|"))
+                            if (template.Title.Contains("|"))
                             {
-                                string[] u1 = pinInfo.Title.Split(new string[] { "|" }, StringSplitOptions.None);
+                                string[] u1 = template.Title.Split(new string[] { "|" }, StringSplitOptions.None);
                                 string title = u1[0];
                                 pinURLInfo.Title = title.Replace("{", "");
                             }
                             else
                             {
-                                pinURLInfo.Title = pinInfo.Title;
+                                pinURLInfo.Title = template.Title;
                             }
                         }
 
@@ -300,9 +300,9 @@ namespace PinFlux
                         // is used. A null template Description throws here and is recorded as the
                         // error.
                         string descri = string.Empty, description = string.Empty;
-                        if (pinInfo.Description.Contains("|"))
+                        if (template.Description.Contains("|"))
                         {
-                            string[] d1 = pinInfo.Description.Split(new string[] { "|" }, StringSplitOptions.None);
+                            string[] d1 = template.Description.Split(new string[] { "|" }, StringSplitOptions.None);
                             description = d1[0];
                             descri = pinURLInfo.Description + " " + description;
                             if (descri.Length > 500)
@@ -316,7 +316,7 @@ namespace PinFlux
                         }
                         else
                         {
-                            description = pinInfo.Description;
+                            description = template.Description;
                             descri = pinURLInfo.Description + " " + description;
                             if (descri.Length > 500)
                             {
@@ -335,9 +335,9 @@ namespace PinFlux
                         // Links rotate through the template's comma list. With "a,b" and _index 2,
                         // the index wraps to 0, "a" is used and _index becomes 1. With no template
                         // links, the pin keeps its own Link.
-                        if (pinInfo.Link != null && pinInfo.Link != "")
+                        if (template.Link != null && template.Link != "")
                         {
-                            string[] s1 = pinInfo.Link.Split(new string[] { "," }, StringSplitOptions.None);
+                            string[] s1 = template.Link.Split(new string[] { "," }, StringSplitOptions.None);
                             if (_index >= s1.Length)
                             {
                                 _index = 0;
@@ -396,18 +396,18 @@ namespace PinFlux
             }
         }
         /// <summary>
-        /// boardID is the local board row number as text and is converted to int for the account
+        /// localBoardID is the local board row number as text and is converted to int for the account
         /// lookup; non-numeric text throws and is recorded as the pin's error. The session sent to
         /// RePins is a fresh UserInfo holding only CsrfToken, SessionId and _Bparam. The static
         /// AccessToken is set before that call.
         /// </summary>
-        public static void SubmitRePins(Pinterest.SearchPinsInfo pins, int accountID, string boardID, string boardid, string pinid, string boardNote)
+        public static void SubmitRePins(Pinterest.SearchPinsInfo pins, int accountID, string localBoardID, string siteBoardID, string pinid, string boardNote)
         {
             string pinurl = "";
             try
             {
                 Pinterest.SearchPinsInfo pinURLInfo = Manager.GetPinFromID(pins.ID, Manager.TaskType.RePin);
-                Pinterest.UserInfo account = Manager.GetAccountDetail(accountID, Convert.ToInt32(boardID));
+                Pinterest.UserInfo account = Manager.GetAccountDetail(accountID, Convert.ToInt32(localBoardID));
                 if (account.IsAutoPost)
                 {
                     Pinterest.AccessToken = account.AccessToken;
@@ -416,7 +416,7 @@ namespace PinFlux
                     accountinfo.CsrfToken = account.CsrfToken;
                     accountinfo.SessionId = account.SessionId;
                     accountinfo._Bparam = account._Bparam;
-                    pinurl = client.RePins(boardid, pinid, boardNote, accountinfo);
+                    pinurl = client.RePins(siteBoardID, pinid, boardNote, accountinfo);
                     pins.Pinurl = pinurl;
                     // Any non-empty reply other than "NotFound" counts as a successful repin and
                     // is stored as the pin's Pinurl.
@@ -444,7 +444,7 @@ namespace PinFlux
         /// saves a fresh record that holds only the error fields, with the last argument true,
         /// rather than the like record.
         /// </summary>
-        public static void MakePostLike(int accountID, string pin, int boardID)
+        public static void MakePostLike(int accountID, string pinId, int boardID)
         {
             Pinterest.SearchPinsInfo errinfo = new Pinterest.SearchPinsInfo();
             try
@@ -454,14 +454,14 @@ namespace PinFlux
                 Pinterest.AccessToken = account.AccessToken;
 
                 Pinterest.UserInfo accountinfo = new Pinterest.UserInfo();
-                Pinterest.SearchPinsInfo like = Manager.GetLikeFromID(pin);
+                Pinterest.SearchPinsInfo like = Manager.GetLikeFromID(pinId);
                 accountinfo.CsrfToken = account.CsrfToken;
                 accountinfo.SessionId = account.SessionId;
                 accountinfo._Bparam = account._Bparam;
                 like.PostedOn = DateTime.Now;
                 like.Posted = true;
                 like.IsHide = true;
-                like.Pinurl = Pinterest.LikePins(pin, accountinfo);
+                like.Pinurl = Pinterest.LikePins(pinId, accountinfo);
                 if (!string.IsNullOrEmpty(like.Pinurl))
                 {
                     Manager.SavePins(like, true, Manager.TaskType.Like, false);
