@@ -646,7 +646,7 @@ namespace PinFlux
             // maximum was read.
             string query = "";
             string orderByColumn = "ORDER BY id DESC";
-            int spostingpin = 0;
+            int isQueued = 0;
             int maxImageID = 0;
             DateTime maxDate = default(DateTime); ;
 
@@ -670,7 +670,7 @@ namespace PinFlux
             // date. Unposted mode keeps "ORDER BY id DESC" and bounds by the maximum id.
             if (ISpostingpin)
             {
-                spostingpin = 1;
+                isQueued = 1;
                 orderByColumn = "ORDER BY QueuedOn DESC";
                 maxDate = GetImageMaxDate(boardid,manageType);
                 maxImageID = GetImageMaxID(boardid, ISpostingpin, manageType);
@@ -681,14 +681,14 @@ namespace PinFlux
             }
 
 
-            if (spostingpin == 1)
+            if (isQueued == 1)
             {
                 if (sortBy == true && !string.IsNullOrEmpty(accordingToPaging))
                 {
                     // In the posting branch, a caller-chosen sort drops the QueuedOn<=@startid
                     // bound, so all queued or autoqueued rows of the board are paged in that
                     // column order.
-                    query = "SELECT * FROM harddriveImage WHERE IsError=0 AND type=@type AND boardid=@boardid AND accountid=@currentAccountID AND IsHide=0 AND (IsQueued=" + spostingpin.ToString() + " OR autoqueue=1) " +
+                    query = "SELECT * FROM harddriveImage WHERE IsError=0 AND type=@type AND boardid=@boardid AND accountid=@currentAccountID AND IsHide=0 AND (IsQueued=" + isQueued.ToString() + " OR autoqueue=1) " +
                         "ORDER BY " + accordingToPaging + " " + order + " LIMIT " + offset.ToString() + "," + curSize.ToString();
                 }
                 else
@@ -696,23 +696,23 @@ namespace PinFlux
                     // The posting default keeps queued or autoqueued rows whose QueuedOn is no
                     // later than the computed maximum date, newest first. Neither posting query
                     // filters on Posted.
-                    query = "SELECT * FROM harddriveImage WHERE IsError=0 AND type=@type AND boardid=@boardid AND accountid=@currentAccountID AND IsHide=0 AND (IsQueued=" + spostingpin.ToString() + " OR autoqueue=1) " +
+                    query = "SELECT * FROM harddriveImage WHERE IsError=0 AND type=@type AND boardid=@boardid AND accountid=@currentAccountID AND IsHide=0 AND (IsQueued=" + isQueued.ToString() + " OR autoqueue=1) " +
                         " AND QueuedOn<=@startid " + orderByColumn + " LIMIT " + offset.ToString() + "," + curSize.ToString();
                 }
             }
-            else if (spostingpin == 0)
+            else if (isQueued == 0)
             {
                 if (sortBy == true && !string.IsNullOrEmpty(accordingToPaging))
                 {
                     // Unposted mode requires Posted=0, IsQueued=0 and autoqueue=0, and keeps the
                     // id<=@startid bound whether or not a custom sort column is given.
                     query = "SELECT * FROM harddriveImage WHERE IsError=0 AND type=@type AND boardid=@boardid AND accountid=@currentAccountID AND Posted=0 AND autoqueue=0 " +
-                        " AND IsQueued=" + spostingpin.ToString() + " AND IsHide=0 AND id<=@startid ORDER BY " + accordingToPaging + " " + order + " LIMIT " + offset.ToString() + "," + curSize.ToString();
+                        " AND IsQueued=" + isQueued.ToString() + " AND IsHide=0 AND id<=@startid ORDER BY " + accordingToPaging + " " + order + " LIMIT " + offset.ToString() + "," + curSize.ToString();
                 }
                 else
                 {
                     query = "SELECT * FROM harddriveImage WHERE IsError=0 AND type=@type AND boardid=@boardid AND accountid=@currentAccountID AND Posted=0 AND autoqueue=0 " +
-                        " AND IsQueued=" + spostingpin.ToString() + " AND IsHide=0 AND id<=@startid " + orderByColumn + " LIMIT " + offset.ToString() + "," + curSize.ToString();
+                        " AND IsQueued=" + isQueued.ToString() + " AND IsHide=0 AND id<=@startid " + orderByColumn + " LIMIT " + offset.ToString() + "," + curSize.ToString();
                 }
             }
 
